@@ -1,0 +1,42 @@
+using GALRIRIX.BLL;
+
+namespace GALRIRIX.ZALTARIX.UI
+{
+	public class SConclusionThree : SConclusionBase
+	{
+		public FYesNo PayExpenses
+		{
+			get
+			{
+				// Throws if PayExpenses was never stored.
+				return Outputs.PayExpenses.Value;
+			}
+			set
+			{
+				Outputs.PayExpenses = value;
+				OnPropertyChanged("PayExpenses");
+				OnPropertyChanged("FOutput3");
+				SaveOutputs();
+			}
+		}
+		public string FOutput3
+		{
+		    get
+		    {
+                // Choosing Yes or No replaces manual text on each read; NA keeps what was typed.
+                if (PayExpenses != FYesNo.NA)
+                {
+                    Outputs.FinAnalysisOutput3 = GetConclusionForOutput3(PayExpenses);
+                }
+
+                return Outputs.FinAnalysisOutput3;
+		    }
+		    set
+		    {
+                Outputs.FinAnalysisOutput3 = value;
+                OnPropertyChanged("FOutput3");
+                SaveOutputs();  
+		    }
+		}
+	}
+}

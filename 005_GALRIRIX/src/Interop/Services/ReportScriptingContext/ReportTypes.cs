@@ -1,0 +1,12 @@
+namespace Interop.Services.ReportScriptingContext
+{
+    /// <summary>
+    /// Kind of document saved by IHtmlDocument.SaveReport.
+    /// </summary>
+    public enum ReportTypes
+    {
+        REPORT,
+
+        ANNOTATION,
+    }
+}

@@ -1,0 +1,10 @@
+namespace GALRIRIX.FA.License
+{
+    enum EncryptionAlgorithm
+    {
+        Des = 1,
+        Rc2 = 2,
+        Rijndael = 3,
+        TripleDes = 4
+    }
+}

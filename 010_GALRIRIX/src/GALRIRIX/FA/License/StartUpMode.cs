@@ -1,0 +1,8 @@
+namespace GALRIRIX.FA.License
+{
+    enum StartUpMode
+    {
+        Main,
+        LicenseManager
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using GALRIRIX.Tpl;
+
+namespace GALRIRIX.ReportGeneration.Domain
+{
+    /// <summary>
+    /// Implementations build a JSON table from the balances using the given table properties;
+    /// IsSimplified picks the simplified rather than the detailed form.
+    /// </summary>
+    public interface IJsonTableSource
+    {
+        JsonTable ToJsonTable(IList<PrimaryBalanse> balances, TableOfBalance props, bool IsSimplified);
+    }
+}

@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Input;
+
+namespace GALRIRIX.UIBase
+{
+	/// <summary>
+	/// List "add" command bound to Insert on VGridBase. The base Executed only raises a
+	/// not-implemented alert, so each concrete add command must override it.
+	/// </summary>
+	public class CmdAdd : BaseCommand
+	{
+		public CmdAdd()
+			: this("Добавить")
+		{
+		}
+
+		/// <summary>
+		/// Has a protected setter so subclasses can record the id of the object they created.
+		/// </summary>
+		public System.Guid CreatedId { get; protected set; }
+
+		public CmdAdd(string name)
+			: base(
+				"AddObject", name, typeof(VGridBase), new InputGestureCollection(new KeyGesture[] { new KeyGesture(Key.Insert) })
+			)
+		{
+		}
+
+		public override void Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			Alert.NotImplemented();
+		}
+	}
+}

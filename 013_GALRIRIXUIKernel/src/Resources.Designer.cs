@@ -1,0 +1,9 @@
+namespace GALRIRIX.UIKernel
+{
+    public class Resources
+    {
+        public Resources()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+/// <summary>
+/// Логика взаимодействия для resources.xaml
+/// </summary>
+public partial class UIKernelResourceDictionaryClass : ResourceDictionary
+{
+}
