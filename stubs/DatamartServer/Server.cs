@@ -1,0 +1,198 @@
+// Stand-in for the datamart web service (ui-backend.php, ui.php) that 002's fa.datamart.DMClient calls.
+// Not the real datamart: a small local server on 127.0.0.1 that answers from its data folder and keeps what it is sent.
+//   <data>/<debtor INN>/km.xml                     action=procedure.info&inn=..&section=km.xml (404 when absent)
+//   <data>/<debtor INN>/managers.json              action=fa.debtor-managers&debtor-inn=.. (JSON array of АУ; [] when absent)
+//   <data>/<debtor INN>/deals-<manager INN>.xml    written by action=fa.upload-deals (part deals.xml of the posted package)
+//   <data>/using.log                               one line per action=fa.using
+// Sign-in (action=login&as=viewer) carries the online licence token, which this build never has and only the licence
+// server could judge: the stand-in refuses every sign-in, so the program's own paths stop at "no access".
+using System;
+using System.IO;
+using System.IO.Packaging;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web.Script.Serialization;
+using System.Xml;
+
+namespace DatamartServer
+{
+    public class Server : IDisposable
+    {
+        /// <summary>Корневой элемент XML сделок (Оперативно_рабочая_информация_о_сделках в 005)</summary>
+        public const string DealsRoot = "Оперативно_рабочая_информация_о_сделках";
+
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly JavaScriptSerializer _json = new JavaScriptSerializer();
+
+        public string DataFolder { get; }
+        public int Port { get; }
+        /// <summary>Значение для настройки DataMartUrl (без завершающего слеша)</summary>
+        public string BaseUrl => "http://127.0.0.1:" + Port;
+
+        /// <param name="port">0 - свободный порт</param>
+        public Server(string dataFolder, int port = 0)
+        {
+            DataFolder = Path.GetFullPath(dataFolder);
+            Directory.CreateDirectory(DataFolder);
+            Port = port > 0 ? port : FreePort();
+            _listener.Prefixes.Add(BaseUrl + "/");
+            _listener.Start();
+            new Thread(Listen) { IsBackground = true }.Start();
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>Папка должника в хранилище; null, если ИНН не из цифр</summary>
+        public string DebtorFolder(string inn)
+        {
+            return !string.IsNullOrEmpty(inn) && Regex.IsMatch(inn, @"^\d+$") ? Path.Combine(DataFolder, inn) : null;
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+
+        private void Listen()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = _listener.GetContext(); }
+                catch (Exception) { return; }
+                try { Handle(ctx.Request, ctx.Response); }
+                catch (Exception e)
+                {
+                    try { Reply(ctx.Response, 500, "text/plain", e.Message); }
+                    catch (Exception) { } // the caller has gone
+                }
+            }
+        }
+
+        private void Handle(HttpListenerRequest req, HttpListenerResponse res)
+        {
+            // the client appends "/ui-backend.php" to the base URL, so a base URL ending in "/" gives "//"
+            string path = "/" + req.Url.AbsolutePath.TrimStart('/');
+            if (path == "/ui.php")
+            {
+                Reply(res, 403, "text/html", "<html><body>Нет доступа: вход на витрину данных требует онлайн-лицензии.</body></html>");
+                return;
+            }
+            var q = req.QueryString;
+            if (path != "/ui-backend.php")
+            {
+                Reply(res, 404, "text/plain", "not found");
+                return;
+            }
+            switch (q["action"])
+            {
+                case "login":
+                    // PHP starts a session for every visitor; the sign-in itself is refused
+                    res.Cookies.Add(new Cookie("PHPSESSID", Guid.NewGuid().ToString("N")));
+                    Reply(res, 200, "application/json; charset=utf-8", _json.Serialize(new { ok = false, error = "Нет доступа: лицензия не подтверждена" }));
+                    break;
+                case "procedure.info":
+                    string folder = DebtorFolder(q["inn"]);
+                    string section = q["section"] ?? "";
+                    string file = folder != null && section.Length > 0 && Path.GetFileName(section) == section ? Path.Combine(folder, section) : null;
+                    if (file != null && File.Exists(file))
+                        Reply(res, 200, "text/xml; charset=utf-8", File.ReadAllBytes(file));
+                    else
+                        Reply(res, 404, "text/plain", "no data");
+                    break;
+                case "fa.debtor-managers":
+                    string managers = DebtorFolder(q["debtor-inn"]) is string f ? Path.Combine(f, "managers.json") : null;
+                    Reply(res, 200, "application/json; charset=utf-8", managers != null && File.Exists(managers) ? File.ReadAllBytes(managers) : Encoding.UTF8.GetBytes("[]"));
+                    break;
+                case "fa.upload-deals":
+                    string error = req.HttpMethod != "POST" ? "POST expected" : UploadDeals(req.InputStream, q["debtor-inn"], q["manager-inn"]);
+                    Reply(res, 200, "application/json; charset=utf-8", _json.Serialize(error == null ? (object)new { ok = true } : new { ok = false, error }));
+                    break;
+                case "fa.using":
+                    File.AppendAllText(Path.Combine(DataFolder, "using.log"),
+                        string.Format("{0:O}\tcontract={1}\tsection={2}{3}", DateTime.UtcNow, q["contract"], q["section"], Environment.NewLine));
+                    Reply(res, 200, "application/json; charset=utf-8", _json.Serialize(new { ok = true }));
+                    break;
+                default:
+                    Reply(res, 404, "text/plain", "unknown action");
+                    break;
+            }
+        }
+
+        /// <summary>Сохраняет deals.xml из OPC-пакета у должника; возвращает текст ошибки или null</summary>
+        private string UploadDeals(Stream body, string debtorInn, string managerInn)
+        {
+            string folder = DebtorFolder(debtorInn);
+            if (folder == null) return "bad debtor-inn";
+            if (!string.IsNullOrEmpty(managerInn) && !Regex.IsMatch(managerInn, @"^\d+$")) return "bad manager-inn";
+
+            string xml;
+            try
+            {
+                var ms = new MemoryStream();
+                body.CopyTo(ms);
+                ms.Position = 0;
+                using (var package = Package.Open(ms, FileMode.Open, FileAccess.Read))
+                using (var reader = new StreamReader(package.GetPart(new Uri("/deals.xml", UriKind.Relative)).GetStream(), Encoding.UTF8))
+                    xml = reader.ReadToEnd();
+                var doc = new XmlDocument();
+                doc.LoadXml(xml);
+                if (doc.DocumentElement.LocalName != DealsRoot) return "deals.xml: root " + DealsRoot + " expected";
+            }
+            catch (Exception e)
+            {
+                return "not a deals package: " + e.Message;
+            }
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "deals-" + managerInn + ".xml"), xml, new UTF8Encoding(false));
+            return null;
+        }
+
+        private static void Reply(HttpListenerResponse res, int status, string contentType, string text)
+        {
+            Reply(res, status, contentType, Encoding.UTF8.GetBytes(text));
+        }
+
+        private static void Reply(HttpListenerResponse res, int status, string contentType, byte[] body)
+        {
+            try
+            {
+                res.StatusCode = status;
+                res.ContentType = contentType;
+                res.ContentLength64 = body.Length;
+                res.OutputStream.Write(body, 0, body.Length);
+            }
+            finally
+            {
+                res.Close();
+            }
+        }
+    }
+
+    public static class Program
+    {
+        /// <summary>DatamartServer.exe [папка данных] [порт]; порт 0 или без него - свободный</summary>
+        public static void Main(string[] args)
+        {
+            string data = args.Length > 0 ? args[0] : "datamart-data";
+            int port = args.Length > 1 ? int.Parse(args[1]) : 0;
+            using (var server = new Server(data, port))
+            {
+                Console.WriteLine("Datamart stand-in on {0}, data in {1}. Ctrl+C stops it.", server.BaseUrl, server.DataFolder);
+                var stop = new ManualResetEvent(false);
+                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+                stop.WaitOne();
+            }
+        }
+    }
+}
