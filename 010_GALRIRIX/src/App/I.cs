@@ -17,7 +17,7 @@ namespace App
 
     internal static class LicenseRequestExtensions
     {
-        public static license_request OrNew(license_request request)
+        public static license_request OrNew(this license_request request)
         {
             if (request == null) return new license_request();
             return request;

@@ -1,4 +1,3 @@
-using GALRIRIX.Commons.Dialogs;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using log4net;
 using GALRIRIX.FA.License.LicenseOnline.Controllers;
 using GALRIRIX.FA.License.LicenseOnline.UI;
@@ -25,7 +26,7 @@ namespace App
         }
         /// <summary>
         /// Sends a confirmation code by e-mail or SMS and returns the server's decrypted boolean
-        /// answer as a string. Only the email and mobile account types send anything; any other
+        /// answer as a string. Only the email and phone account types send anything; any other
         /// type leaves the reply empty before it is parsed.
         /// </summary>
         public string SendConfirmCode(string account_name, AccountType account_type)
@@ -36,7 +37,7 @@ namespace App
             {
                 s = SlFunctions.SendConfirmCode(account_name);
             }
-            else if (account_type == AccountType.mobile)
+            else if (account_type == AccountType.phone)
             {
                 s = SlFunctions.SendConfirmCodeSms(account_name);
             }
@@ -54,7 +55,7 @@ namespace App
         {
             
             // The account type goes to the server as its enum name, for example "email" or
-            // "mobile".
+            // "phone".
             string resultServerEnvelope = GetSlFunctions().SendBlockingCode(account_type.ToString(), account_name);
             // The same reply is read twice. First it is read as a plain response to catch an error
             // message, then as an envelope to catch an envelope-level error.
@@ -165,7 +166,7 @@ namespace App
             {
                 resultServerEnvelope = SlFunctions.VerifyConfirmCode(confirm_Code, account_name);
             }
-            else if (account_type == AccountType.mobile)
+            else if (account_type == AccountType.phone)
             {
                 resultServerEnvelope = SlFunctions.VerifyConfirmCodeSms(confirm_Code, account_name);
             }
@@ -199,6 +200,12 @@ namespace App
         {
             RegistrationForm registrationForm = new RegistrationForm(RegistrationForm.RegistrationFormView.BlockingWorkplace);
             registrationForm.ShowDialog();
+        }
+
+        // Список анализируемых должников уходит на сервер лицензий вместе с id онлайн-лицензии
+        public void SaveDebtorsOnServer(List<debtor> debtors, string licenseId)
+        {
+            GetSlFunctions().SaveDebtors(new Debtors { license_id = licenseId, debtorsList = debtors });
         }
 
         private static log4net.ILog _log = log4net.LogManager.GetLogger(typeof(LicenseRegistrationHelper));

@@ -40,7 +40,7 @@ namespace App
                 try
                 {
                     // Установка прокси-сервера
-                    var proxySettings = LicenseStatus.B();
+                    var proxySettings = LicenseStatus.GetProxySettings();
                     if (proxySettings.USE_PROXY) webclient.Proxy = CreateProxy(proxySettings);
                 }
                 catch (Exception error)
@@ -69,7 +69,7 @@ namespace App
                 try
                 {
                     // Установка прокси-сервера
-                    var proxySettings = LicenseStatus.B();
+                    var proxySettings = LicenseStatus.GetProxySettings();
                     if (proxySettings.USE_PROXY) webclient.Proxy = CreateProxy(proxySettings);
                 }
                 catch (Exception error)
@@ -99,7 +99,7 @@ namespace App
                 try
                 {
                     // Установка прокси-сервера
-                    var proxySettings = LicenseStatus.B();
+                    var proxySettings = LicenseStatus.GetProxySettings();
                     if (proxySettings.USE_PROXY) webclient.Proxy = CreateProxy(proxySettings);
                 }
                 catch (Exception error)

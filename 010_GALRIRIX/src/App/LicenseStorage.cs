@@ -35,9 +35,9 @@ namespace App
             string source = contract;
             using (StreamWriter streamWriter = File.CreateText(StorageFileNameContract))
             {
-                var tdes = new b(CipherAlgorithm.TripleDes);
+                var tdes = new CipherEncryptor(CipherAlgorithm.TripleDes);
                 tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                streamWriter.Write(Convert.ToBase64String(tdes.A(Encoding.UTF8.GetBytes(source), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
+                streamWriter.Write(Convert.ToBase64String(tdes.Encrypt(Encoding.UTF8.GetBytes(source), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
                 streamWriter.Flush();
                 streamWriter.Close();
             }
@@ -46,7 +46,7 @@ namespace App
         public string LoadContract()
         {
             string Data;
-            C tdes;
+            CipherDecryptor tdes;
             string Result;
             if (System.IO.File.Exists(StorageFileNameContract))
             {
@@ -57,9 +57,9 @@ namespace App
                         Data = streamReader.ReadToEnd();
                         streamReader.Close();
                     }
-                    tdes = new C(CipherAlgorithm.TripleDes);
+                    tdes = new CipherDecryptor(CipherAlgorithm.TripleDes);
                     tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                    Result = Encoding.UTF8.GetString(tdes.A(Convert.FromBase64String(Data), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR())));
+                    Result = Encoding.UTF8.GetString(tdes.Decrypt(Convert.FromBase64String(Data), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR())));
                 }
                 catch
                 {
@@ -74,9 +74,9 @@ namespace App
         {
             using (StreamWriter streamWriter = File.CreateText(StorageFileNameLicense))
             {
-                var tdes = new b(CipherAlgorithm.TripleDes);
+                var tdes = new CipherEncryptor(CipherAlgorithm.TripleDes);
                 tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                streamWriter.Write(Convert.ToBase64String(tdes.A(Encoding.UTF8.GetBytes(license), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
+                streamWriter.Write(Convert.ToBase64String(tdes.Encrypt(Encoding.UTF8.GetBytes(license), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
                 streamWriter.Flush();
                 streamWriter.Close();
             }
@@ -86,9 +86,9 @@ namespace App
         {
             using (StreamWriter streamWriter = File.CreateText(StorageFileNameLicense))
             {
-                var tdes = new b(CipherAlgorithm.TripleDes);
+                var tdes = new CipherEncryptor(CipherAlgorithm.TripleDes);
                 tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                streamWriter.Write(Convert.ToBase64String(tdes.A(Encoding.UTF8.GetBytes(string.Empty), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
+                streamWriter.Write(Convert.ToBase64String(tdes.Encrypt(Encoding.UTF8.GetBytes(string.Empty), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
                 streamWriter.Flush();
                 streamWriter.Close();
             }
@@ -126,9 +126,9 @@ namespace App
                     Data = streamReader.ReadToEnd();
                     streamReader.Close();
                 }
-                var tdes = new C(CipherAlgorithm.TripleDes);
+                var tdes = new CipherDecryptor(CipherAlgorithm.TripleDes);
                 tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                return Encoding.UTF8.GetString(tdes.A(Convert.FromBase64String(Data), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR())));
+                return Encoding.UTF8.GetString(tdes.Decrypt(Convert.FromBase64String(Data), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR())));
             }
             else throw new FileNotFoundException(Resources.ResourceMessages.Cr());
         }
@@ -146,9 +146,9 @@ namespace App
                         Data = streamReader.ReadToEnd();
                         streamReader.Close();
                     }
-                    var tdes = new C(CipherAlgorithm.TripleDes);
+                    var tdes = new CipherDecryptor(CipherAlgorithm.TripleDes);
                     tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                    Parse(Encoding.UTF8.GetString(tdes.A(Convert.FromBase64String(Data), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
+                    Parse(Encoding.UTF8.GetString(tdes.Decrypt(Convert.FromBase64String(Data), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
                 }
             }
             catch
@@ -161,9 +161,9 @@ namespace App
         {
             using (StreamWriter streamWriter = File.CreateText(StorageFileName))
             {
-                var tdes = new b(CipherAlgorithm.TripleDes);
+                var tdes = new CipherEncryptor(CipherAlgorithm.TripleDes);
                 tdes.IV = System.Text.Encoding.UTF8.GetBytes(Resources.ResourceMessages.Cq());
-                streamWriter.Write(Convert.ToBase64String(tdes.A(Encoding.UTF8.GetBytes(ToString()), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
+                streamWriter.Write(Convert.ToBase64String(tdes.Encrypt(Encoding.UTF8.GetBytes(ToString()), Encoding.UTF8.GetBytes(Resources.ResourceMessages.CR()))));
                 streamWriter.Flush();
                 streamWriter.Close();
             }

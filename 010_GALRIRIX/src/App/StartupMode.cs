@@ -1,5 +1,3 @@
-using GALRIRIX.Commons.Dialogs;
-using GALRIRIX.Commons.Resources;
 using Microsoft.Win32;
 
 namespace App {

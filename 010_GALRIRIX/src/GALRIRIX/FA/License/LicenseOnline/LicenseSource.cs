@@ -20,7 +20,7 @@ namespace GALRIRIX.FA.License.LicenseOnline
             {
                 return new WorkplaceLicenseContext();
             }
-            else if (!LicenseOnlineController.UseIronKeyRegistration)
+            else if (!LicenseStatus.UseIronKeyRegistration)
             {
                 return registrationLicenseContext;
             }
@@ -32,7 +32,7 @@ namespace GALRIRIX.FA.License.LicenseOnline
 
         public static void SetLicenseMethodBuilder (LicenseOnlineMethodBuilder builder)
         {
-            LicenseOnlineController.SetMethodBuilder(builder);
+            LicenseStatus.SetMethodBuilder(builder);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace GALRIRIX.FA.License.LicenseOnline.UI
             // Filling the text boxes raises TextChanged, and checking the radio button raises
             // CheckedChanged, so several tests may start here. Each one replaces the previous, and
             // the explicit call below is the last.
-            ProxySettings proxy = Data.FindProxySettings();
+            ProxySettings proxy = LicenseStatus.GetProxySettings();
             textBoxProxyServer.Text = proxy.PROXY_ADDRESS;
             textBoxProxyLogin.Text = proxy.PROXY_LOGIN;
             textBoxProxyPort.Text = proxy.PROXY_PORT;
@@ -51,7 +51,7 @@ namespace GALRIRIX.FA.License.LicenseOnline.UI
         /// </summary>
         private void SaveSettings()
         {
-            Data.StoreProxySettings(new ProxySettings()
+            LicenseStatus.SaveProxySettings(new ProxySettings()
             {
                 PROXY_ADDRESS = textBoxProxyServer.Text.Trim(),
                 PROXY_LOGIN = textBoxProxyLogin.Text.Trim(),
@@ -187,7 +187,7 @@ namespace GALRIRIX.FA.License.LicenseOnline.UI
         {
             // The animated image stays until a completion handler replaces it with a red or green
             // circle.
-            pictureBoxLoad.Image = App.Resources.LoadBarMini;
+            pictureBoxLoad.Image = App.Resources3.LoadBarMini;
             labelLoad.Text = @"Проверка соединения...";
         }
 

@@ -94,14 +94,14 @@ namespace GALRIRIX.FA.License.LicenseOnline.Updater
                     }
                 }
 
-                if (LicenseOnlineController.GetBackgroundUpdate() ?? true)
+                if (LicenseStatus.GetBackgroundUpdate() ?? true)
                 {
 
                     using (WebClient wc = new WebClient())
                     {
                         Uri url = new Uri(versionItem.download_link);
 
-                        var proxySettings = LicenseOnlineController.GetProxySettings();
+                        var proxySettings = LicenseStatus.GetProxySettings();
                         if (proxySettings.USE_PROXY == true)
                             wc.Proxy = LicenseServerClient.CreateProxy(proxySettings);
 
