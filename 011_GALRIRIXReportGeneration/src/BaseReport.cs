@@ -354,7 +354,7 @@ namespace GALRIRIX.ReportGeneration
 				{
                     // The value is rounded in place, so the source data, the diagram and the table
                     // all carry the 2-digit value.
-                    val.Value = Math.Round(val.Value, 2);
+                    val.Value = System.Math.Round(val.Value, 2);
                     periods.Add(new Period { Value = val.Value, Date = Convert.ToDateTime(val.Date) });
 
                     // @"\qr " right-aligns the cell in the RTF template.
@@ -381,7 +381,7 @@ namespace GALRIRIX.ReportGeneration
 				// A negative number is written as its absolute value behind an RTF non-breaking
 				// hyphen. For example, -3.5 becomes "\_3.50", so the minus sign never wraps away
 				// from the digits.
-				return String.Format(@"\_{0:F2}", Math.Abs(negativeValue));
+				return String.Format(@"\_{0:F2}", System.Math.Abs(negativeValue));
 			}
 			else
 			{

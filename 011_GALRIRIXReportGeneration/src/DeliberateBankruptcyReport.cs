@@ -1,7 +1,5 @@
 using GALRIRIX.ReportGeneration.Domain;
-using GALRIRIX.ReportGeneration.Domain.BreakEvenComposes;
 using GALRIRIX.ReportGeneration.Utils;
-using GALRIRIX.ReportGeneration.Utils.Formatters;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -13,7 +13,7 @@ namespace GALRIRIX.ReportGeneration
 		/// </summary>
 		/// <param name="fileName">Набор строк</param>
 		/// <param name="toReplace">Строка на которую будут заменены запрещенные символы</param>
-		public static string FixedFileName( string fileName , string toReplace )
+		public static string FixedFileName( string fileName , string toReplace = "_" )
 		{
 			char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
 			StringBuilder builder = new StringBuilder( );

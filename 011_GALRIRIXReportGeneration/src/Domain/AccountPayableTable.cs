@@ -2,7 +2,6 @@ using FaSettings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GALRIRIX.FA.Domain.Entities;
 
 namespace GALRIRIX.ReportGeneration.Domain
 {

@@ -51,7 +51,17 @@ namespace GALRIRIX.ReportGeneration.Domain {
 
         public JsonTable AmaObjects { get; set; }
 
-        public string AmaObjectJson { get; set; }
+        public string AmaObjectsJson { get; set; }
+
+        public string DealsJson { get; set; }
+
+        public MeetingInfo MeetingInfo { get; set; }
+
+        public IDictionary<string, CalculatedParameter> PureParameters { get; set; }
+
+        public RecoveryOrLossFactorSolvencyModel RecoveryOrLossFactorSolvency { get; set; }
+
+        public bool UseRecoveryOrLossFactorSolvency { get; set; }
 
         public IList<PrimaryBalanse> PrimaryBalances { get; set; }
 

@@ -15,6 +15,8 @@ namespace GALRIRIX.ReportGeneration.Domain {
 
         public string Address { get; set; }
 
+        public string Region { get; set; }
+
         public string INN { get; set; }
 
         public string OGRN { get; set; }

@@ -1,6 +1,5 @@
 using FaSettings;
 using System.Collections.Generic;
-using GALRIRIX.FA.Domain.Entities;
 
 namespace GALRIRIX.ReportGeneration.Domain
 {

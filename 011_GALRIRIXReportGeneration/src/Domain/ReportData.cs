@@ -17,6 +17,16 @@ namespace GALRIRIX.ReportGeneration.Domain {
         public TableOfIndicators TableOfIndicators { get; set; }
         
         public bool IsSimplified { get; set; }
+
+        /// <summary>
+        /// Показывать столбец отклонения между периодами.
+        /// </summary>
+        public bool ShowColumnWithDeflectionBetweenPeriods { get; set; }
+
+        /// <summary>
+        /// Тип процедуры банкротства (имя значения перечисления).
+        /// </summary>
+        public string ProcedureType { get; set; }
     }
 
     /// <summary>
@@ -37,8 +47,8 @@ namespace GALRIRIX.ReportGeneration.Domain {
         /// Seven periods by default when the table is laid out horizontally.
         /// </summary>
         private short _MaxCountPeriodsHorizontal = 7;
-        private TableOrientation _TableOrientation = TableOrientation.Horizontal;
-        private TableTextOrientation _TableTextOrientation = TableTextOrientation.Horizontal;
+        private TableOrientation _TableOrientation = Domain.TableOrientation.Horizontal;
+        private TableTextOrientation _TableTextOrientation = Domain.TableTextOrientation.Horizontal;
         private bool _TurnHeaderText = false;
 
         public TableOrientation? TableOrientation {

@@ -316,7 +316,7 @@ namespace GALRIRIX.ReportGeneration.Domain
                     // A negative amount is printed as its absolute value after \_, the RTF
                     // non-breaking hyphen, so the sign cannot be split from the digits. For
                     // example, -1234.5 gives "\_1234.50".
-                    var temp = Math.Abs(dValue);
+                    var temp = System.Math.Abs(dValue);
                     return String.Format(@"\_{0:F2}", temp);
                 }
                 return String.Format(@"{0:F2}", dValue);                   
@@ -419,7 +419,7 @@ namespace GALRIRIX.ReportGeneration.Domain
                         if (element.Value.Value != decimal.Zero && totalSumm != decimal.Zero)
                         {
                             //то производим расчет: элемент перебираемого элемента(деление к ключу словаря sumOfTotal равного дате перебираемого элемента) * 100
-                            result1 = Math.Round(100 * element.Value.Value / totalSumm, 2);
+                            result1 = System.Math.Round(100 * element.Value.Value / totalSumm, 2);
                         }
                         //если totalSummForCalcWeight уже содержит дату перебираемого в данном цикле элемента
                         if (totalSummForCalcWeight.ContainsKey(element.Key))
