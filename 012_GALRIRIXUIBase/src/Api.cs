@@ -15,7 +15,16 @@ namespace GALRIRIX.UIBase
 		DateTime,
 		Boolean,
 		Number,
-		Image
+		Image,
+		// Names the screens use for the members above.
+		Default = String,
+		Text = String,
+		NORMAL = String,
+		Numeric = Number,
+		Decimal = Number,
+		Percent = Number,
+		CHECKBOX = Boolean,
+		TemplateIcon = Image
 	}
 
 	public delegate void WizardReturnEventHandler(object sender, WizardReturnEventArgs e);
@@ -33,7 +42,11 @@ namespace GALRIRIX.UIBase
 	{
 		Win32 = 0,
 		WinForms = 1,
-		WinAPI = 2
+		WinAPI = 2,
+		// Names the screens use: each opens the standard (Win32) dialog.
+		DataFile = Win32,
+		Generation = Win32,
+		Xml = Win32
 	}
 
 	public enum OperationListKind
@@ -109,6 +122,13 @@ namespace GALRIRIX.UIBase
         void UnselectAll();
     }
 
+    /// <summary>
+    /// State of a view or page (see SBaseState).
+    /// </summary>
+    public interface IState
+    {
+    }
+
     public interface IView
     {
         IState State { get; set; }
@@ -136,6 +156,13 @@ namespace GALRIRIX.UIBase
 	public interface IPaginateNextPage
 	{
 		event RoutedEventHandler NextPage;
+	}
+
+	/// <summary>
+	/// Both paging directions, for wizard data that pages the wizard itself.
+	/// </summary>
+	public interface IPaginate : IPaginateNextPage, IPaginatePrevPage
+	{
 	}
 
     public interface IApplicationError

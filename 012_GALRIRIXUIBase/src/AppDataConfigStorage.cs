@@ -60,7 +60,7 @@ namespace GALRIRIX.UIBase
 
 		public static string GetDirectory()
 		{
-			return Path.GetFileDirectory(GetFileNameEx("fake", "txt"));
+			return Path.GetDirectoryName(GetFileNameEx("fake", "txt"));
 		}
 
 		/// <summary>

@@ -26,6 +26,14 @@ namespace GALRIRIX.UIBase
 		{
 		}
 
+		/// <summary>
+		/// The state of the grid that runs the command, as in CmdGridCtx.
+		/// </summary>
+		protected T MyState<T>(object sender)
+		{
+			return sender is VGridBase ? (T)(object)(sender as VGridBase).State : default(T);
+		}
+
 		public override void Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			Alert.NotImplemented();

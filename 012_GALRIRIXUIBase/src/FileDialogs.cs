@@ -17,7 +17,7 @@ namespace GALRIRIX.UIBase
     /// <param name="title"></param>
     /// <param name="filter"></param>
     /// <returns></returns>
-    public static string GetFileNameForOpen(FileDialogTypes type, string filter, string initdir, bool restoredir, string defext, string title)
+    public static string GetFileNameForOpen(FileDialogTypes type, string filter, string initdir, bool restoredir, string defext = null, string title = null)
     {
       // Forces single selection. Returns the chosen path, or null on cancel or an unknown type.
       string[] names = FileDialogs.GetFileNamesForOpen(type, false, filter, initdir, restoredir, defext, title);

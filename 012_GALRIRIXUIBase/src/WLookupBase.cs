@@ -9,7 +9,6 @@ using log4net;
 using System.Collections;
 using System.Windows.Media;
 using System.Windows.Controls;
-using GALRIRIX.Framework;
 
 namespace GALRIRIX.UIBase
 {
