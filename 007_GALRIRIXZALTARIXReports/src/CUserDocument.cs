@@ -187,7 +187,6 @@ namespace GALRIRIX.ZALTARIX.Reports
             // Elements have to be registered under these names before generation can resolve the
             // element ids found in templates.
             ElementFactory.TheInstance.Register(EDocumentInfo.REG_NAME, typeof(EDocumentInfo));
-            ElementFactory.TheInstance.Register(EFinAnaliz.REG_NAME, typeof(EFinAnaliz));
             ElementFactory.TheInstance.Register(EDeptor.REG_NAME, typeof(EDeptor));
             //Для генерации грида
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.FinAnalizObjectTypes;
 using GALRIRIX.UIBase;
 using GALRIRIX.ReportGeneration.Domain;
 using System.Web.Script.Serialization;
@@ -175,11 +174,11 @@ namespace GALRIRIX.ZALTARIX.Reports
         {
             get
             {
-                // An unset or zero value is replaced by Ordinary and kept in memory. It reaches
+                // An unset or zero value is replaced by Simplified and kept in memory. It reaches
                 // storage with the next save.
                 if (!FAVariables.TypeTable_Balance.HasValue || FAVariables.TypeTable_Balance==0)
                 {
-                    FAVariables.TypeTable_Balance = ReportGeneration.Domain.TypeTable.Ordinary;
+                    FAVariables.TypeTable_Balance = ReportGeneration.Domain.TypeTable.Simplified;
                 }
                 return FAVariables.TypeTable_Balance.Value;
             }
@@ -197,7 +196,7 @@ namespace GALRIRIX.ZALTARIX.Reports
             {
                 if (!FAVariables.TableTextOrientation_Balance.HasValue || FAVariables.TableTextOrientation_Balance==0)
                 {
-                    FAVariables.TableTextOrientation_Balance = ReportGeneration.Domain.TableTextOrientation.Ониз;
+                    FAVariables.TableTextOrientation_Balance = ReportGeneration.Domain.TableTextOrientation.Horizontal;
                 }
                 return FAVariables.TableTextOrientation_Balance.Value;
             }
@@ -216,7 +215,7 @@ namespace GALRIRIX.ZALTARIX.Reports
             {
                 if (!FAVariables.TableTextOrientation_Indicators.HasValue || FAVariables.TableTextOrientation_Indicators == 0)
                 {
-                    FAVariables.TableTextOrientation_Indicators = ReportGeneration.Domain.TableTextOrientation.Ониз;
+                    FAVariables.TableTextOrientation_Indicators = ReportGeneration.Domain.TableTextOrientation.Horizontal;
                 }
                 return FAVariables.TableTextOrientation_Indicators.Value;
             }
@@ -235,9 +234,9 @@ namespace GALRIRIX.ZALTARIX.Reports
             {
                 if (!FAVariables.TableOrientation_Balance.HasValue || FAVariables.TableOrientation_Balance==0)
                 {
-                    // The balance table defaults to Вертикальная, while the indicators table below
-                    // defaults to Горизонтальная.
-                    FAVariables.TableOrientation_Balance = ReportGeneration.Domain.TableOrientation.Вертикальная;
+                    // The balance table defaults to Vertical, while the indicators table below
+                    // defaults to Horizontal.
+                    FAVariables.TableOrientation_Balance = ReportGeneration.Domain.TableOrientation.Vertical;
                 }
                 return FAVariables.TableOrientation_Balance.Value;
             }
@@ -255,7 +254,7 @@ namespace GALRIRIX.ZALTARIX.Reports
             {
                 if (!FAVariables.TableOrientation_Indicators.HasValue || FAVariables.TableOrientation_Indicators == 0)
                 {
-                    FAVariables.TableOrientation_Indicators = ReportGeneration.Domain.TableOrientation.Горизонтальная;
+                    FAVariables.TableOrientation_Indicators = ReportGeneration.Domain.TableOrientation.Horizontal;
                 }
                 return FAVariables.TableOrientation_Indicators.Value;
             }
@@ -552,8 +551,8 @@ namespace GALRIRIX.ZALTARIX.Reports
 
         private void FillOptions(MainOptions data)
         {
-            // Any FactorUnit other than Thousands is reported in plain roubles.
-            data.Units = FinAnalysis.FactorUnit == FactorUnits.Thousands ? "тыс. руб." : "руб.";
+            // Any FactorUnit other than RUR_1K is reported in plain roubles.
+            data.Units = FinAnalysis.FactorUnit == FactorUnits.RUR_1K ? "тыс. руб." : "руб.";
 
             data.TableOfBalance.MaxCountPeriodsHorizontal = MaxCountPeriodsHorizontal_Balance;
             data.TableOfBalance.TableOrientation = TableOrientation_Balance;
@@ -671,9 +670,8 @@ namespace GALRIRIX.ZALTARIX.Reports
             data.BreakEvenComposes.VariableCosts = period.Зпер.ToString("F2");
             // Total costs are fixed plus variable costs, e.g. 100 + 50 gives "150.00".
             data.BreakEvenComposes.Costs = (period.Зпост + period.Зпер).ToString("F2");
-            // Extrapolation uses the solvency-ratio mode only while the analysis is at the
-            // ConstructionSolvencyFactors step.
-            var useRatioSolvency = FinAnalysis.Step == FinAnalysisSteps.ConstructionSolvencyFactors;
+            // The forecast steps by years for a yearly analysis, by quarters otherwise.
+            var useRatioSolvency = FinAnalysis.Step == FinAnalysisSteps.Year;
             data.BreakEvenComposes.RevenuePrediction = ExtrapolationFA.GetGraph(periods.Select(p=>new KeyValuePair<DateTime, decimal>(p.Date, p.В)),useRatioSolvency);
             data.BreakEvenComposes.CostsPrediction = ExtrapolationFA.GetGraph(periods.Select(p => new KeyValuePair<DateTime, decimal>(p.Date, p.Зсумм)), useRatioSolvency);
         }

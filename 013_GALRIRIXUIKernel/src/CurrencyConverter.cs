@@ -4,7 +4,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Xceed.Wpf.DataGrid.ValueConverters;
 using Xceed.Wpf.DataGrid;
 
 namespace GALRIRIX.UIKernel

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using GALRIRIX.UIBase;
 using System.Windows.Input;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.Editors;
 using GALRIRIX.FA.License.LicenseOnline.Controllers;
 
 namespace GALRIRIX.UIKernel

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using GALRIRIX.UIBase;
 using GALRIRIX.BLL;
 using System.Collections.Generic;
-using GALRIRIX.BLL.Editors;
 
 namespace GALRIRIX.UIKernel
 {
@@ -787,5 +786,27 @@ namespace GALRIRIX.UIKernel
             MainView(sender).LoadPage(_nodeGoTo, new CardArgs(_objIdGoTo));
         }
     } 
+    #endregion
+
+    #region Общие команды ядра
+    /// <summary>
+    /// Общие экземпляры команд ядра. GoNode, GoDeptor и AddDeptor назначает главное состояние
+    /// продукта (SMain.InitUIKernelCommands). Класс не статический: MainCommands продукта
+    /// наследуется от него и обращается к этим командам по своему имени.
+    /// </summary>
+    public class MainCommands
+    {
+        public static CmdGoPage GoPage = new CmdGoPage();
+        public static CmdClose Close = new CmdClose();
+        public static CmdLogout Logout = new CmdLogout();
+        public static CmdLogoutBase LogoutBase = new CmdLogoutBase();
+        public static CmdLogoutForAdmin LogoutAdmin = new CmdLogoutForAdmin();
+        public static CmdLoginAdmin LoginAdmin = new CmdLoginAdmin();
+        public static CmdCalc Calc = new CmdCalc();
+
+        public static CmdGoNode GoNode;
+        public static CmdGoCard GoDeptor;
+        public static BaseCommand AddDeptor;
+    }
     #endregion
 }

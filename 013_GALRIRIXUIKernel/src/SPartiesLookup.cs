@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using GALRIRIX.BLL;
 using GALRIRIX.UIBase;
-using GALRIRIX.UIKernel.Module.Parties;
 
 namespace GALRIRIX.UIKernel
 {

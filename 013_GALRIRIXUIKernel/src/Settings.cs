@@ -7,8 +7,6 @@ using log4net;
 using GALRIRIX.BLL;
 using GALRIRIX.UIBase;
 
-using GALRIRIX.UIBase.UI;
-using GALRIRIX.UIKernel.Repository.Tables;
 
 namespace GALRIRIX.UIKernel
 {

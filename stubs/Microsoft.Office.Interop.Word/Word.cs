@@ -24,9 +24,29 @@ namespace Microsoft.Office.Interop.Word
 
 		public Documents Documents { get; }
 
+		public Template NormalTemplate { get; }
+
+		public WdAlertLevel DisplayAlerts { get; set; }
+
+		public string Caption { get; set; }
+
+		public void Activate()
+		{
+		}
+
 		public void Quit()
 		{
 		}
+	}
+
+	/// <summary>The creatable class of the application (its constructor fails the same way).</summary>
+	public class ApplicationClass : Application
+	{
+	}
+
+	public interface Template
+	{
+		bool Saved { get; set; }
 	}
 
 	public interface Options
@@ -37,6 +57,10 @@ namespace Microsoft.Office.Interop.Word
 	public interface Documents
 	{
 		Document Open(object FileName);
+
+		Document Open(ref object FileName, ref object ConfirmConversions, ref object ReadOnly, ref object AddToRecentFiles,
+			ref object PasswordDocument, ref object PasswordTemplate, ref object Revert, ref object WritePasswordDocument,
+			ref object WritePasswordTemplate, ref object Format, ref object Encoding, ref object Visible);
 	}
 
 	public interface Document
@@ -48,6 +72,22 @@ namespace Microsoft.Office.Interop.Word
 		void SaveAs(object FileName, object FileFormat);
 
 		void Close();
+
+		void Close(object SaveChanges, object OriginalFormat = null, object RouteDocument = null);
+
+		void Activate();
+
+		TablesOfContents TablesOfContents { get; }
+	}
+
+	public interface TablesOfContents
+	{
+		TableOfContents Item(int Index);
+	}
+
+	public interface TableOfContents
+	{
+		void Update();
 	}
 
 	public interface Fields
@@ -57,6 +97,13 @@ namespace Microsoft.Office.Interop.Word
 
 	public enum WdSaveFormat
 	{
+		wdFormatDocument = 0,
+		wdFormatHTML = 8,
 		wdFormatPDF = 17
+	}
+
+	public enum WdAlertLevel
+	{
+		wdAlertsNone = 0
 	}
 }

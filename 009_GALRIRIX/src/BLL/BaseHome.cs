@@ -4,7 +4,6 @@ using System.IO;
 using NHibernate;
 using Iesi.Collections.Generic;
 using System.Collections;
-using GALRIRIX.BLL.Facades;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.Devices;
 using System.Reflection;

@@ -10,7 +10,6 @@ namespace GALRIRIX.BLL
     using NHibernate.Criterion;
 
     using Iesi.Collections.Generic;
-    using Collections;
 
     using Microsoft.VisualBasic;
     using Microsoft.VisualBasic.CompilerServices;

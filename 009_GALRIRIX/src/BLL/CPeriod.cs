@@ -206,9 +206,9 @@ namespace GALRIRIX.BLL
         {
             get
             {
-                // NotChanged means the stored values are shown as entered, in thousands of rubles;
-                // any other unit is labelled as rubles.
-                if (FinAnalysis.FactorUnit == FactorUnits.NotChanged)
+                // RUR_1K means the stored values are in thousands of rubles; any other unit is
+                // labelled as rubles.
+                if (FinAnalysis.FactorUnit == FactorUnits.RUR_1K)
                     return "тыс. руб.";
                 else
                     return "руб.";

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.Facades;
 
 namespace GALRIRIX.BLL
 {

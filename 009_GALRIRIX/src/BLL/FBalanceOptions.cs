@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NHibernate;
 using NHibernate.Criterion;
-using GALRIRIX.BLL.Utils;
 
 namespace GALRIRIX.BLL
 {

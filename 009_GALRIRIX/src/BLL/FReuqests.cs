@@ -5,12 +5,9 @@ namespace GALRIRIX.BLL
     using System.Net;
     using System.Web.Script.Serialization;
 
-    using AddonModules;
-
     using log4net;
 
     using GALRIRIX.BLL.Domain.Structures;
-    using GALRIRIX.BLL.Misc;
 
     public class FReuqests
     {

@@ -6,8 +6,6 @@ using System.Data.OleDb;
 using log4net;
 using System.IO;
 using System.IO.Compression;
-using GALRIRIX.KSSM.LansModel.DTO;
-using GALRIRIX.KSSM.LansModel.DTO.Item;
 namespace GALRIRIX.BLL
 {
   /// <summary>

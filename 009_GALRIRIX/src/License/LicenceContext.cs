@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using GALRIRIX.Configuration;
 
 namespace GALRIRIX.License
 {
@@ -234,7 +233,7 @@ namespace GALRIRIX.License
         /// Collects all stored names with ForViewing set, so building the request writes nothing
         /// back to storage.
         /// </summary>
-        public static String GetCustomerRequest(ProductConfiguration config)
+        public static String GetCustomerRequest(Configuration.ProductConfiguration config)
         {
             ArrayList managers = new ArrayList();
             foreach (LicenceInfo licence in LicenceContext.GetLicenceList())

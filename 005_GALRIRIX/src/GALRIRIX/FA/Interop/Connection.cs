@@ -106,7 +106,7 @@ namespace GALRIRIX.FA.Interop
 
 				// Also published to the shared common flag so the assistant's data code sees the
 				// same type.
-				Common.g_IsEnterprise = IsUpr;
+				AMA.Common.Common.g_IsEnterprise = IsUpr;
 
 				AMAVersion amaVersionOld = new AMAVersion(Settings.DBVERSIONOLD);
 				AMAVersion currentAmaVersion = new AMAVersion(DBVersion);

@@ -10,7 +10,6 @@ using GALRIRIX.AMA.Data.BO;
 using GALRIRIX.AMA.Data.BO.FA;
 using GALRIRIX.BLL;
 using GALRIRIX.FA.Interop.Services.Loaders;
-using GALRIRIX.UIBase.Documents.Interop;
 
 namespace GALRIRIX.FA.Interop
 {
@@ -487,110 +486,110 @@ namespace GALRIRIX.FA.Interop
 
 		private static void FillPeriodFromOldCodes(CPeriod period, FinanalizDataDS.FinanalizDataRow row)
 		{
-			SafeFillPeriod(period, FCode.NonCurAssets, () => (decimal)row.b110);
-			// PrimCos is the sum of b120 and b130.
-			SafeFillPeriod(period, FCode.PrimCos, () => (decimal)(row.b120 + row.b130));
-			SafeFillPeriod(period, FCode.StockGroup, () => (decimal)row.b135);
-			SafeFillPeriod(period, FCode.Prestock, () => (decimal)row.b140);
-			SafeFillPeriod(period, FCode.VAT, () => (decimal)row.b145);
-			SafeFillPeriod(period, FCode.ForeignDebt, () => (decimal)row.b150);
-			SafeFillPeriod(period, FCode.CurAssets, () => (decimal)row.b190);
-			SafeFillPeriod(period, FCode.Balance, () => (decimal)row.b210);
-			SafeFillPeriod(period, FCode.Capital, () => (decimal)row.b220);
-			// RevReserves is the sum of b240, b230 and b231.
-			SafeFillPeriod(period, FCode.RevReserves, () => (decimal)(row.b240 + row.b230 + row.b231));
-			SafeFillPeriod(period, FCode.TargetFinance, () => (decimal)row.b250);
-			SafeFillPeriod(period, FCode.TaskFinance, () => (decimal)row.b260);
-			SafeFillPeriod(period, FCode.EquityFunds, () => (decimal)row.b270);
-			SafeFillPeriod(period, FCode.UsingInvestProfit, () => (decimal)row.b290);
-			SafeFillPeriod(period, FCode.EquitySources, () => (decimal)row.b300);
-			SafeFillPeriod(period, FCode.LongTermLoans, () => (decimal)row.b410);
-			SafeFillPeriod(period, FCode.PrizBankLoans, () => (decimal)row.b411);
-			SafeFillPeriod(period, FCode.LongTermProviderBDG, () => (decimal)row.b420);
-			SafeFillPeriod(period, FCode.LongTermCreditorBDG, () => (decimal)row.b430);
-			SafeFillPeriod(period, FCode.DefferedIncome, () => (decimal)row.b470);
-			SafeFillPeriod(period, FCode.DefferedTax, () => (decimal)row.b490);
-			SafeFillPeriod(period, FCode.ShortTermBankLoans, () => (decimal)row.b510);
-			SafeFillPeriod(period, FCode.OverdueBankLoan, () => (decimal)row.b515);
-			SafeFillPeriod(period, FCode.TradePayable, () => (decimal)row.b520);
-			SafeFillPeriod(period, FCode.VAT2, () => (decimal)row.b590);
-			SafeFillPeriod(period, FCode.OutFunds, () => (decimal)row.b610);
-			SafeFillPeriod(period, FCode.UndividedProfit, () => (decimal)row.b620);
-			SafeFillPeriod(period, FCode.DecapitalActivity, () => (decimal)row.b640);
-			SafeFillPeriod(period, FCode.DecapitalEquity, () => (decimal)row.b650);
-			SafeFillPeriod(period, FCode.DecapitalProfit, () => (decimal)row.b660);
-			SafeFillPeriod(period, FCode.TotalSources, () => (decimal)row.b690);
-			SafeFillPeriod(period, FCode.Potential, () => (decimal)row.b700);
-			SafeFillPeriod(period, FCode.CAH, () => (decimal)row.r010);
-			SafeFillPeriod(period, FCode.Banks, () => (decimal)row.r020);
-			SafeFillPeriod(period, FCode.ImmidiateAssets, () => (decimal)row.r029);
-			SafeFillPeriod(period, FCode.ShortDebts, () => (decimal)row.r030);
-			SafeFillPeriod(period, FCode.ShortAssets, () => (decimal)row.r040);
-			SafeFillPeriod(period, FCode.AcidTestRatio, () => (decimal)row.r050);
-			SafeFillPeriod(period, FCode.MainActivityIncome, () => (decimal)row.r060);
-			SafeFillPeriod(period, FCode.GeneralExpenses, () => (decimal)row.r070);
-			SafeFillPeriod(period, FCode.ShortCapital, () => (decimal)row.r080);
-			SafeFillPeriod(period, FCode.Autonomy, () => (decimal)row.r090);
-			SafeFillPeriod(period, FCode.SelfArmCoef, () => (decimal)row.r100);
-			SafeFillPeriod(period, FCode.TotalDebt, () => (decimal)row.r140);
-			SafeFillPeriod(period, FCode.DebtorDebt, () => (decimal)row.r141);
-			SafeFillPeriod(period, FCode.EquityDebt, () => (decimal)row.r142);
-			SafeFillPeriod(period, FCode.ProviderDebt, () => (decimal)row.r150);
-			SafeFillPeriod(period, FCode.TotalCapital, () => (decimal)row.r190);
-			SafeFillPeriod(period, FCode.IllLiquidity, () => (decimal)row.r200);
+			SafeFillPeriod(period, FCode.b1110, () => (decimal)row.b110);
+			// Line 1150 is the sum of old lines 120 and 130.
+			SafeFillPeriod(period, FCode.b1150, () => (decimal)(row.b120 + row.b130));
+			SafeFillPeriod(period, FCode.b1160, () => (decimal)row.b135);
+			SafeFillPeriod(period, FCode.b1170, () => (decimal)row.b140);
+			SafeFillPeriod(period, FCode.b1180, () => (decimal)row.b145);
+			SafeFillPeriod(period, FCode.b1190, () => (decimal)row.b150);
+			SafeFillPeriod(period, FCode.b1100, () => (decimal)row.b190);
+			SafeFillPeriod(period, FCode.b1210, () => (decimal)row.b210);
+			SafeFillPeriod(period, FCode.b1220, () => (decimal)row.b220);
+			// Line 1230 is the sum of old lines 240, 230 and 231.
+			SafeFillPeriod(period, FCode.b1230, () => (decimal)(row.b240 + row.b230 + row.b231));
+			SafeFillPeriod(period, FCode.b1240, () => (decimal)row.b250);
+			SafeFillPeriod(period, FCode.b1250, () => (decimal)row.b260);
+			SafeFillPeriod(period, FCode.b1260, () => (decimal)row.b270);
+			SafeFillPeriod(period, FCode.b1200, () => (decimal)row.b290);
+			SafeFillPeriod(period, FCode.b1600, () => (decimal)row.b300);
+			SafeFillPeriod(period, FCode.b1310, () => (decimal)row.b410);
+			SafeFillPeriod(period, FCode.b1320, () => (decimal)row.b411);
+			SafeFillPeriod(period, FCode.b1340, () => (decimal)row.b420);
+			SafeFillPeriod(period, FCode.b1360, () => (decimal)row.b430);
+			SafeFillPeriod(period, FCode.b1370, () => (decimal)row.b470);
+			SafeFillPeriod(period, FCode.b1300, () => (decimal)row.b490);
+			SafeFillPeriod(period, FCode.b1410, () => (decimal)row.b510);
+			SafeFillPeriod(period, FCode.b1420, () => (decimal)row.b515);
+			SafeFillPeriod(period, FCode.b1450, () => (decimal)row.b520);
+			SafeFillPeriod(period, FCode.b1400, () => (decimal)row.b590);
+			SafeFillPeriod(period, FCode.b1510, () => (decimal)row.b610);
+			SafeFillPeriod(period, FCode.b1520, () => (decimal)row.b620);
+			SafeFillPeriod(period, FCode.b1530, () => (decimal)row.b640);
+			SafeFillPeriod(period, FCode.b1540, () => (decimal)row.b650);
+			SafeFillPeriod(period, FCode.b1550, () => (decimal)row.b660);
+			SafeFillPeriod(period, FCode.b1500, () => (decimal)row.b690);
+			SafeFillPeriod(period, FCode.b1700, () => (decimal)row.b700);
+			SafeFillPeriod(period, FCode.r2110, () => (decimal)row.r010);
+			SafeFillPeriod(period, FCode.r2120, () => (decimal)row.r020);
+			SafeFillPeriod(period, FCode.r2100, () => (decimal)row.r029);
+			SafeFillPeriod(period, FCode.r2210, () => (decimal)row.r030);
+			SafeFillPeriod(period, FCode.r2220, () => (decimal)row.r040);
+			SafeFillPeriod(period, FCode.r2200, () => (decimal)row.r050);
+			SafeFillPeriod(period, FCode.r2320, () => (decimal)row.r060);
+			SafeFillPeriod(period, FCode.r2330, () => (decimal)row.r070);
+			SafeFillPeriod(period, FCode.r2310, () => (decimal)row.r080);
+			SafeFillPeriod(period, FCode.r2340, () => (decimal)row.r090);
+			SafeFillPeriod(period, FCode.r2350, () => (decimal)row.r100);
+			SafeFillPeriod(period, FCode.r2300, () => (decimal)row.r140);
+			SafeFillPeriod(period, FCode.r2450, () => (decimal)row.r141);
+			SafeFillPeriod(period, FCode.r2430, () => (decimal)row.r142);
+			SafeFillPeriod(period, FCode.r2410, () => (decimal)row.r150);
+			SafeFillPeriod(period, FCode.r2400, () => (decimal)row.r190);
+			SafeFillPeriod(period, FCode.r2421, () => (decimal)row.r200);
 		}
 
 		private static void FillPeriodFromNewCodes(CPeriod period, FInanalizDataNbDS.FinanalizDataNbRow row)
 		{
-			SafeFillPeriod(period, FCode.NonCurAssets, () => (decimal)row.b1100);
-			SafeFillPeriod(period, FCode.PrimCos, () => (decimal)row.b1150);
-			SafeFillPeriod(period, FCode.StockGroup, () => (decimal)row.b1160);
-			SafeFillPeriod(period, FCode.Prestock, () => (decimal)row.b1170);
-			SafeFillPeriod(period, FCode.VAT, () => (decimal)row.b1180);
-			SafeFillPeriod(period, FCode.ForeignDebt, () => (decimal)row.b1190);
-			SafeFillPeriod(period, FCode.CurAssets, () => (decimal)row.b1100);
-			SafeFillPeriod(period, FCode.Balance, () => (decimal)row.b1210);
-			SafeFillPeriod(period, FCode.Capital, () => (decimal)row.b1220);
-			SafeFillPeriod(period, FCode.RevReserves, () => (decimal)row.b1230);
-			SafeFillPeriod(period, FCode.TargetFinance, () => (decimal)row.b1240);
-			SafeFillPeriod(period, FCode.TaskFinance, () => (decimal)row.b1250);
-			SafeFillPeriod(period, FCode.EquityFunds, () => (decimal)row.b1260);
-			SafeFillPeriod(period, FCode.UsingInvestProfit, () => (decimal)row.b1200);
-			SafeFillPeriod(period, FCode.EquitySources, () => (decimal)row.b1600);
-			SafeFillPeriod(period, FCode.LongTermLoans, () => (decimal)row.b1310);
-			SafeFillPeriod(period, FCode.PrizBankLoans, () => (decimal)row.b1320);
-			SafeFillPeriod(period, FCode.LongTermProviderBDG, () => (decimal)row.b1340);
-			SafeFillPeriod(period, FCode.LongTermCreditorBDG, () => (decimal)row.b1360);
-			SafeFillPeriod(period, FCode.DefferedIncome, () => (decimal)row.b1370);
-			SafeFillPeriod(period, FCode.DefferedTax, () => (decimal)row.b1300);
-			SafeFillPeriod(period, FCode.ShortTermBankLoans, () => (decimal)row.b1410);
-			SafeFillPeriod(period, FCode.OverdueBankLoan, () => (decimal)row.b1420);
-			SafeFillPeriod(period, FCode.TradePayable, () => (decimal)row.b1450);
-			SafeFillPeriod(period, FCode.VAT2, () => (decimal)row.b1400);
-			SafeFillPeriod(period, FCode.OutFunds, () => (decimal)row.b1510);
-			SafeFillPeriod(period, FCode.UndividedProfit, () => (decimal)row.b1520);
-			SafeFillPeriod(period, FCode.DecapitalActivity, () => (decimal)row.b1530);
-			SafeFillPeriod(period, FCode.DecapitalEquity, () => (decimal)row.b1540);
-			SafeFillPeriod(period, FCode.DecapitalProfit, () => (decimal)row.b1550);
-			SafeFillPeriod(period, FCode.TotalSources, () => (decimal)row.b1500);
-			SafeFillPeriod(period, FCode.Potential, () => (decimal)row.b1700);
-			SafeFillPeriod(period, FCode.CAH, () => (decimal)row.b2110);
-			SafeFillPeriod(period, FCode.Banks, () => (decimal)row.b2120);
-			SafeFillPeriod(period, FCode.ImmidiateAssets, () => (decimal)row.b2100);
-			SafeFillPeriod(period, FCode.ShortDebts, () => (decimal)row.b2210);
-			SafeFillPeriod(period, FCode.ShortAssets, () => (decimal)row.b2220);
-			SafeFillPeriod(period, FCode.AcidTestRatio, () => (decimal)row.b2200);
-			SafeFillPeriod(period, FCode.MainActivityIncome, () => (decimal)row.b2320);
-			SafeFillPeriod(period, FCode.GeneralExpenses, () => (decimal)row.b2330);
-			SafeFillPeriod(period, FCode.ShortCapital, () => (decimal)row.b2310);
-			SafeFillPeriod(period, FCode.Autonomy, () => (decimal)row.b2340);
-			SafeFillPeriod(period, FCode.SelfArmCoef, () => (decimal)row.b2350);
-			SafeFillPeriod(period, FCode.TotalDebt, () => (decimal)row.b2300);
-			SafeFillPeriod(period, FCode.DebtorDebt, () => (decimal)row.b2450);
-			SafeFillPeriod(period, FCode.EquityDebt, () => (decimal)row.b2430);
-			SafeFillPeriod(period, FCode.ProviderDebt, () => (decimal)row.b2410);
-			SafeFillPeriod(period, FCode.TotalCapital, () => (decimal)row.b2400);
-			SafeFillPeriod(period, FCode.IllLiquidity, () => (decimal)row.b2421);
+			SafeFillPeriod(period, FCode.b1110, () => (decimal)row.b1110);
+			SafeFillPeriod(period, FCode.b1150, () => (decimal)row.b1150);
+			SafeFillPeriod(period, FCode.b1160, () => (decimal)row.b1160);
+			SafeFillPeriod(period, FCode.b1170, () => (decimal)row.b1170);
+			SafeFillPeriod(period, FCode.b1180, () => (decimal)row.b1180);
+			SafeFillPeriod(period, FCode.b1190, () => (decimal)row.b1190);
+			SafeFillPeriod(period, FCode.b1100, () => (decimal)row.b1100);
+			SafeFillPeriod(period, FCode.b1210, () => (decimal)row.b1210);
+			SafeFillPeriod(period, FCode.b1220, () => (decimal)row.b1220);
+			SafeFillPeriod(period, FCode.b1230, () => (decimal)row.b1230);
+			SafeFillPeriod(period, FCode.b1240, () => (decimal)row.b1240);
+			SafeFillPeriod(period, FCode.b1250, () => (decimal)row.b1250);
+			SafeFillPeriod(period, FCode.b1260, () => (decimal)row.b1260);
+			SafeFillPeriod(period, FCode.b1200, () => (decimal)row.b1200);
+			SafeFillPeriod(period, FCode.b1600, () => (decimal)row.b1600);
+			SafeFillPeriod(period, FCode.b1310, () => (decimal)row.b1310);
+			SafeFillPeriod(period, FCode.b1320, () => (decimal)row.b1320);
+			SafeFillPeriod(period, FCode.b1340, () => (decimal)row.b1340);
+			SafeFillPeriod(period, FCode.b1360, () => (decimal)row.b1360);
+			SafeFillPeriod(period, FCode.b1370, () => (decimal)row.b1370);
+			SafeFillPeriod(period, FCode.b1300, () => (decimal)row.b1300);
+			SafeFillPeriod(period, FCode.b1410, () => (decimal)row.b1410);
+			SafeFillPeriod(period, FCode.b1420, () => (decimal)row.b1420);
+			SafeFillPeriod(period, FCode.b1450, () => (decimal)row.b1450);
+			SafeFillPeriod(period, FCode.b1400, () => (decimal)row.b1400);
+			SafeFillPeriod(period, FCode.b1510, () => (decimal)row.b1510);
+			SafeFillPeriod(period, FCode.b1520, () => (decimal)row.b1520);
+			SafeFillPeriod(period, FCode.b1530, () => (decimal)row.b1530);
+			SafeFillPeriod(period, FCode.b1540, () => (decimal)row.b1540);
+			SafeFillPeriod(period, FCode.b1550, () => (decimal)row.b1550);
+			SafeFillPeriod(period, FCode.b1500, () => (decimal)row.b1500);
+			SafeFillPeriod(period, FCode.b1700, () => (decimal)row.b1700);
+			SafeFillPeriod(period, FCode.r2110, () => (decimal)row.b2110);
+			SafeFillPeriod(period, FCode.r2120, () => (decimal)row.b2120);
+			SafeFillPeriod(period, FCode.r2100, () => (decimal)row.b2100);
+			SafeFillPeriod(period, FCode.r2210, () => (decimal)row.b2210);
+			SafeFillPeriod(period, FCode.r2220, () => (decimal)row.b2220);
+			SafeFillPeriod(period, FCode.r2200, () => (decimal)row.b2200);
+			SafeFillPeriod(period, FCode.r2320, () => (decimal)row.b2320);
+			SafeFillPeriod(period, FCode.r2330, () => (decimal)row.b2330);
+			SafeFillPeriod(period, FCode.r2310, () => (decimal)row.b2310);
+			SafeFillPeriod(period, FCode.r2340, () => (decimal)row.b2340);
+			SafeFillPeriod(period, FCode.r2350, () => (decimal)row.b2350);
+			SafeFillPeriod(period, FCode.r2300, () => (decimal)row.b2300);
+			SafeFillPeriod(period, FCode.r2450, () => (decimal)row.b2450);
+			SafeFillPeriod(period, FCode.r2430, () => (decimal)row.b2430);
+			SafeFillPeriod(period, FCode.r2410, () => (decimal)row.b2410);
+			SafeFillPeriod(period, FCode.r2400, () => (decimal)row.b2400);
+			SafeFillPeriod(period, FCode.r2421, () => (decimal)row.b2421);
 		}
 		#endregion Конвертация объектов
 
@@ -615,7 +614,7 @@ namespace GALRIRIX.FA.Interop
 					// twice.
 					if (party != null)
 					{
-						UpdateReport(_currentProgress, string.Format("Предприятие '{0}' ранее уже было импортировано в базу данных.", party.ShortName));
+						UpdateReport(_currentProgress, string.Format("Предприятие '{0}' ранее уже было импортировано в базу данных.", party.Name));
 						continue;
 					}
 

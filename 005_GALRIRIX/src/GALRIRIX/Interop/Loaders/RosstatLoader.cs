@@ -1,8 +1,5 @@
 using log4net;
 using GALRIRIX.BLL;
-using GALRIRIX.Common.BisTrans;
-using GALRIRIX.Common.CrossCutting;
-using GALRIRIX.Common.CrossCutting.PersistBase.History;
 using GALRIRIX.FA.Interop.Services.Loaders;
 using GALRIRIX.FA.Interop.Services.Rosstat;
 using System;
@@ -94,7 +91,7 @@ namespace GALRIRIX.Interop.Loaders
         /// Replaces every factor value of periods whose date equals a balance date; periods with no
         /// matching balance stay as they were.
         /// </summary>
-        public Iesi.Collections.Generic.ISet<CPeriod> FillPeriodsByRosstatBalances(CFinAnalysis cFinanalisys,List<BalancesByDateModel> rawRBalances)
+        public ISet<CPeriod> FillPeriodsByRosstatBalances(CFinAnalysis cFinanalisys,List<BalancesByDateModel> rawRBalances)
         {
             CFinAnalysis cFinAnalysis = cFinanalisys;
             IList<CPeriod> periods = Home.Instance.PeriodFacade.GetByFinAnalysis(cFinAnalysis);

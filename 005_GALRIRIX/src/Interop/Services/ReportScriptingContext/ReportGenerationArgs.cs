@@ -1,6 +1,5 @@
 using System;
 using GALRIRIX;
-using GARTARO.Common;
 
 namespace Interop.Services.ReportScriptingContext
 {

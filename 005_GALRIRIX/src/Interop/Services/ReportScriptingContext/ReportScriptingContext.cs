@@ -4,7 +4,6 @@ using GALRIRIX.FA.Interop.Interfaces;
 using GALRIRIX.FA.Interop.Services;
 using GALRIRIX.FA.Interop.Services.ReportGenerator;
 using GALRIRIX.FA.Interop.Services.ReportGenerator.Models;
-using GALRIRIX.FinAnalysis.Model;
 using GALRIRIX.ReportGeneration;
 using GALRIRIX.UIBase;
 using log4net;
@@ -67,7 +66,7 @@ namespace Interop.Services.ReportScriptingContext
 
                 _content = content;
 
-                _reportType = isAnnotation ? ReportTypes.Annotation : ReportTypes.Main;
+                _reportType = isAnnotation ? ReportTypes.ANNOTATION : ReportTypes.REPORT;
                 // The edition picks the saver: PRO builds get ProSaver, all others get TrialSaver.
                 if (GALRIRIX.BLL.Home.PROGRAM_TYPE == GALRIRIX.BLL.PRODUCT_TYPES.PRO)
                 {

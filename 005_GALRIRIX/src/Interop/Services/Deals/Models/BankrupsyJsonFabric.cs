@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Web.Script.Serialization;
 using log4net;
 using GALRIRIX.BLL;
-using GALRIRIX.Common.CrossCutting;
 using GALRIRIX.FA.Interop.Services.Deals;
 using GALRIRIX.FA.Interop.Services.Deals.Helpers;
 using Interop.Services.Deals.ReportGenerator;

@@ -189,7 +189,7 @@ namespace Interop.Services.Deals.ReportGenerator
 
         private string GetDocumentPrefix(ReportType reportType)
         {
-            if (reportType == ReportType.Deal)
+            if (reportType == ReportType.Deals)
             {
                 return "Заключение_о_сделках";
             }

@@ -9,5 +9,12 @@ namespace Interop.Services.Deals.ReportGenerator
         Deals,
 
         AnalysisCounterpartys,
+
+        /// <summary>
+        /// Имена, под которыми отчеты выбирает BankrupsyWebFormController
+        /// </summary>
+        куб = Deals,
+
+        аффилированность = AnalysisCounterpartys,
     }
 }

@@ -16,7 +16,7 @@ namespace GALRIRIX.FA.Interop.Services.Datamart
         private readonly Interfaces.IDatamartRepository _datamartRepository;
         private static ILog _log = LogManager.GetLogger(typeof(DatamartController));
 
-        public enum ImportMassObjectFromDatamartSender { MenuItem, PrintReport }   
+        public enum ImportMassObjectFromDatamartSender { MenuItem, PrintReport, FromPrintFA = PrintReport }   
 
         #region Конструкторы
 

@@ -1,4 +1,4 @@
-using GALRIRIX.FA.Interop.Services.Datamart;
+using GALRIRIX.FA.Interop.Services.Datamart.Model;
 using GALRIRIX.FA.Interop.Services.Master.Models;
 using System;
 

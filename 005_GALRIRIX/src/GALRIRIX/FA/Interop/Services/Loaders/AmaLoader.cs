@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using AMA.Data;
 using log4net;
 using GALRIRIX.AMA.Data;
 using GALRIRIX.AMA.Data.BO;

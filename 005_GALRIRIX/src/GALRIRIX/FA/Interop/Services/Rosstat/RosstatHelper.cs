@@ -29,11 +29,11 @@ namespace GALRIRIX.FA.Interop.Services.Rosstat {
 		{
 			switch (factorUnits)
 			{
-				case FactorUnits.Thousand:
+				case FactorUnits.RUR_1K:
 					{
 						return value/ 1000;
 					}
-				case FactorUnits.Units:
+				case FactorUnits.RUR:
 					{
 						return value;
 					}
