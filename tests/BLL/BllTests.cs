@@ -1,0 +1,244 @@
+using System;
+using System.IO;
+using System.Linq;
+using GALRIRIX.BLL;
+using GALRIRIX.BLL.Main.RecoveryOrLossFactorSolvency;
+using Xunit;
+
+namespace GALRIRIX.Tests.BLL
+{
+    // Home, its NHibernate configuration and sessions are process-wide, so the business layer's tests share
+    // one class and run one at a time, each on its own copy of the shipped database (fa.data) in a temporary
+    // folder. They go through Home.Initialize/Init as the program's start does, behind the licence checks as
+    // they are (no key, no support: the licence key folder %CommonProgramFiles% points at the empty temporary folder).
+    public class BllTests : IDisposable
+    {
+        private readonly string _dir;
+        private readonly string _savedKeyFolder;
+
+        public BllTests()
+        {
+            _dir = Path.Combine(Path.GetTempPath(), "bll-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_dir);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
+            _savedKeyFolder = Environment.GetEnvironmentVariable("CommonProgramFiles");
+            Environment.SetEnvironmentVariable("CommonProgramFiles", _dir);
+        }
+
+        public void Dispose()
+        {
+            Home.Instance.CloseMainSession();
+            Environment.SetEnvironmentVariable("CommonProgramFiles", _savedKeyFolder);
+            Directory.Delete(_dir, true);
+        }
+
+        private Home Start()
+        {
+            Home home = Home.Instance;
+            home.Initialize(DatabaseTypes.MSAccess, _dir, string.Empty);
+            home.Init();
+            return home;
+        }
+
+        private static CFinAnalysis CreateAnalysis(Home home, string balance)
+        {
+            var party = new CParty("ООО «Ромашка»") { INN = "7707083893", BalanceOption = home.BalanceOptionsFacade.GetByName(balance) };
+            home.PartyFacade.Save(party);
+            var fa = new CFinAnalysis
+            {
+                Deptor = party, Name = "Анализ 2019-2021", FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year,
+                StartDate = new DateTime(2019, 1, 1), EndDate = new DateTime(2021, 12, 31)
+            };
+            home.FinAnalizFacade.Save(fa);
+            return fa;
+        }
+
+        // As the balance grid edits a cell: the value comes from the period's sorted lines.
+        private static CFactorValue Enter(Home home, CPeriod period, FCode code, decimal value)
+        {
+            CFactorValue line = period.SortedValues.First(v => v.Code == code);
+            home.FinAnalizFacade.ChangeFactorValue(line, value);
+            return line;
+        }
+
+        private static CPeriod[] Reload(Home home, Guid finAnalysisId)
+        {
+            home.ReloadMainSession();
+            return home.PeriodFacade.GetByFinAnalysis(home.FinAnalizFacade.GetById<CFinAnalysis>(finAnalysisId)).ToArray();
+        }
+
+        [Fact]
+        public void StartConnectsToTheShippedDatabaseWithItsReferenceRows()
+        {
+            Home home = Start();
+
+            Assert.True(home.IsConnected);
+            Assert.True(home.IsValidDBVersion);
+            Assert.True(home.IsInit);
+            Assert.Equal("Нормальное", home.StatusDB);
+            Assert.True(home.BalanceOptionsFacade.GetByName("Полный").IsFullBalance);
+            Assert.False(home.BalanceOptionsFacade.GetByName("Упрощенный").IsFullBalance);
+            Assert.NotNull(home.SettingsFacade.GetSettings());
+        }
+
+        [Fact]
+        public void MissingDatabaseFileLeavesTheProgramUnconnected()
+        {
+            File.Delete(Path.Combine(_dir, "fa.data"));
+            Home home = Start();
+
+            Assert.False(home.IsConnected);
+            Assert.False(home.IsInit);
+            Assert.Equal("База данных не найдена", home.StatusDB);
+        }
+
+        [Fact]
+        public void OlderDatabaseNeedsAnUpdateThatNeedsSupport()
+        {
+            Home home = Start();
+            home.BeginTransaction();
+            home.SystemInfo.DbVersionMinor = 3;
+            home.CommitTransaction();
+
+            home.Init();
+
+            Assert.True(home.IsOldDBVersion);
+            Assert.False(home.IsInit);
+            Assert.False(home.HasValidSupport);
+            Assert.False(home.IsValidUpdateDB);
+            Assert.Equal(BaseHome.MSG_DB_NEEDUPDATE_SUP, home.StatusDB);
+        }
+
+        [Fact]
+        public void NewAnalysisGetsAYearPeriodChainWithEveryLineOfItsForm()
+        {
+            Home home = Start();
+            CFinAnalysis fa = CreateAnalysis(home, "Полный");
+
+            CPeriod[] periods = Reload(home, fa.Id);
+
+            Assert.Equal(new[] { new DateTime(2018, 12, 31), new DateTime(2019, 12, 31), new DateTime(2020, 12, 31), new DateTime(2021, 12, 31) },
+                periods.Select(p => p.Date));
+            Assert.True(periods[0].IsFirst && periods[3].IsLast);
+            Assert.Equal(periods[1].Date, periods[2].PrevDate);
+            int lines = CFactorInfo.BalanceValues.Count + CFactorInfo.ResultValues.Count + CFactorInfo.AdditionalValues.Count;
+            Assert.All(periods, p => Assert.Equal(lines, p.FactorValues.Count));
+            // The analyses list (raw SQL: ids come back as text).
+            CFinAnalysis listed = home.FinAnalizFacade.GetFinAnalysisForPFinAnalysisList().Single();
+            Assert.Equal(fa.Id, listed.Id);
+            Assert.Equal(fa.Deptor.Id, listed.Deptor.Id);
+            Assert.Equal("ООО «Ромашка»", listed.CompanyName);
+        }
+
+        [Fact]
+        public void ChangedBalanceValueIsKeptAndTotalsAndRatiosFollow()
+        {
+            Home home = Start();
+            CFinAnalysis fa = CreateAnalysis(home, "Полный");
+            CPeriod last = home.PeriodFacade.GetByFinAnalysis(fa).Last();
+
+            CFactorValue cash = Enter(home, last, FCode.b1250, 500m);
+            Enter(home, last, FCode.b1520, 1000m);
+
+            // The section total (still 0 as entered) no longer matches its lines.
+            Assert.True(cash.GetParentFactorValue().IsWrongResulticValue);
+            CPeriod[] periods = Reload(home, fa.Id);
+            CPeriod end = periods.Last();
+            Assert.Equal(500m, end[FCode.b1250]);
+            Assert.Equal(500m, end.FactorValues[FCode.b1200].CorrectedValue);
+            Assert.Equal(1000m, end.FactorValues[FCode.b1500].CorrectedValue);
+            Assert.Equal(0.5m, end.КАбЛ);
+            Assert.Equal(0.5m, end.КТЛ);
+            Assert.Equal(0m, periods.First().КАбЛ);
+        }
+
+        [Fact]
+        public void RevenueRollsUpToGrossProfitInTheFullFormAndToNetProfitInTheSimplifiedOne()
+        {
+            Home home = Start();
+            CPeriod full = home.PeriodFacade.GetByFinAnalysis(CreateAnalysis(home, "Полный")).Last();
+            CPeriod simple = home.PeriodFacade.GetByFinAnalysis(CreateAnalysis(home, "Упрощенный")).Last();
+
+            CFactorValue fullRevenue = Enter(home, full, FCode.r2110, 1000m);
+            CFactorValue simpleRevenue = Enter(home, simple, FCode.r2110, 1000m);
+
+            Assert.Equal(FCode.r2100, fullRevenue.GetParentFactorValue().Code);
+            Assert.Equal(FCode.r2400, simpleRevenue.GetParentFactorValue().Code);
+            Assert.Equal(1000m, simpleRevenue.GetParentFactorValue().CorrectedValue);
+            Assert.Equal(CFactorInfo.UBalanceValues.Count + CFactorInfo.UResultValues.Count + CFactorInfo.UAdditionalValues.Count,
+                simple.FactorValues.Count);
+        }
+
+        [Fact]
+        public void ConclusionsAreGeneratedFromTheRatiosAndKeptWithTheAnalysis()
+        {
+            Home home = Start();
+            CFinAnalysis fa = CreateAnalysis(home, "Полный");
+            CPeriod last = home.PeriodFacade.GetByFinAnalysis(fa).Last();
+            Enter(home, last, FCode.b1250, 500m);
+            Enter(home, last, FCode.b1520, 1000m);
+            CPeriod[] periods = Reload(home, fa.Id);
+
+            // As the analysis card does on opening: generate, store, save.
+            FinAnalysisOutputs outputs = home.FinAnalizFacade.GenerateOutputs(periods);
+            CFinAnalysis stored = home.FinAnalizFacade.GetById<CFinAnalysis>(fa.Id);
+            stored.Outputs = FinAnalysisOutputs_Serializer.Serialize(outputs);
+            home.FinAnalizFacade.Save(stored);
+
+            Reload(home, fa.Id);
+            FinAnalysisOutputs kept = FinAnalysisOutputs_Serializer.DeSerialize(home.FinAnalizFacade.GetById<CFinAnalysis>(fa.Id).Outputs);
+            Assert.Equal(CFactorInfo.FactorNames.Keys.OrderBy(k => k), kept.Outputs.Keys.OrderBy(k => k));
+            // КАбЛ went from 0 to 0.5: above the 0.2..0.35 range at the end.
+            Assert.Equal(ИнтерпретацияКоэффициентов.ИнтерпретацияПоКоду["КАбЛ"][ФормаГрафика.FMin_SMax].Full, kept["КАбЛ"].OutputReportTemplate);
+            Assert.Contains("выше значения 0,35", kept["КАбЛ"].ВыводРекомендуемый);
+            Assert.Contains(new DateTime(2021, 12, 31).ToShortDateString(), kept["КАбЛ"].ВыводРекомендуемый);
+            Assert.Equal(outputs["КТЛ"].ВыводРекомендуемый, kept["КТЛ"].ВыводРекомендуемый);
+            // КТЛ 0.5 < 2: the recovery ratio, (0.5 + 6/12 * 0.5) / 2 = 0.375, under its norm of 1.
+            var solvency = new RecoveryOrLossFactorSolvency().GetFactor(periods);
+            Assert.True(solvency.IsFactorRecovery);
+            Assert.Equal(0.375m, solvency.ValueForLastPeriod);
+            Assert.Contains("нет реальной возможности", solvency.Conclusion);
+        }
+
+        [Fact]
+        public void DeletedAnalysisTakesItsPeriodsAndValuesAndFreesItsParty()
+        {
+            Home home = Start();
+            CFinAnalysis fa = CreateAnalysis(home, "Полный");
+            CParty party = home.PartyFacade.GetById<CParty>(fa.Deptor.Id);
+
+            string message;
+            Assert.False(home.PartyFacade.CanDelete(party, out message));
+            Assert.Contains("Анализ 2019-2021", message);
+            Assert.Throws<NotDeletableObjectException>(() => home.PartyFacade.Delete(party));
+
+            home.FinAnalizFacade.SafeDelete(home.FinAnalizFacade.GetById<CFinAnalysis>(fa.Id));
+
+            home.ReloadMainSession();
+            Assert.Empty(home.FinAnalizFacade.GetAll());
+            Assert.Equal(0, home.PeriodFacade.AllCount());
+            Assert.Empty(home.CurrentSession.CreateCriteria<CFactorValue>().List<CFactorValue>());
+            party = home.PartyFacade.GetById<CParty>(party.Id);
+            Assert.True(home.PartyFacade.CanDelete(party, out message));
+            home.PartyFacade.SafeDelete(party);
+            Assert.Empty(home.PartyFacade.GetAll());
+        }
+
+        [Fact]
+        public void SettingsAreReadAndChanged()
+        {
+            Home home = Start();
+            CSettings settings = home.SettingsFacade.GetSettings();
+            Assert.False(settings.IsGlobalReplaceBreakevenOnFactorOfRecoveryOrLossSolvency);
+
+            home.SettingsFacade.SetGlobalReplaceBreakevenOnFactorOfRecoveryOrLossSolvency(settings, true, false);
+
+            home.ReloadMainSession();
+            settings = home.SettingsFacade.GetSettings();
+            Assert.True(settings.IsGlobalReplaceBreakevenOnFactorOfRecoveryOrLossSolvency);
+            Assert.False(settings.ReplaceBreakevenOnFactorOfRecoveryOrLossSolvency);
+            // The global choice decides over the analysis' own.
+            Assert.False(new RecoveryOrLossFactorSolvency().UseRecoveryOrLossFactorSolvencyModel);
+        }
+    }
+}
