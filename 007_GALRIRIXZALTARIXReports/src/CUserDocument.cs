@@ -224,7 +224,7 @@ namespace GALRIRIX.ZALTARIX.Reports
             // null instead of building a document.
             if (!CUserDocument.IsExistFileTpl(template, out formName))
             {
-                GALRIRIX.UIBase.Alert.Warning((System.Windows.Window)null, string.Format("Не найден файл шаблона документа '{0}'.", formName));
+                Warning(string.Format("Не найден файл шаблона документа '{0}'.", formName));
                 return null;
             }
 
@@ -233,6 +233,15 @@ namespace GALRIRIX.ZALTARIX.Reports
             return result;
         }
 
+
+        /// <summary>
+        /// A method of its own, so that Produce runs where the WPF assemblies are absent (the tests
+        /// under Mono) as long as the template file is there.
+        /// </summary>
+        private static void Warning(string message)
+        {
+            GALRIRIX.UIBase.Alert.Warning((System.Windows.Window)null, message);
+        }
 
         #region Технические операции с временными файлами
         private static void Delete_TempDocTpl()

@@ -473,7 +473,7 @@ namespace GALRIRIX.ZALTARIX.Reports
 
                 // Yes clears the chosen conclusions of the listed factors and writes back the
                 // template remembered for each one. No leaves the chosen conclusions in place.
-                var answer = Alert.YesNo((Window)null, mesage.ToString());
+                var answer = AskYesNo(mesage.ToString());
                 if (answer)
                 {
                     replaceRecomendedText = false;
@@ -518,6 +518,15 @@ namespace GALRIRIX.ZALTARIX.Reports
                     parameter.Values.Add(new CalculatedValue { Date = cfkv.Date.ToShortDateString(), Value = value });
                 }
             }
+        }
+
+        /// <summary>
+        /// The prompt stands in a method of its own, so that the report data is prepared where the
+        /// WPF assemblies are absent (the tests under Mono) as long as no prompt is needed.
+        /// </summary>
+        private static bool AskYesNo(string message)
+        {
+            return Alert.YesNo((Window)null, message);
         }
 
         private void FillPrimalBalances(PrimaryDataReport data)

@@ -45,3 +45,8 @@ INSERT INTO BalanceOptions (Id, Name, Accounts, IsFullBalance) VALUES ('6B0A2C4E
 -- Program settings: the choice between breakeven and the recovery (loss) ratio is made per analysis.
 INSERT INTO Settings (Id, IsGlobalReplaceBreakevenOnFactorOfRecoveryOrLossSolvency, ReplaceBreakevenOnFactorOfRecoveryOrLossSolvency)
   VALUES ('6B0A2C4E-3F1D-4E8A-9C57-2D41B8E0F004', 0, 0);
+
+-- The list print (007's EGrid, "grid"): Excel opens the HTML table that templates/grid.xls holds.
+INSERT INTO DocTemplates (Id, Name, IsBlank, Blank, Engine, SysId, Form, IsCustom, IsClonable, Notes)
+  VALUES ('D2818FAC-C489-464E-BA0F-FF4D5DE573BE', 'Печать списка', 0, 'blanks/base_landscape.doc', 'EXCEL', 'grid', 'grid.xls', 0, 0,
+  'Список из таблицы на экране: Excel открывает HTML-таблицу');
