@@ -132,7 +132,7 @@ namespace Deals
             foreach (var p in Periods)
             {
                 CFactorValue f1000;
-                p.FactorValues.TryGetValue(FCode.ДЗ, out f1000);
+                p.FactorValues.TryGetValue(FCode.b1230, out f1000);
 
                 // Example: values 100.5 and 200 across two periods, plus one period missing the
                 // factor, give 300.5.

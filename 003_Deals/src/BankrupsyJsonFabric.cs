@@ -186,7 +186,7 @@ namespace Deals {
             var sum = 0m;
             foreach(var period in ReportArgs.Periods) {
                 CFactorValue factorValue;
-                period.FactorValues.TryGetValue(FCode.F1700, out factorValue);
+                period.FactorValues.TryGetValue(FCode.b1700, out factorValue);
                 // A period without F1700 leaves factorValue null and adds nothing.
                 if(factorValue != null) {
                     sum += factorValue.Value;

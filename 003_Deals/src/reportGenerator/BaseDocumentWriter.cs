@@ -8,7 +8,6 @@ using log4net;
 
 using Microsoft.Office.Interop.Word;
 
-using GALRIRIX.BLL.Common.Logger;
 using GALRIRIX.ReportGeneration.Utils;
 
 namespace Deals.reportGenerator

@@ -7,7 +7,6 @@ using log4net;
 
 using Microsoft.Office.Interop.Word;
 
-using GALRIRIX.BLL.Common.Logger;
 using GALRIRIX.ReportGeneration.Utils;
 using Environment = System.Environment;
 

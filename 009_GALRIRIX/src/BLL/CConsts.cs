@@ -108,7 +108,11 @@ namespace GALRIRIX.BLL
         /// Год
         /// </summary>
         [Description("год")]
-        Year = 12
+        Year = 12,
+        /// <summary>
+        /// Периоды УСН (анализы, загруженные из программы-компаньона; FinAnalysisLoader)
+        /// </summary>
+        USN = 1
     }
 
     #endregion
