@@ -42,13 +42,13 @@ namespace GALRIRIX.ZALTARIX.UI
     /// <param name="newdb"></param>
     private bool ChangeDB(string newdb)
     {
-      string dbpath = Path.GetFileDirectory(newdb);
+      string dbpath = System.IO.Path.GetDirectoryName(newdb);
       // Only the directory is stored; picking a file in the current folder changes nothing and
       // skips reconnecting.
       if (dbpath != BaseHome.DBPATH)
       {
         BaseHome.DBPATH = dbpath;
-        Settings.Default.DBPATH = dbpath;
+        Properties.Settings.Default.DBPATH = dbpath;
         ReconnectDB();
         return true;
       }

@@ -3,6 +3,7 @@ using System.Windows.Input;
 using log4net;
 using GALRIRIX.FA.Interop;
 using GALRIRIX.UIBase;
+using GALRIRIX.UIKernel;
 
 namespace GALRIRIX.ZALTARIX.UI
 {

@@ -25,7 +25,7 @@ namespace GALRIRIX.ZALTARIX.UI
     }
     private void Finish()
     {
-      Settings.Instance.Home.Init();      
+      UIKernel.Settings.Instance.Home.Init();      
       MainCommands.LogoutAdmin.Executed(null, null);
     }
 

@@ -30,13 +30,13 @@ namespace GALRIRIX.ZALTARIX.UI
     private bool ResetDBToDefault()
     {
       // Settings are reset first; the current values are then compared with the defaults.
-      Settings.Default.DBReset();
+      Properties.Settings.Default.DBReset();
       // Reconnects only if path or type differs, avoiding a needless refresh.
-      if (!BaseHome.DBPATH.Equals(Settings.Default.DBPATH) ||
-          !BaseHome.DBTYPE.Equals(Settings.Default.DBTYPE))
+      if (!BaseHome.DBPATH.Equals(Properties.Settings.Default.DBPATH) ||
+          !BaseHome.DBTYPE.Equals(Properties.Settings.Default.DBTYPE))
       {
-        BaseHome.DBPATH = Settings.Default.DBPATH;
-        BaseHome.DBTYPE = Settings.Default.DBTYPE;
+        BaseHome.DBPATH = Properties.Settings.Default.DBPATH;
+        BaseHome.DBTYPE = Properties.Settings.Default.DBTYPE;
         ReconnectDB();
         return true;
       }

@@ -24,11 +24,11 @@ namespace GALRIRIX.ZALTARIX.UI
                 string tpl = (Home.Instance.HasValidLicence) ? ("ConfigRegisterTpl") : ("ConfigInfoTpl");
                 // The demo product type takes precedence over the licence check, so a demo build
                 // always shows the trial template.
-                if (Home.PROGRAM_TYPE == PRODUCT_TYPES.Demo) 
+                if (Home.PROGRAM_TYPE == PRODUCT_TYPES.TRIAL) 
                 { tpl = "ConfigTrialTpl"; }
-                // The container is cast to TextElement, so this throws if the template is
-                // requested from a container of another type.
-                return (container as TextElement).FindResource(tpl) as DataTemplate;
+                // The container is the presenter of the template, which finds the template among
+                // the page resources.
+                return ((FrameworkElement)container).FindResource(tpl) as DataTemplate;
             }
             return null;
         }

@@ -8,7 +8,6 @@ using GALRIRIX.UIBase;
 using GALRIRIX.ZALTARIX.UI.Main;
 using GALRIRIX.UIKernel;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.Decor;
 
 namespace GALRIRIX.ZALTARIX.UI {
 
@@ -57,7 +56,7 @@ namespace GALRIRIX.ZALTARIX.UI {
         }
     }
 
-    public class MainCommands {
+    public class MainCommands : GALRIRIX.UIKernel.MainCommands {
         /// <summary>
         /// Builds a fresh list on every read; a command left out of this list has no binding on the
         /// main window, so its gestures and buttons do nothing there.
@@ -82,7 +81,10 @@ namespace GALRIRIX.ZALTARIX.UI {
                                                                                 GoDeptors,
                                                                                 GenerateDocument,
                                                                                 OpenWebSite,
-                                                                                SendFeedback});
+                                                                                SendFeedback,
+                                                                                BlockingWorkplace,
+                                                                                CmdGoToDatamart,
+                                                                                AccountData});
 
         public static CmdGoNode GoNode = new CmdGoNode();
         public static CmdGoSection GoSection = new CmdGoSection();

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.Decor;
 using GALRIRIX.UIKernel;
 using GALRIRIX.ZALTARIX.UI.Main;
 using GALRIRIX.UIBase;
@@ -38,7 +37,7 @@ namespace GALRIRIX.ZALTARIX.UI {
         /// </summary>
         public static void GenFa(CFinAnalysis fa) {
             // => теперь для экспериментальных и стандартных ФА GenFa(fa, false)   - потому что форматы [Дата, Актив, Пассив] разные, данные файла одни и те же
-            GenDocument(fa, AMANG.Reports.Documents.FinAnalizId, false);  // все таки (наверное) экспериментальный формат нужен при расчете ФА
+            GenDocument(fa, Documents.FinAnalizId, false);  // все таки (наверное) экспериментальный формат нужен при расчете ФА
         }
 
         public static void GenDocument(BaseObject obj, Guid docId, bool isShowDialog = true) {

@@ -184,14 +184,14 @@ namespace GALRIRIX.ZALTARIX.UI
         }
 
         /// <summary>
-        /// The period list is sorted by date and grouped by year only for forecast analyses.
+        /// The period list is sorted by date and grouped by year only for quarterly analyses.
         /// </summary>
         private void FillActions()
         {
             try
             {
                 _ActionsListCards = new ListCollectionView(MyState.AllPeriods.OrderBy(period => period.Date).Select(period => new PeriodWrapper(period)).ToList());
-                if (MyState != null && MyState.Period.FinAnalysis.Step == FinAnalysisSteps.Forecast)
+                if (MyState != null && MyState.Period.FinAnalysis.Step == FinAnalysisSteps.Quarter)
                 {
                     _ActionsListCards.GroupDescriptions.Add(new PropertyGroupDescription("Date.Year"));
                 }
@@ -271,11 +271,11 @@ namespace GALRIRIX.ZALTARIX.UI
             var cell = sender as DataCell;
             if (cell != null && cell.FieldName == "Value")
             {
-                if (MyState.FactorUnit == FactorUnits.AbsUnit && (cell.Content).Equals(0.0000M))
+                if (MyState.FactorUnit == FactorUnits.RUR && (cell.Content).Equals(0.0000M))
                 {
                     cell.Content = 0.0000M;
                 }
-                if (MyState.FactorUnit == FactorUnits.ThousandsUnit && (cell.Content).Equals(0.00M))
+                if (MyState.FactorUnit == FactorUnits.RUR_1K && (cell.Content).Equals(0.00M))
                 {
                     cell.Content = 0.00M;
                 }
@@ -316,7 +316,7 @@ namespace GALRIRIX.ZALTARIX.UI
         void DataGrid_MouseLeave(object sender, EventArgs e)
         {
             if (DataGrid.Items.Groups == null || !IsEmptyFilter) return;
-            var currentStateGroups = VGridBase.GetStateGroups(DataGrid, DataGrid.Items.Groups, null);
+            var currentStateGroups = VGridBase.GetStateGroups(DataGrid, DataGrid.Items.Groups, null, null);
 
             if (_stategroups == null || !VGridBase.IsGroupsEqual(_stategroups, currentStateGroups))
             {
@@ -653,7 +653,7 @@ namespace GALRIRIX.ZALTARIX.UI
         private void SetViewSource()
         {            
             MyState.GridConfig.LoadConfig();
-            _gridViewSource = new DataGridCollectionView(MyState.DataSource);
+            _gridViewSource = new DataGridCollectionView(MyState.DataSource.ToList());
             
             foreach (var groupDescription in MyState.GridConfig.GroupDescriptions)
             {
@@ -681,7 +681,7 @@ namespace GALRIRIX.ZALTARIX.UI
 
         private int GetIndexColumnByName(Collection<Cell> cells, string columnName)
         {
-            return cells.FindIndex(cell => cell.FieldName == columnName);
+            return cells.ToList().FindIndex(cell => cell.FieldName == columnName);
         }
 
         private int GetIndexEditableValue(Collection<Cell> cells)
@@ -779,7 +779,7 @@ namespace GALRIRIX.ZALTARIX.UI
         {
             if (IsEmptyFilter)
             {
-                _stategroups = VGridBase.GetStateGroups(DataGrid, DataGrid.Items.Groups, null);
+                _stategroups = VGridBase.GetStateGroups(DataGrid, DataGrid.Items.Groups, null, null);
             }
         }
 

@@ -6,17 +6,7 @@ using GALRIRIX.BLL;
 using GALRIRIX.UIBase;
 using GALRIRIX.UIKernel;
 using System.Windows.Input;
-using Navigation = GALRIRIX.UIBase.Navigation;
 using System.Windows.Data;
-using AMANG.Reports;
-using GALRIRIX.BLL.Bankruptcy;
-using GALRIRIX.BLL.Documents;
-using GALRIRIX.BLL.FinAnaliz;
-using GALRIRIX.BLL.Helpers;
-using GALRIRIX.BLL.Indicators;
-using GALRIRIX.BLL.Fabrics;
-using GALRIRIX.BLL.Kronos;
-using GALRIRIX.BLL.WFL;
 
 namespace GALRIRIX.ZALTARIX.UI
 {
@@ -163,6 +153,17 @@ namespace GALRIRIX.ZALTARIX.UI
             // instance existed when it was first built.
             CmdImportMassObjectFromDatamart = new CmdImportMassObjectFromDatamart();
         }
+
+        /// <summary>
+        /// Кнопка сброса выводов по коэффициентам к рекомендуемым: команда берет состояние таблицы
+        /// коэффициентов из Context, затем страница обновляется.
+        /// </summary>
+        private void RefreshOutputs_Click(object sender, RoutedEventArgs e)
+        {
+            CmdRefreshOuts.Context = new CmdFAContext(MyState.FactorState);
+            CmdRefreshOuts.Executed(null, null);
+            NavigationCommands.Refresh.Execute(null, null);
+        }
         #endregion Конструктор
 
         #region Выпадающий список в ToolsMenu
@@ -185,7 +186,7 @@ namespace GALRIRIX.ZALTARIX.UI
                 new UIAction("Параметры документа", CmdEditSettings),
                 new UIAction("Параметры генерации", CmdViewGenerationOptions),
                 new UIAction("Свойства финанализа", CmdEditFA),
-                new UIAction("Свойства предприятия", CmdToDebtor)
+                new UIAction("Свойства предприятия", (BaseCommand)CmdToDebtor)
             };
         }
 

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using log4net;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.FinAnaliz;
 using GALRIRIX.UIBase;
 using GALRIRIX.UIKernel;
 using Xceed.Wpf.DataGrid;
@@ -227,7 +226,7 @@ namespace GALRIRIX.ZALTARIX.UI
 					if (WizardStarter.Start(
 					"Импорт объектов из программы «Помощник арбитражного управляющего»",
 					GetPages(HasFinAnalysis(import)),
-					 import) == true)
+					 import, "Закрыть") == true)
 					{
 						NavigationCommands.Refresh.Execute(null, null);
 					}

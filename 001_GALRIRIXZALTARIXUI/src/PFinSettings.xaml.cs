@@ -1,7 +1,5 @@
-using GALRIRIX.BLL.UI.FinSettings;
 using GALRIRIX.UIBase;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.UI.SBase;
 
 namespace GALRIRIX.ZALTARIX.UI
 {

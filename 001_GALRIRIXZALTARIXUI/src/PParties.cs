@@ -6,6 +6,7 @@ using System.Windows.Input;
 using GALRIRIX.BLL;
 using GALRIRIX.UIBase;
 using GALRIRIX.UIKernel;
+using GALRIRIX.ZALTARIX.UI.Reports;
 
 namespace GALRIRIX.ZALTARIX.UI
 {

@@ -49,9 +49,9 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			lock (lockObj)
 			{
-				// Only the forecast step asks ExtrapolationFA to extend the series past the known
-				// periods.
-				bool isForecast = _step == FinAnalysisSteps.Forecast;
+				// ExtrapolationFA forecasts by years for a yearly step (its stepIsYear), by quarters
+				// otherwise.
+				bool isForecast = _step == FinAnalysisSteps.Year;
 
 				_Revenue = ExtrapolationFA.GetGraph(_periods.Select(period => new KeyValuePair<DateTime, decimal>(period.Date, period.В)), isForecast);
 				_VariableCosts = ExtrapolationFA.GetGraph(_periods.Select(period => new KeyValuePair<DateTime, decimal>(period.Date, period.Зпер)), isForecast);

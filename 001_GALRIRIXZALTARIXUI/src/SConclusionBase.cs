@@ -57,11 +57,11 @@ namespace GALRIRIX.ZALTARIX.UI
         protected string GetConclusionForOutput2(FRecoveryProcedure rp)
         {
             var message = @"Ввести в отношении Должника процедуру {0} на основании данного документа";
-            if (rp == FRecoveryProcedure.ExternalManagement)
+            if (rp == FRecoveryProcedure.ExternalControl)
             {
                 return string.Format(message, "внешнего управления");
             }
-            if (rp == FRecoveryProcedure.FinancialRehabilitation)
+            if (rp == FRecoveryProcedure.FinancialRecovery)
             {
                 return string.Format(message, "финансового оздоровления");
             }
@@ -86,6 +86,6 @@ namespace GALRIRIX.ZALTARIX.UI
         /// <summary>
         /// Used when the stored recovery procedure is still null.
         /// </summary>
-        public readonly FRecoveryProcedure DefaultRecoveryProcedure = FRecoveryProcedure.ExternalManagement;
+        public readonly FRecoveryProcedure DefaultRecoveryProcedure = FRecoveryProcedure.ExternalControl;
     }
 }

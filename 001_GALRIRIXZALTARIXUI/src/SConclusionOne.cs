@@ -29,11 +29,11 @@ namespace GALRIRIX.ZALTARIX.UI
         {
             get
             {
-                if (AvailablePayment != FYesNo.NA)
+                if (AvailablePayment != FYesNo.YourVariant)
                 {
                     if (AvailablePayment == FYesNo.Yes)
                     {
-                        Outputs.FinAnalysisOutput2 = GetConclusionForOutput2(FRecoveryProcedure.ExternalManagement);
+                        Outputs.FinAnalysisOutput2 = GetConclusionForOutput2(FRecoveryProcedure.ExternalControl);
                     }
                     else if (AvailablePayment == FYesNo.No)
                     {

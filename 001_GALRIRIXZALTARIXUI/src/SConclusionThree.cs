@@ -23,8 +23,8 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 		    get
 		    {
-                // Choosing Yes or No replaces manual text on each read; NA keeps what was typed.
-                if (PayExpenses != FYesNo.NA)
+                // Choosing Yes or No replaces manual text on each read; YourVariant keeps what was typed.
+                if (PayExpenses != FYesNo.YourVariant)
                 {
                     Outputs.FinAnalysisOutput3 = GetConclusionForOutput3(PayExpenses);
                 }

@@ -31,7 +31,7 @@ namespace GALRIRIX.ZALTARIX.UI
 		    {
                 // Reads the stored value directly, so a null procedure also regenerates the text
                 // through the getter's default.
-                if (Outputs.RecoveryProcedure != FRecoveryProcedure.NA)
+                if (Outputs.RecoveryProcedure != FRecoveryProcedure.YourVariant)
                 {
                     Outputs.FinAnalysisOutput2 = GetConclusionForOutput2(RecoveryProcedure);
                 }

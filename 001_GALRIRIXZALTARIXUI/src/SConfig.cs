@@ -19,7 +19,7 @@ namespace GALRIRIX.ZALTARIX.UI
         public override string Title
         {
             // ToString(4) shows all four version components.
-            get { return "Настройки приложения «Финансовый анализ» " + "версия " + Settings.PRODUCT_VERSION.ToString(4); }
+            get { return "Настройки приложения «Финансовый анализ» " + "версия " + UIKernel.Settings.PRODUCT_VERSION.ToString(4); }
         }
 
         public string DbPath

@@ -122,8 +122,8 @@ namespace GALRIRIX.ZALTARIX.UI
             // the end 31 December 2023.
             StartDate = new DateTime(DateTime.Now.Year - 3, 12, 31);
             EndDate = new DateTime(DateTime.Now.Year - 1, 12, 31);
-            Step = FinAnalysisSteps.YearQuarter;
-            FactorUnit = FactorUnits.Absolute;
+            Step = FinAnalysisSteps.Year;
+            FactorUnit = FactorUnits.RUR;
         }
 
         public override void CreateNewObject()

@@ -327,7 +327,7 @@ namespace GALRIRIX.ZALTARIX.UI
             {
                 return FinAnalysis?.FactorUnit == null
                            ? "тыс. руб."
-                           : FinAnalysis?.FactorUnit == FactorUnits.Rubles
+                           : FinAnalysis?.FactorUnit == FactorUnits.RUR
                                ? "руб."
                                : "тыс. руб.";
             }
@@ -342,7 +342,7 @@ namespace GALRIRIX.ZALTARIX.UI
             {
                 return FinAnalysis?.FactorUnit == null
                            ? "т.р."
-                           : FinAnalysis?.FactorUnit == FactorUnits.Rubles
+                           : FinAnalysis?.FactorUnit == FactorUnits.RUR
                                ? "р."
                                : "т.р.";
             }
@@ -558,20 +558,20 @@ namespace GALRIRIX.ZALTARIX.UI
                 {
                     switch (Factor.FactorType)
                     {
-                        case FactorType.Day:
+                        case FactorType.Days:
                             format = "0";
                             break;
 
                         case FactorType.Percent:
-                        case FactorType.Coefficient:
-                        case FactorType.Turnover:
+                        case FactorType.Number:
+                        case FactorType.Circulation:
                             format = "0.00";
                             break;
 
                         case FactorType.Money:
                             // Money in thousands gets three decimals so that whole rubles stay
                             // visible.
-                            format = Unit == FactorUnits.Rubles ? "0.00" : "0.000";
+                            format = Unit == FactorUnits.RUR ? "0.00" : "0.000";
                             break;
                     }
                 }
@@ -595,11 +595,11 @@ namespace GALRIRIX.ZALTARIX.UI
                             header = "Проценты, %";
                             break;
 
-                        case FactorType.Day:
+                        case FactorType.Days:
                             header = "Дни";
                             break;
 
-                        case FactorType.Turnover:
+                        case FactorType.Circulation:
                             header = "Обороты";
                             break;
 
@@ -607,7 +607,7 @@ namespace GALRIRIX.ZALTARIX.UI
                             header = UnitStr;
                             break;
 
-                        case FactorType.Coefficient:
+                        case FactorType.Number:
                             header = "";
                             break;
                     }
@@ -782,7 +782,7 @@ namespace GALRIRIX.ZALTARIX.UI
         private IEnumerable<FactorCell> GetDependenciesRow(FactorValueDependence fvDependence)
         {
             yield return
-                GetFactorCell(fvDependence.Tag == null ? FCellType.Footer : FCellType.Body, fvDependence.Name, 1, fvDependence.Tag);
+                GetFactorCell(fvDependence.Tag == null ? FCellType.Footer : FCellType.Link, fvDependence.Name, 1, fvDependence.Tag);
             foreach (FactorCell factorCell in fvDependence.Values.Select(d => GetFactorCell(FCellType.Default, d.Value.GetFormattedNumber(), fvDependence.FactorType)))
             {
                 yield return factorCell;
@@ -1132,14 +1132,14 @@ namespace GALRIRIX.ZALTARIX.UI
                 }
 
                 ФормаГрафика? formGraphic = ИнтерпретацияКоэффициентов.ФормаГрафикаКоэффициента(cfi.Property, factorFirst, factorLast);
-                // A null graph form, as well as the listed forms, counts as the good status.
+                // A null graph form, as well as a form whose last value is in the norm range or, for
+                // a single norm, at or above it, counts as the good status.
                 bool isGood = formGraphic == null
-                              || formGraphic == ФормаГрафика.Столбчатаядиаграмма
-                              || formGraphic == ФормаГрафика.Кольцеваядиаграмма
-                              || formGraphic == ФормаГрафика.Круговаядиаграмма
-                              || formGraphic == ФормаГрафика.Вертикальныйскроллинг3
-                              || formGraphic == ФормаГрафика.Вертикальныйскроллинг2
-                              || formGraphic == ФормаГрафика.БирюзоваяШкала;
+                              || formGraphic == ФормаГрафика.FMin_SGood
+                              || formGraphic == ФормаГрафика.FGood_SGood
+                              || formGraphic == ФормаГрафика.FMore_SGood
+                              || formGraphic == ФормаГрафика.FMin_SMax2
+                              || formGraphic == ФормаГрафика.FMax_SMax2;
 
                 FactorValueOutputs.Add(new FactorValueOutput
                                          {

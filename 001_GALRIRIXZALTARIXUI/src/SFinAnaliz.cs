@@ -320,7 +320,7 @@ namespace GALRIRIX.ZALTARIX.UI
         {
 			get
 			{
-				if (ObjectForEdit?.ProcedureType == ProcedureType.eKp)
+				if (ObjectForEdit?.ProcedureType == ProcedureType.KP)
 				{
 					return Visibility.Collapsed;
 				}
@@ -338,7 +338,7 @@ namespace GALRIRIX.ZALTARIX.UI
 				if (Outputs == null)
 					return false;
 
-				return Outputs.AvailablePayment == FYesNo.Да;
+				return Outputs.AvailablePayment == FYesNo.Yes;
 			}
 		}
 
@@ -417,7 +417,7 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			get
 			{
-				return ObjectForEdit.Step == FinAnalysisSteps.Q;
+				return ObjectForEdit.Step == FinAnalysisSteps.Quarter;
 			}
 		}
 		/// <summary>
@@ -471,7 +471,7 @@ namespace GALRIRIX.ZALTARIX.UI
 			if (NotCreated)
 				return String.Empty;
 
-			if (ObjectForEdit?.Step == FinAnalysisSteps.Q)
+			if (ObjectForEdit?.Step == FinAnalysisSteps.Quarter)
 			{
 				return GetQuarterFormattedDate(periodDate);
 			}

@@ -61,7 +61,7 @@ namespace GALRIRIX.ZALTARIX.UI
     private void UpdateDocName()
     {
       // Splits the full path into directory and bare file name kept on the context.
-      DocDirName = Path.GetFileDirectory(_fname);
+      DocDirName = System.IO.Path.GetDirectoryName(_fname);
       ObjectForEdit.DocFileName = System.IO.Path.GetFileName(_fname).Replace(DocExtention, "");
     }
 

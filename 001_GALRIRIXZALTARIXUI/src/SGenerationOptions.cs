@@ -18,13 +18,13 @@ namespace GALRIRIX.ZALTARIX.UI
 		/// Each read builds a new array, and the element order is the order offered to the user.
 		/// </summary>
 		public static TypeTable[] TypesTable
-		{ get { return new TypeTable[] { TypeTable.TableVertical, TypeTable.TableHorizontal }; } }
+		{ get { return new TypeTable[] { TypeTable.Simplified, TypeTable.Detailed }; } }
 
 		public static TableOrientation[] TableOrientations
-		{ get { return new TableOrientation[] { TableOrientation.Portrait, TableOrientation.Landscape }; } }
+		{ get { return new TableOrientation[] { TableOrientation.Vertical, TableOrientation.Horizontal }; } }
 
 		public static TableTextOrientation[] TableTextOrientations
-		{ get { return new TableTextOrientation[] { TableTextOrientation.Horizontal, TableTextOrientation.TurnUp, TableTextOrientation.TurnDown }; } }
+		{ get { return new TableTextOrientation[] { TableTextOrientation.Horizontal, TableTextOrientation.Vertical, TableTextOrientation.Auto }; } }
 
 		/// <summary>
 		/// Settings are read once at construction, so changes made elsewhere afterwards are not

@@ -1,5 +1,4 @@
 using GALRIRIX.BLL;
-using GALRIRIX.Web;
 using GALRIRIX.UIKernel;
 using GALRIRIX.UIBase;
 

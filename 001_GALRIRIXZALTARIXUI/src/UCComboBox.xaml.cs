@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.Decor;
-using HomeMenu = GALRIRIX.BLL.Decor.HomeMenu;
 using GALRIRIX.UIBase;
 
 namespace GALRIRIX.ZALTARIX.UI {

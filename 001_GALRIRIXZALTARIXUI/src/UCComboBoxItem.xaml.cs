@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using GALRIRIX.BLL;
 using GALRIRIX.UIBase;
-using GALRIRIX.BLL.Decor;
 
 namespace GALRIRIX.ZALTARIX.UI {
     public partial class UCComboBoxItem : UserControl {

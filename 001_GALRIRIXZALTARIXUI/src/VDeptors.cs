@@ -75,7 +75,7 @@ namespace GALRIRIX.ZALTARIX.UI
                 var context = DataContext as SCreateFA;
                 // The step is valid when starting empty, or when an existing enterprise has been
                 // selected.
-                return context != null && (context.ActionDebtor == FActionDebtor.NewEmpty || context.Deptor != null);
+                return context != null && (context.ActionDebtor == FActionDebtor.CreateNew || context.Deptor != null);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using GALRIRIX.ZALTARIX.UI.Reports;
 
 
 namespace GALRIRIX.ZALTARIX.UI

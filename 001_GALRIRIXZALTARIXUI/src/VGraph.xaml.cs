@@ -18,7 +18,7 @@ namespace GALRIRIX.ZALTARIX.UI
             InitializeComponent();
             // Registers the chart copy command's binding on this view so that the command can be
             // executed from within the chart.
-            CommandBindings.Add(AMANG.UI.PFinAnaliz.CmdCopyChart.Binding);
+            CommandBindings.Add(PFinAnaliz.CmdCopyChart.Binding);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ namespace GALRIRIX.ZALTARIX.UI
     using GALRIRIX.BLL;
     using GALRIRIX.UIBase;
     using GALRIRIX.UIKernel;
-    using GALRIRIX.UIKernel.Commands;
     using System.Collections;
     using System.CodeDom.Compiler;
     using System.Collections.Generic;

@@ -5,16 +5,11 @@ namespace GALRIRIX.ZALTARIX.UI
     using GALRIRIX.ZALTARIX.UI.Dialog;
     using GALRIRIX.ZALTARIX.UI.Reports;
     using GALRIRIX.BLL;
-    using GALRIRIX.BLL.BLLObjects;
-    using GALRIRIX.BLL.BLLObjects.External.Import.ObjectEventArgs;
-    using GALRIRIX.BLL.ReportData;
     using GALRIRIX.FA.License.LicenseOnline.Controllers;
     using GALRIRIX.FA.License.LicenseOnline.Updater;
     using GALRIRIX.FA.License.ServerLicense.Models;
-    using GALRIRIX.Reports;
     using GALRIRIX.UIBase;
     using GALRIRIX.UIKernel;
-    using GALRIRIX.UIKernel.Commands;
     using System;
     using System.CodeDom.Compiler;
     using System.Collections.Generic;
@@ -28,11 +23,8 @@ namespace GALRIRIX.ZALTARIX.UI
     using System.Windows.Input;
     using System.Windows.Markup;
     using System.Windows.Threading;
-    using Model = GALRIRIX.Web.Services;
     using ZALTARIX.Reports;
     using Interopt.Services.Master;
-    using Interopt.ScriptsProvider;
-    using GALRIRIX.FA.License.LicenseOnline.Entities;
     using Xceed.Wpf.DataGrid;
     using Xceed.Wpf.DataGrid.Views;
     using System.Windows.Data;
@@ -108,7 +100,7 @@ namespace GALRIRIX.ZALTARIX.UI
 
             // The shared main-command bindings are added after InitializeComponent, so they sit
             // beside any bindings declared in XAML.
-            CommandBindings.AddRange(MainCommands.CommandBindings);
+            CommandBindings.AddRange(MainCommands.CommandBindings as System.Collections.ICollection);
             Locale.Instance.SetCurThreadUICulture();
 
             Closed += WMain_Closed;

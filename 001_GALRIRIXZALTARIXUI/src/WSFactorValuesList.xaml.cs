@@ -119,7 +119,7 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			get
 			{
-				return Period != null ? Period.Unit : FactorUnits.Unit;
+				return Period != null ? Period.Unit : FactorUnits.RUR;
 			}
 		}
 
@@ -136,8 +136,8 @@ namespace GALRIRIX.ZALTARIX.UI
 		/// </summary>
 		public int Precision
 		{
-			// Percent values are shown with 2 decimals and every other unit with 4.
-			get { return FactorUnit == FactorUnits.Percent ? 2 : 4; }
+			// The unit is rubles or thousands of rubles (FactorUnits has no percent unit): 4 decimals.
+			get { return 4; }
 		}
 
 		/// <summary>
@@ -209,8 +209,7 @@ namespace GALRIRIX.ZALTARIX.UI
 			PFactorValues.VALUE_COLUMN.Title = Period.ShortDate;
 
 			// установка формата ячейки 
-			PFactorValues.VALUE_COLUMN.ColumnType =
-				Period.Unit == FactorUnits.Percent ? ColumnTypes.Percent : ColumnTypes.Decimal;
+			PFactorValues.VALUE_COLUMN.ColumnType = ColumnTypes.Decimal;
 			// Neighbour columns always use the same cell format as the current period.
 			PFactorValues.NEXTVALUE_COLUMN.ColumnType = PFactorValues.VALUE_COLUMN.ColumnType;
 			PFactorValues.NEXTNEXTVALUE_COLUMN.ColumnType = PFactorValues.VALUE_COLUMN.ColumnType;

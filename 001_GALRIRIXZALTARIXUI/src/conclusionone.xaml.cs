@@ -1,4 +1,3 @@
-using GALRIRIX.BLL.UI.Conclusion;
 using GALRIRIX.UIBase;
 using GALRIRIX.BLL;
 using System.Windows.Input;
@@ -23,7 +22,7 @@ namespace GALRIRIX.ZALTARIX.UI
             // so loading values does not clear it.
             if (state != null && IsLoadedData)
             {
-                state.AvailablePayment = FYesNo.Empty;
+                state.AvailablePayment = FYesNo.YourVariant;
             }
         }
     }

@@ -1,4 +1,3 @@
-using GALRIRIX.BLL.UI.Conclusion;
 using GALRIRIX.UIBase;
 using GALRIRIX.BLL;
 using System.Windows.Input;
@@ -23,7 +22,7 @@ namespace GALRIRIX.ZALTARIX.UI
             // values does not clear it.
             if (state != null && IsLoadedData)
             {
-                state.PayExpenses = FYesNo.Empty;
+                state.PayExpenses = FYesNo.YourVariant;
             }
         }
     }

@@ -42,7 +42,7 @@ namespace GALRIRIX.ZALTARIX.UI
         /// </summary>
         private void textBox_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.__DEMO__)
+            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.TRIAL)
             {
                 if (e.Command == ApplicationCommands.Copy ||
                     e.Command == ApplicationCommands.Cut ||
@@ -121,7 +121,7 @@ namespace GALRIRIX.ZALTARIX.UI
         /// </summary>
         private void HideYourOutput()
         {
-            var kvp = cbOutputVariants.Items.OfType<KeyValuePair<ФормаГрафика, ТекстВывода>>().SingleOrDefault(o => o.Key == ФормаГрафика.NotDefined);
+            var kvp = cbOutputVariants.Items.OfType<KeyValuePair<ФормаГрафика, ТекстВывода>>().SingleOrDefault(o => o.Key == ФормаГрафика.None);
             var item = cbOutputVariants.ItemContainerGenerator.ContainerFromItem(kvp) as ComboBoxItem;
             if (item != null)
                 item.Visibility = Visibility.Hidden;
@@ -251,7 +251,7 @@ namespace GALRIRIX.ZALTARIX.UI
 
             if (kvp.Value.Short == null)
                 return string.Empty;
-            if (kvp.Key == ФормаГрафика.NotDefined)
+            if (kvp.Key == ФормаГрафика.None)
                 return kvp.Value.Short;
 
             return string.Format("по шаблону: {0}",
@@ -286,7 +286,7 @@ namespace GALRIRIX.ZALTARIX.UI
         /// </summary>
         public override void Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.__DEMO__)
+            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.TRIAL)
             {
                 MessageBox.Show("В ТРИАЛ ВЕРСИИ ПРОГРАММЫ КОПИРОВАНИЕ НЕДОСТУПНО!");
                 return;
@@ -325,7 +325,7 @@ namespace GALRIRIX.ZALTARIX.UI
         /// </summary>
         public override void Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.__DEMO__)
+            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.TRIAL)
             {
                 MessageBox.Show("В ТРИАЛ ВЕРСИИ ПРОГРАММЫ КОПИРОВАНИЕ НЕДОСТУПНО!");
                 return;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using GALRIRIX.BLL.UI.FinDept.DeptCalc;
 using GALRIRIX.UIBase;
 
 namespace GALRIRIX.ZALTARIX.UI

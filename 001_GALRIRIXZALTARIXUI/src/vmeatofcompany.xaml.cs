@@ -1,5 +1,4 @@
 using System.Windows;
-using GALRIRIX.BLL.UI.FinDept.Mof;
 using GALRIRIX.UIBase;
 using GALRIRIX.UIKernel;
 

@@ -69,6 +69,7 @@ namespace GALRIRIX.ZALTARIX.UI
                                         BlockingWorkplace,
                                         Empty,
                                         GoToDatamart,
+                                        AccountData,
                                         Empty,
                                         About,
                                         Empty,

@@ -23,7 +23,7 @@ namespace GALRIRIX.ZALTARIX.UI
 
             // Only the trial product type gets the trial label; every other type is shown as the
             // full edition.
-            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.Trial)
+            if (Home.PROGRAM_TYPE == PRODUCT_TYPES.TRIAL)
                 VersionLabel.Content = "«ТРИАЛ» ВЕРСИЯ";
             else
                 VersionLabel.Content = "«ПРО» ВЕРСИЯ";

@@ -50,7 +50,7 @@ namespace GALRIRIX.ZALTARIX.UI
         {
             get
             {
-                if (Home.PROGRAM_TYPE == PRODUCT_TYPES.Trial)
+                if (Home.PROGRAM_TYPE == PRODUCT_TYPES.TRIAL)
                     return true;
                 return false;
             }

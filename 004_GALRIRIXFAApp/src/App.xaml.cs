@@ -363,7 +363,7 @@ namespace GALRIRIX.FA.App {
       XamlSetter.BindingSave(true);
       XamlSetter.SetAttribute(typeof(Hyperlink),
         new[] { "Command", "CommandParameter" },
-        new Attribute[] {
+        new System.Attribute[] {
           new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden),
           new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden)
         }

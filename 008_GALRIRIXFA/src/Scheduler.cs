@@ -14,7 +14,7 @@ namespace GALRIRIX.FA
         #region Fields
 
         private static readonly ILog _log = LogManager.GetLogger(typeof(Scheduler));
-        private const string TRIAL_REMINDER_JOB_NAME = "GALRIRIX.AMANG.UI.Dialog.TrialReminderJob";
+        private const string TRIAL_REMINDER_JOB_NAME = "GALRIRIX.ZALTARIX.UI.Dialog.TrialReminderJob";
         private static List<Job> _jobs = new List<Job>();
         private static object _listJobLocker = new object();
         private static BackgroundWorker _BackgroundWorker = new BackgroundWorker

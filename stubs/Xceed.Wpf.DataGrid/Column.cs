@@ -80,6 +80,36 @@ namespace Xceed.Wpf.DataGrid
             return box;
         }
 
+        /// <summary>
+        /// Writes the edited text back through its binding; after a committed edit the cell shows a
+        /// new DataCell, on which EditEnding and EditEnded are then raised.
+        /// </summary>
+        protected override bool CommitCellEdit(FrameworkElement editingElement)
+        {
+            var box = editingElement as TextBox;
+            var expression = box == null ? null : box.GetBindingExpression(TextBox.TextProperty);
+            if (expression != null)
+            {
+                expression.UpdateSource();
+                if (expression.HasError)
+                    return false;
+            }
+            var host = DataGridControl.Ancestor<DataGridCell>(editingElement);
+            if (host != null)
+            {
+                host.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    var cell = host.Content as Cell;
+                    if (cell != null)
+                    {
+                        cell.RaiseEvent(new RoutedEventArgs(Cell.EditEndingEvent, cell));
+                        cell.RaiseEvent(new RoutedEventArgs(Cell.EditEndedEvent, cell));
+                    }
+                }), System.Windows.Threading.DispatcherPriority.Loaded);
+            }
+            return base.CommitCellEdit(editingElement);
+        }
+
         private class CellRuleAdapter : ValidationRule
         {
             private readonly CellValidationRule _rule;
@@ -107,6 +137,84 @@ namespace Xceed.Wpf.DataGrid
         {
             get { return DataGridControl.Ancestor<Row>(this); }
         }
+
+        public static readonly RoutedEvent EditBeginningEvent = EventManager.RegisterRoutedEvent(
+            "EditBeginning", RoutingStrategy.Bubble, typeof(CancelRoutedEventHandler), typeof(Cell));
+
+        public static readonly RoutedEvent EditEndingEvent = EventManager.RegisterRoutedEvent(
+            "EditEnding", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Cell));
+
+        public static readonly RoutedEvent EditEndedEvent = EventManager.RegisterRoutedEvent(
+            "EditEnded", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Cell));
+
+        public static readonly RoutedEvent ValidationErrorChangingEvent = EventManager.RegisterRoutedEvent(
+            "ValidationErrorChanging", RoutingStrategy.Bubble, typeof(CellValidationErrorRoutedEventHandler), typeof(Cell));
+
+        public event CancelRoutedEventHandler EditBeginning
+        {
+            add { AddHandler(EditBeginningEvent, value); }
+            remove { RemoveHandler(EditBeginningEvent, value); }
+        }
+
+        public event RoutedEventHandler EditEnding
+        {
+            add { AddHandler(EditEndingEvent, value); }
+            remove { RemoveHandler(EditEndingEvent, value); }
+        }
+
+        public event RoutedEventHandler EditEnded
+        {
+            add { AddHandler(EditEndedEvent, value); }
+            remove { RemoveHandler(EditEndedEvent, value); }
+        }
+
+        public event CellValidationErrorRoutedEventHandler ValidationErrorChanging
+        {
+            add { AddHandler(ValidationErrorChangingEvent, value); }
+            remove { RemoveHandler(ValidationErrorChangingEvent, value); }
+        }
+
+        /// <summary>The grid cell this content is shown in.</summary>
+        private DataGridCell HostCell
+        {
+            get { return DataGridControl.Ancestor<DataGridCell>(this); }
+        }
+
+        public bool IsBeingEdited
+        {
+            get { return HostCell != null && HostCell.IsEditing; }
+        }
+
+        public bool IsCellEditorDisplayed
+        {
+            get { return IsBeingEdited; }
+        }
+
+        public bool HasValidationError
+        {
+            get { return Validation.GetHasError(this) || (HostCell != null && Validation.GetHasError(HostCell)); }
+        }
+
+        /// <summary>Starts editing this cell unless an EditBeginning handler cancels it or the cell is read-only.</summary>
+        public void BeginEdit()
+        {
+            var args = new CancelRoutedEventArgs(EditBeginningEvent, this);
+            RaiseEvent(args);
+            var host = HostCell;
+            var grid = DataGridControl.Ancestor<System.Windows.Controls.DataGrid>(this);
+            if (args.Cancel || host == null || grid == null || host.IsReadOnly)
+                return;
+            grid.CurrentCell = new DataGridCellInfo(host);
+            grid.BeginEdit();
+        }
+
+        /// <summary>Commits the edit of the grid's current cell.</summary>
+        public void EndEdit()
+        {
+            var grid = DataGridControl.Ancestor<System.Windows.Controls.DataGrid>(this);
+            if (grid != null)
+                grid.CommitEdit(DataGridEditingUnit.Cell, true);
+        }
     }
 
     public class DataCell : Cell
@@ -124,6 +232,14 @@ namespace Xceed.Wpf.DataGrid
 
     public class Row : DataGridRow
     {
+        /// <summary>Commits the edit of this row.</summary>
+        public void EndEdit()
+        {
+            var grid = DataGridControl.Ancestor<System.Windows.Controls.DataGrid>(this);
+            if (grid != null)
+                grid.CommitEdit(DataGridEditingUnit.Row, true);
+        }
+
         /// <summary>The shown cells of this row, read afresh on each access.</summary>
         public CellCollection Cells
         {

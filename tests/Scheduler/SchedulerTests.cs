@@ -71,7 +71,7 @@ namespace GALRIRIX.Tests.Scheduler
         [Fact]
         public void OnlyTheTrialReminderJobGetsASingleThreadedApartment()
         {
-            var reminder = new RecordingJob(null, "GALRIRIX.AMANG.UI.Dialog.TrialReminderJob");
+            var reminder = new RecordingJob(null, "GALRIRIX.ZALTARIX.UI.Dialog.TrialReminderJob");
             var other = new RecordingJob(null);
             GALRIRIX.FA.Scheduler.AddJob(reminder);
             GALRIRIX.FA.Scheduler.AddJob(other);

@@ -257,6 +257,7 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport
                 {
                     try
                     {
+                        Directory.CreateDirectory(targetFolder);
                         File.WriteAllBytes(fullPath, bytes);
                     }
                     catch (Exception ex)

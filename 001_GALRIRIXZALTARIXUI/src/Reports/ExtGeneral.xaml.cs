@@ -1,9 +1,7 @@
 using Interop.Services;
 using Interopt.Services;
 using Interopt.Services.Master;
-using Interopt.Services.Master.Models;
 using GALRIRIX.BLL;
-using GALRIRIX.BLL.IFacade;
 using GALRIRIX.FA.Interop.Services.Master.Models;
 using GALRIRIX.FA.License.LicenseOnline;
 using GALRIRIX.FA.License.LicenseOnline.Controllers;
@@ -14,16 +12,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Markup;
-using Model = GALRIRIX.Web.Services;
 
 namespace GALRIRIX.ZALTARIX.UI.Reports
 {
     using ZALTARIX.UI.Dialog;
-    using ZALTARIX.UI.Services;
-    using ZALTARIX.UI.Statistics;
-    using GALRIRIX.BLL.IFacade.Partner;
     using GALRIRIX.FA.Interop.Services.Master;
-    using GALRIRIX.FA.License.LicenseOnline.Rest;
     using System.Linq;
 
 

@@ -24,7 +24,7 @@ namespace GALRIRIX.ZALTARIX.UI.SBankrupsy
         {
             Instance = this;
             InitializeComponent();
-            var url = Interop.Services.InteropPathHelper.GetFaIndexPath();
+            var url = global::Interop.Services.InteropPathHelper.GetFaIndexPath();
             Uri uri = new Uri( url, UriKind.Absolute);
             WebBrowser.Navigate(uri);
             WebBrowser.ObjectForScripting = new BankrupsyWebFormController(bankrupsyJson, bankrupsyReportArgs, this);

@@ -5,6 +5,6 @@ namespace GALRIRIX.BLL
     /// </summary>
     public enum PRODUCT_TYPES
     {
-        TRIAL, PRO
+        TRIAL, PRO, EMPTY
     }
 }

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows;
-using GALRIRIX.ZALTARIX.UI.UIHelpClasses;
 
 namespace GALRIRIX.ZALTARIX.UI.Datamart.ViewModel
 {

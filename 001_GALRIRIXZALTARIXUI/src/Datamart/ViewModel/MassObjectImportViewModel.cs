@@ -62,6 +62,7 @@ namespace GALRIRIX.ZALTARIX.UI.Datamart.ViewModel
       var finModelId = Home.Instance.ActiveFinAnalysisId ?? Guid.Empty;
       var finModelCuurent = Home.Instance.FinAnalizFacade.GetById<CFinAnalysis>(finModelId);
       finModelCuurent.MassObjectsJson = serializer.Serialize(MassObjectItems);
+      Home.Instance.FinAnalizFacade.Merge(finModelCuurent);
 
       TextBoxImportStatus = "Готово";
       IsEnabledImportToDbButton = false;

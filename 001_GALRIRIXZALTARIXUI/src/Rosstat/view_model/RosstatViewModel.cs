@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using Deals.Annotations;
 using log4net;
 using GALRIRIX.BLL;
 using GALRIRIX.FA.Interop;
@@ -189,7 +188,6 @@ namespace GALRIRIX.ZALTARIX.UI.Rosstat.view_model
             
         }
 
-        [NotifyPropertyChangedInvocator]
         protected virtual void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)

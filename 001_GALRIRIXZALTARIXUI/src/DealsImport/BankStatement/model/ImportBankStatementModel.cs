@@ -11,7 +11,6 @@ using GALRIRIX.ZALTARIX.UI.DealsImport.DealEventArgs;
 using GALRIRIX.ZALTARIX.UI.DealsImport.Interfaces;
 using GALRIRIX.BLL;
 using GALRIRIX.BLL.Domain.Structures;
-using GALRIRIX.UIBase.Base;
 
 namespace GALRIRIX.ZALTARIX.UI.DealsImport.BankStatement.model
 {
@@ -25,10 +24,6 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport.BankStatement.model
         private readonly BankStatementService _bankStatementService;
         private const string INCOMING_TYPE = "Доход";
         private const string OUTCOMING_TYPE = "Расход";
-        /// <summary>
-        /// Ссылка на пробили
-        /// </summary>
-        private readonly string ProbiliUrl = Settings.Instance.ProbiliUrl;
 
         #endregion
 
@@ -243,9 +238,9 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport.BankStatement.model
             {
                 CompanyRequestParams companyRequestParams = _bankStatementService.GetContragentInfo(сделка.Контрагент.Инн);
 
-                // Both a true status and a non-zero total are required before items[0] is read.
+                // Both a true status and at least one found item are required before items[0] is read.
                 // Otherwise the deal is returned unchanged.
-                if(companyRequestParams.status && companyRequestParams.data.total > 0)
+                if(companyRequestParams.status && companyRequestParams.data.items?.Count > 0)
                 {
                     item item = companyRequestParams.data.items[0];
                     сделка.Контрагент.Наименование = !string.IsNullOrEmpty(item.stitle)?item.stitle:item.title;
