@@ -102,13 +102,14 @@ namespace Excel
             {
                 WorkbookPart workbook = document.WorkbookPart;
                 SharedStringTable strings = workbook.SharedStringTablePart == null ? null : workbook.SharedStringTablePart.SharedStringTable;
+                Stylesheet styles = workbook.WorkbookStylesPart == null ? null : workbook.WorkbookStylesPart.Stylesheet;
                 foreach (Sheet sheet in workbook.Workbook.Sheets.Elements<Sheet>())
                 {
                     var part = (WorksheetPart)workbook.GetPartById(sheet.Id);
                     var cells = new Dictionary<Tuple<int, int>, object>();
                     foreach (Cell cell in part.Worksheet.Descendants<Cell>())
                     {
-                        object value = CellValue(cell, strings);
+                        object value = CellValue(cell, strings, styles);
                         if (value != null)
                             cells[Position(cell.CellReference.Value)] = value;
                     }
@@ -130,7 +131,7 @@ namespace Excel
         {
         }
 
-        private static object CellValue(Cell cell, SharedStringTable strings)
+        private static object CellValue(Cell cell, SharedStringTable strings, Stylesheet styles)
         {
             if (cell.DataType != null && cell.DataType.Value == CellValues.InlineString)
                 return cell.InlineString == null ? null : cell.InlineString.InnerText;
@@ -140,13 +141,35 @@ namespace Excel
             if (cell.DataType == null || cell.DataType.Value == CellValues.Number)
             {
                 double number;
-                return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : text;
+                if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                    return text;
+                // A number shown in a date format is a date, as Excel hands it over.
+                return IsDateFormat(cell, styles) ? (object)DateTime.FromOADate(number) : number;
             }
             if (cell.DataType.Value == CellValues.SharedString && strings != null)
                 return strings.ElementAt(int.Parse(text, CultureInfo.InvariantCulture)).InnerText;
             if (cell.DataType.Value == CellValues.Boolean)
                 return text == "1";
             return text;
+        }
+
+        /// <summary>
+        /// Built-in date formats are 14-22; a custom one is a date when it shows days, months or years.
+        /// </summary>
+        private static bool IsDateFormat(Cell cell, Stylesheet styles)
+        {
+            if (cell.StyleIndex == null || styles == null || styles.CellFormats == null)
+                return false;
+            var format = styles.CellFormats.Elements<CellFormat>().ElementAtOrDefault((int)cell.StyleIndex.Value);
+            if (format == null || format.NumberFormatId == null)
+                return false;
+            uint id = format.NumberFormatId.Value;
+            if (id >= 14 && id <= 22)
+                return true;
+            var custom = styles.NumberingFormats == null ? null : styles.NumberingFormats.Elements<NumberingFormat>()
+                .FirstOrDefault(f => f.NumberFormatId != null && f.NumberFormatId.Value == id);
+            return custom != null && custom.FormatCode != null
+                && System.Text.RegularExpressions.Regex.IsMatch(System.Text.RegularExpressions.Regex.Replace(custom.FormatCode.Value, "\\[[^\\]]*\\]|\"[^\"]*\"", ""), "[dmyDMY]");
         }
 
         /// <summary>
