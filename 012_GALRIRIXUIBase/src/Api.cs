@@ -22,7 +22,6 @@ namespace GALRIRIX.UIBase
 		NORMAL = String,
 		Numeric = Number,
 		Decimal = Number,
-		Percent = Number,
 		CHECKBOX = Boolean,
 		TemplateIcon = Image
 	}

@@ -3,7 +3,6 @@
 //   <data>/<debtor INN>/km.xml                     action=procedure.info&inn=..&section=km.xml (404 when absent)
 //   <data>/<debtor INN>/managers.json              action=fa.debtor-managers&debtor-inn=.. (JSON array of АУ; [] when absent)
 //   <data>/<debtor INN>/deals-<manager INN>.xml    written by action=fa.upload-deals (part deals.xml of the posted package)
-//   <data>/using.log                               one line per action=fa.using
 // Sign-in (action=login&as=viewer) carries the online licence token, which this build never has and only the licence
 // server could judge: the stand-in refuses every sign-in, so the program's own paths stop at "no access".
 using System;
@@ -117,11 +116,6 @@ namespace DatamartServer
                 case "fa.upload-deals":
                     string error = req.HttpMethod != "POST" ? "POST expected" : UploadDeals(req.InputStream, q["debtor-inn"], q["manager-inn"]);
                     Reply(res, 200, "application/json; charset=utf-8", _json.Serialize(error == null ? (object)new { ok = true } : new { ok = false, error }));
-                    break;
-                case "fa.using":
-                    File.AppendAllText(Path.Combine(DataFolder, "using.log"),
-                        string.Format("{0:O}\tcontract={1}\tsection={2}{3}", DateTime.UtcNow, q["contract"], q["section"], Environment.NewLine));
-                    Reply(res, 200, "application/json; charset=utf-8", _json.Serialize(new { ok = true }));
                     break;
                 default:
                     Reply(res, 404, "text/plain", "unknown action");

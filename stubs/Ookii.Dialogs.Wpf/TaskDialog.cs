@@ -6,9 +6,9 @@ using System.Windows;
 
 namespace Ookii.Dialogs.Wpf
 {
-    public enum ButtonType { Custom, Ok, Yes, No, Cancel, Retry, Close }
+    public enum ButtonType { Ok, Yes, No, Cancel }
 
-    public enum TaskDialogIcon { Custom, Warning, Error, Information, Shield }
+    public enum TaskDialogIcon { Custom, Warning, Information }
 
     public class TaskDialogButton
     {

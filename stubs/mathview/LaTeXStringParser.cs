@@ -67,13 +67,9 @@ namespace mathview.Parsers.LaTeX
                         ExpressionBase denominator = ParseArgument(text, ref position);
                         items.Add(new FractionExpression(numerator, denominator));
                     }
-                    else if (command == "space" || command == " " || command == ",")
+                    else if (command == "space")
                     {
                         plain.Append(' ');
-                    }
-                    else if (command == "cdot" || command == "times")
-                    {
-                        plain.Append(command == "cdot" ? '·' : '×');
                     }
                     else
                     {

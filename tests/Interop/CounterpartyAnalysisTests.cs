@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using GALRIRIX.BLL;
+using GALRIRIX.BLL.Domain.Structures;
 using GALRIRIX.FA.Interop.Services.AnalysisСounterpartys;
 using GALRIRIX.FA.Interop.Services.AnalysisСounterpartys.Conclusions.ActiveGovernmentСontracts;
 using GALRIRIX.FA.Interop.Services.AnalysisСounterpartys.Conclusions.Balances;
@@ -18,7 +20,6 @@ namespace GALRIRIX.Tests.Interop
     public class CounterpartyAnalysisTests : IDisposable
     {
         const string Negative = "7707083893", Positive = "7736050003", Unknown = "7702070139";
-        static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
         readonly string _data = Path.Combine(Path.GetTempPath(), "dataservice-" + Guid.NewGuid().ToString("N"));
         readonly DataServiceServer.Server _server;
 
@@ -40,7 +41,7 @@ namespace GALRIRIX.Tests.Interop
             File.WriteAllText(Path.Combine(folder, file), text, new UTF8Encoding(false));
         }
 
-        // A new FReuqests for each check, as the facade of each page call has: it keeps the last answer per INN.
+        // A new FReuqests for each check (the program shares Home's): it keeps the last answer per INN across tests.
         FReuqests Requests()
         {
             return new FReuqests { MimelioUrl = _server.BaseUrl };
@@ -104,14 +105,14 @@ namespace GALRIRIX.Tests.Interop
         public void GovernmentContractsOfTheLastThreeYearsArePositiveAndTheirAbsenceIsNoSign()
         {
             int year = DateTime.Now.Year;
-            Put(Positive, "counterpartySigns.json", "{\"government\u0421ontracts\":{\"fz44\":{\"" + (year - 1) + "\":2},\"fz223\":{}}}");
-            Put(Negative, "counterpartySigns.json", "{\"government\u0421ontracts\":{\"fz44\":{\"" + (year - 5) + "\":4},\"fz223\":{\"" + year + "\":0}}}");
-            // Mono's JavaScriptSerializer binds no member with a non-ASCII name, and governmentСontracts holds a
-            // Cyrillic С: the model stays empty there, so the verdicts can only be seen on .NET Framework.
-            if (IsMono) return;
+            // The model as ActiveGovernmentСontractsService parses it from the stand-in's answer (the same request and
+            // parse as the mass-address check above): Mono's JavaScriptSerializer binds no member with a non-ASCII name,
+            // and governmentСontracts holds a Cyrillic С, so the JSON would read back empty there.
+            Func<Dictionary<string, int>, Dictionary<string, int>, AnalysisСounterpartysConclusionResponse> conclude = (fz44, fz223) =>
+                new ActiveGovernmentСontractsConclusion().GetConclusion(new AnalysisCounterpartysModel { governmentСontracts = new GovernmentСontracts { fz44 = fz44, fz223 = fz223 } });
 
-            var positive = new ActiveGovernmentСontractsService(Requests(), new ActiveGovernmentСontractsConclusion()).GetConclusion(Positive);
-            var negative = new ActiveGovernmentСontractsService(Requests(), new ActiveGovernmentСontractsConclusion()).GetConclusion(Negative);
+            var positive = conclude(new Dictionary<string, int> { { (year - 1).ToString(), 2 } }, new Dictionary<string, int>());
+            var negative = conclude(new Dictionary<string, int> { { (year - 5).ToString(), 4 } }, new Dictionary<string, int> { { year.ToString(), 0 } });
 
             Assert.Equal(new ActiveGovernmentСontractsConclusion().PositiveConclusionText, positive.Text);
             Assert.Equal(new ActiveGovernmentСontractsConclusion().NegativeConclusionText, negative.Text);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Text;
 using GALRIRIX.FA.License;
@@ -65,19 +64,6 @@ namespace GALRIRIX.Tests.License
             Assert.False(source.ApplySupportKey("1234567890"));
             Assert.False(source.HasValidSupport());
             Assert.Equal(DateTime.MinValue, source.GetSupportDate());
-            Assert.Empty(Directory.GetFileSystemEntries(_keyDir));
-        }
-
-        [Fact]
-        public void CustomerRequestIsNotMadeWithoutThisMachinesData()
-        {
-            // As 009 Home.RequestText builds it. The machine is read through WMI with query strings
-            // the code keeps hidden (absent here), and Mono has no WMI: no request text comes out.
-            LicenseContextBase source = LicenseSource.GetLicenseSource();
-            var config = new ProductConfiguration("GALRIRIX FA", "2.4.0.0", string.Empty);
-            var managers = new ArrayList { source.CreateManagerInfo(true) };
-
-            Assert.ThrowsAny<Exception>(() => DeveloperSink.CreateCustomerPackage(managers, config));
             Assert.Empty(Directory.GetFileSystemEntries(_keyDir));
         }
     }

@@ -71,7 +71,7 @@ namespace GALRIRIX.Tests.Scheduler
         [Fact]
         public void OnlyTheTrialReminderJobGetsASingleThreadedApartment()
         {
-            var reminder = new RecordingJob(null, "GALRIRIX.ZALTARIX.UI.Dialog.TrialReminderJob");
+            var reminder = new RecordingJob(null, typeof(GALRIRIX.ZALTARIX.UI.Dialog.TrialReminderJob).FullName);   // the job App.RunMain adds
             var other = new RecordingJob(null);
             GALRIRIX.FA.Scheduler.AddJob(reminder);
             GALRIRIX.FA.Scheduler.AddJob(other);

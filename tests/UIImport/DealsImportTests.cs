@@ -56,7 +56,7 @@ namespace GALRIRIX.Tests.UIImport
         {
             Directory.CreateDirectory(Path.Combine(_server.DataFolder, inn));
             File.WriteAllText(Path.Combine(_server.DataFolder, inn, "company.json"),
-                "{\"status\":true,\"date\":\"2022-01-01\",\"data\":{\"items\":[{\"ogrn\":\"1027700000001\",\"title\":\"ОБЩЕСТВО С ОГРАНИЧЕННОЙ ОТВЕТСТВЕННОСТЬЮ " + title +
+                "{\"status\":true,\"date\":\"2022-01-01\",\"data\":{\"total\":1,\"items\":[{\"ogrn\":\"1027700000001\",\"title\":\"ОБЩЕСТВО С ОГРАНИЧЕННОЙ ОТВЕТСТВЕННОСТЬЮ " + title +
                 "\",\"stitle\":\"ООО " + title + "\",\"inn\":\"" + inn + "\",\"addressf\":\"г. Москва, ул. Тверская, 1\",\"okved\":\"" + okved + "\"}]}}",
                 new UTF8Encoding(false));
         }

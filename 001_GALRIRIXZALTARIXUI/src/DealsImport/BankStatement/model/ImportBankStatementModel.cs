@@ -24,6 +24,10 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport.BankStatement.model
         private readonly BankStatementService _bankStatementService;
         private const string INCOMING_TYPE = "Доход";
         private const string OUTCOMING_TYPE = "Расход";
+        /// <summary>
+        /// Ссылка на пробили
+        /// </summary>
+        private readonly string ProbiliUrl = Settings.Instance.ProbiliUrl;
 
         #endregion
 

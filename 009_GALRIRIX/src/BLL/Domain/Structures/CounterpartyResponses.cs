@@ -21,6 +21,7 @@ namespace GALRIRIX.BLL.Domain.Structures
     /// </summary>
     public class data
     {
+        public int total { get; set; }
         public List<item> items { get; set; }
     }
 }

@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using DatamartClient.Models;
 using log4net;
+using GALRIRIX.FA.Interop.Services.Datamart.Import;
 using GALRIRIX.FA.Interop.Services.Datamart.Interfaces;
 using GALRIRIX.FA.Interop.Services.Deals.Helpers;
 using Interop.Services.Deals.Models;
@@ -19,48 +20,31 @@ namespace GALRIRIX.FA.Interop.Services.Datamart.Export
     /// <summary>
     /// Экспорт сделок анализа на Витрину данных: выбор сделок (все или подозрительные), управляющие
     /// должника на Витрине и отправка сделок XML-документом Оперативно_рабочая_информация_о_сделках.
-    /// Запросы к Витрине идут после входа (IsHasAccessDatamart), как при импорте конкурсной массы.
+    /// Запросы к Витрине идут после входа (IsHasAccessDatamart).
     /// </summary>
     public class DatamartExportDeals
     {
         private readonly DatamartClient.Interfaces.IDatamartClient _datamartClient;
         private readonly IDatamartRepository _datamartRepository;
         private static readonly ILog _log = LogManager.GetLogger(typeof(DatamartExportDeals));
-        private bool? _isHasAccessDatamart;
+        // вход на Витрину - тот же, что при импорте конкурсной массы
+        private readonly DatamartImportKM _access;
 
         public DatamartExportDeals(DatamartClient.Interfaces.IDatamartClient datamartClient, IDatamartRepository datamartRepository)
         {
             _datamartClient = datamartClient;
             _datamartRepository = datamartRepository;
+            _access = new DatamartImportKM(datamartClient, datamartRepository);
         }
 
         public bool IsHasAccessDatamart
         {
-            get
-            {
-                try
-                {
-                    if (_datamartRepository.CurrentOnlineLicense == null)
-                    {
-                        _isHasAccessDatamart = false;
-                    }
-                    if (_isHasAccessDatamart == null)
-                    {
-                        _isHasAccessDatamart = _datamartClient.Auth(_datamartRepository.CurrentOnlineLicense.license_id, _datamartRepository.CurrentOnlineLicense.email, null);
-                    }
-                    return _isHasAccessDatamart.Value;
-                }
-                catch (Exception e)
-                {
-                    _log.ErrorFormat("Ошибка проверки доступа к Витрине данных:{0}", e.Message);
-                    return false;
-                }
-            }
+            get { return _access.IsHasAccessDatamart; }
         }
 
         public string GetCurrentEmail()
         {
-            return _datamartRepository.CurrentOnlineLicense != null ? _datamartRepository.CurrentOnlineLicense.email : string.Empty;
+            return _access.CurrentEmail;
         }
 
         public string GetCurrentDebtorShortName()
