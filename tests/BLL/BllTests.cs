@@ -11,35 +11,8 @@ namespace GALRIRIX.Tests.BLL
     // one class and run one at a time, each on its own copy of the shipped database (fa.data) in a temporary
     // folder. They go through Home.Initialize/Init as the program's start does, behind the licence checks as
     // they are (no key, no support: the licence key folder %CommonProgramFiles% points at the empty temporary folder).
-    public class BllTests : IDisposable
+    public class BllTests : ShippedDatabase
     {
-        private readonly string _dir;
-        private readonly string _savedKeyFolder;
-
-        public BllTests()
-        {
-            _dir = Path.Combine(Path.GetTempPath(), "bll-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dir);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
-            _savedKeyFolder = Environment.GetEnvironmentVariable("CommonProgramFiles");
-            Environment.SetEnvironmentVariable("CommonProgramFiles", _dir);
-        }
-
-        public void Dispose()
-        {
-            Home.Instance.CloseMainSession();
-            Environment.SetEnvironmentVariable("CommonProgramFiles", _savedKeyFolder);
-            Directory.Delete(_dir, true);
-        }
-
-        private Home Start()
-        {
-            Home home = Home.Instance;
-            home.Initialize(DatabaseTypes.MSAccess, _dir, string.Empty);
-            home.Init();
-            return home;
-        }
-
         private static CFinAnalysis CreateAnalysis(Home home, string balance)
         {
             var party = new CParty("ООО «Ромашка»") { INN = "7707083893", BalanceOption = home.BalanceOptionsFacade.GetByName(balance) };

@@ -20,32 +20,26 @@ namespace GALRIRIX.Tests.Interop
     // (XmlLoader, as CmdLoadBalanceFromXml runs it). Home is process-wide, so they share one class and each runs on its
     // own copy of the shipped database (fa.data) in a temporary folder, started as the program starts it; the data
     // service is its stand-in (stubs/DataServiceServer) on 127.0.0.1.
-    public class InteropDatabaseTests : IDisposable
+    public class InteropDatabaseTests : ShippedDatabase
     {
         const string Inn = "7707083893";
         static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "interop-" + Guid.NewGuid().ToString("N"));
         readonly DataServiceServer.Server _server;
 
         public InteropDatabaseTests()
         {
-            Directory.CreateDirectory(_dir);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
             _server = new DataServiceServer.Server(Path.Combine(_dir, "data"));
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _server.Dispose();
-            Home.Instance.CloseMainSession();
-            Directory.Delete(_dir, true);
+            base.Dispose();
         }
 
-        Home Start()
+        protected override Home Start()
         {
-            Home home = Home.Instance;
-            home.Initialize(DatabaseTypes.MSAccess, _dir, string.Empty);
-            home.Init();
+            Home home = base.Start();
             home.RequestsFacade.MimelioUrl = _server.BaseUrl;
             return home;
         }

@@ -17,30 +17,12 @@ namespace GALRIRIX.Tests.Reports
 {
     // The report context and the documents work on Home, which is process-wide: the tests share one class
     // and run one at a time, each on its own copy of the shipped database (fa.data) in a temporary folder.
-    public class ReportsTests : IDisposable
+    public class ReportsTests : ShippedDatabase
     {
-        private readonly string _dir;
-
-        public ReportsTests()
-        {
-            _dir = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dir);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             Home.Instance.ActiveFinAnalysisId = null;
-            Home.Instance.CloseMainSession();
-            Directory.Delete(_dir, true);
-        }
-
-        private Home Start()
-        {
-            Home home = Home.Instance;
-            home.Initialize(DatabaseTypes.MSAccess, _dir, string.Empty);
-            home.Init();
-            return home;
+            base.Dispose();
         }
 
         static Dictionary<string, object> Obj(object value) => (Dictionary<string, object>)value;

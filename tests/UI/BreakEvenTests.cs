@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GALRIRIX.BLL;
 using GALRIRIX.ZALTARIX.UI;
@@ -10,27 +9,8 @@ namespace GALRIRIX.Tests.UI
     // The break-even part of the analysis card (SBreakEven, built by the card's factor state from the
     // analysis's periods and step), on periods of an analysis made in a copy of the shipped database,
     // as the business-layer tests do (Home is process-wide: one test at a time).
-    public class BreakEvenTests : IDisposable
+    public class BreakEvenTests : ShippedDatabase
     {
-        private readonly string _dir;
-        private readonly string _savedKeyFolder;
-
-        public BreakEvenTests()
-        {
-            _dir = Path.Combine(Path.GetTempPath(), "ui-be-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dir);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
-            _savedKeyFolder = Environment.GetEnvironmentVariable("CommonProgramFiles");
-            Environment.SetEnvironmentVariable("CommonProgramFiles", _dir);
-        }
-
-        public void Dispose()
-        {
-            Home.Instance.CloseMainSession();
-            Environment.SetEnvironmentVariable("CommonProgramFiles", _savedKeyFolder);
-            Directory.Delete(_dir, true);
-        }
-
         private static CPeriod[] YearlyPeriodsWithRevenueAndCosts(Home home, decimal[] revenue, decimal costs)
         {
             var party = new CParty("ООО «Ромашка»") { INN = "7707083893", BalanceOption = home.BalanceOptionsFacade.GetByName("Полный") };
@@ -54,9 +34,7 @@ namespace GALRIRIX.Tests.UI
         [Fact]
         public void YearlyAnalysisIsForecastOneYearOnAndRevenueOverCostsIsConcluded()
         {
-            Home home = Home.Instance;
-            home.Initialize(DatabaseTypes.MSAccess, _dir, string.Empty);
-            home.Init();
+            Home home = Start();
             CPeriod[] periods = YearlyPeriodsWithRevenueAndCosts(home, new[] { 100m, 200m, 300m, 400m }, 250m);
 
             // As the card's factor state builds it: periods, the analysis's step, axis interval, units.

@@ -14,26 +14,23 @@ namespace GALRIRIX.Tests.UIImport
     // (stubs/DatamartServer) and the data service stand-in (stubs/DataServiceServer) on 127.0.0.1, over a copy of the
     // shipped database, in a domain configured for them. The windows and their view model hold WPF types and are not
     // run here.
-    public class DatamartImportTests : IDisposable
+    public class DatamartImportTests : ShippedDatabase
     {
         const string Debtor = "7707083893", Other = "7736050003";
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "datamartimport-" + Guid.NewGuid().ToString("N"));
         readonly DatamartServer.Server _datamart;
         readonly DataServiceServer.Server _dataService;
 
         public DatamartImportTests()
         {
-            Directory.CreateDirectory(_dir);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
             _datamart = new DatamartServer.Server(Path.Combine(_dir, "datamart"));
             _dataService = new DataServiceServer.Server(Path.Combine(_dir, "dataservice"));
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _datamart.Dispose();
             _dataService.Dispose();
-            Directory.Delete(_dir, true);
+            base.Dispose();
         }
 
         static void Put(string folder, string file, string text)

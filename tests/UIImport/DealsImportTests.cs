@@ -26,30 +26,26 @@ namespace GALRIRIX.Tests.UIImport
     // configured for it), then imported into an analysis on a copy of the shipped database (fa.data) in a temporary
     // folder, as the view's import button does; and a workbook made here through ImportExcelModel and the Excel
     // stand-in (stubs/Excel).
-    public class DealsImportTests : IDisposable
+    public class DealsImportTests : ShippedDatabase
     {
         const string Supplier = "7736050003", Bank = "7707083893", Unknown = "7702070139";
         static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "dealsimport-" + Guid.NewGuid().ToString("N"));
         readonly DataServiceServer.Server _server;
         readonly CultureInfo _culture = CultureInfo.CurrentCulture, _uiCulture = CultureInfo.CurrentUICulture;
 
         // The program runs in Russian (Locale); the Excel import reads amounts in the current culture.
         public DealsImportTests()
         {
-            Directory.CreateDirectory(_dir);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fa.data"), Path.Combine(_dir, "fa.data"));
             _server = new DataServiceServer.Server(Path.Combine(_dir, "data"));
             Locale.Instance.SetCurThreadUICulture();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Thread.CurrentThread.CurrentCulture = _culture;
             Thread.CurrentThread.CurrentUICulture = _uiCulture;
             _server.Dispose();
-            Home.Instance.CloseMainSession();
-            Directory.Delete(_dir, true);
+            base.Dispose();
         }
 
         void Company(string inn, string title, string okved)
@@ -159,9 +155,7 @@ namespace GALRIRIX.Tests.UIImport
             Assert.Equal(false, Part(deals[2], "Контрагент")["Поставщик"]);
 
             // as DealsImportView's import button: the read deals go into the analysis
-            Home home = Home.Instance;
-            home.Initialize(DatabaseTypes.MSAccess, _dir, string.Empty);
-            home.Init();
+            Home home = Start();
             var party = new CParty("ООО Ромашка") { INN = "7700000001", BalanceOption = home.BalanceOptionsFacade.GetByName("Полный") };
             home.PartyFacade.Save(party);
             var fa = new CFinAnalysis { Deptor = party, Name = "Анализ 2020", FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year, StartDate = new DateTime(2020, 1, 1), EndDate = new DateTime(2020, 12, 31) };
