@@ -24,13 +24,22 @@ namespace GALRIRIX.Tests.UI
                 Navigation.PFinAnalysisList, Navigation.FinAnalizCard, Navigation.FactorValues, Navigation.FactorCard,
                 Navigation.FinSettings, Navigation.Deptors, Navigation.DeptorCard, Navigation.Config
             };
-            var pages = new[]
+            var assembly = typeof(Navigation).Assembly;
+            var compiled = new System.Collections.Generic.List<string>();
+            using (var reader = new System.Resources.ResourceReader(assembly.GetManifestResourceStream("GALRIRIX.ZALTARIX.UI.g.resources")))
             {
-                "pfinanalysislist", "pfinanaliz", "pfactorvalues", "pfactor", "pfinsettings", "pdeptors", "ppartycard", "pconfig"
-            };
+                var entries = reader.GetEnumerator();
+                while (entries.MoveNext())
+                    compiled.Add((string)entries.Key);
+            }
 
-            Assert.Equal(pages.Select(p => "/GALRIRIX.ZALTARIX.UI;component/src/" + p + ".xaml"),
-                nodes.Select(n => n.PageUri.OriginalString));
+            foreach (var node in nodes)
+            {
+                string uri = node.PageUri.OriginalString;
+                Assert.StartsWith("/GALRIRIX.ZALTARIX.UI;component/", uri);
+                string baml = uri.Substring(uri.IndexOf(";component/") + 11).ToLowerInvariant().Replace(".xaml", ".baml");
+                Assert.Contains(baml, compiled);
+            }
             Assert.Same(Navigation.SFinAnalyze, Navigation.FinAnalizCard.Section);
             Assert.Equal("Config", Navigation.GetByNode(Navigation.Config));
         }

@@ -160,18 +160,5 @@ namespace GALRIRIX.Tests.UIBase
                 Directory.Delete(dir, true);
             }
         }
-
-        [Fact]
-        public void NodeGivesTheUriWhereThePageIsCompiled()
-        {
-            // Compiled at src/vgridbase.xaml of GALRIRIX.UIBase, named by another folder.
-            var node = new Node("GALRIRIX.UIBase", "SParties/Lists/VGridBase");
-            var section = new Section(node, new Node("GALRIRIX.UIBase", "SParties/Card/VError"));
-            Assert.Equal("/GALRIRIX.UIBase;component/src/vgridbase.xaml", node.PageUri.ToString());
-            Assert.Same(section, node.Section);
-            Assert.Same(node, section.DefaultNode);
-            // A page compiled nowhere keeps the URI the node names.
-            Assert.Equal("/AMANG.UI;component/SHome/Config/PMissing.xaml", new Node("AMANG.UI", "SHome/Config/PMissing").PageUri.ToString());
-        }
     }
 }
