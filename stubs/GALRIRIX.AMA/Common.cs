@@ -1,5 +1,5 @@
-// Stand-in for GALRIRIX.AMA.Common, part of the data layer of the companion program «Помощник арбитражного
-// управляющего» (its own encrypted Jet database). That program is a host that is not rebuilt here: the stand-in
+// Stand-in for GALRIRIX.AMA.Common, part of the data layer of the companion program
+// (its own encrypted Jet database). That program is a host that is not rebuilt here: the stand-in
 // reports it as not installed, so the import screens say so and nothing reads its database.
 using System;
 

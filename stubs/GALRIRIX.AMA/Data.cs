@@ -1,5 +1,5 @@
 // Stand-in for GALRIRIX.AMA.Data and GALRIRIX.AMA.Data.BO, the data layer over the database of the companion
-// program «Помощник арбитражного управляющего» (encrypted Jet database of another program, not rebuilt here).
+// program (encrypted Jet database of another program, not rebuilt here).
 // The program is reported as not installed (GALRIRIX.AMA.Common.Settings.IsInstall), so there is no database:
 // the business objects answer with empty sets, and what needs an open database throws BOException.
 // Only the members the FA import calls are declared; rows carry the columns it reads.
