@@ -14,15 +14,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Web.Script.Serialization;
 
 namespace DataServiceServer
 {
-    public class Server : IDisposable
+    public class Server : LoopbackServer.Server
     {
         /// <summary>Путь [+ action] → параметр с ИНН, файл в папке ИНН, пустой ответ</summary>
         private static readonly Dictionary<string, string[]> Routes = new Dictionary<string, string[]>
@@ -36,61 +34,18 @@ namespace DataServiceServer
             { "/ama.php?rosstat-averages", new[] { "inn", "rosstat-averages.json", "[]" } },
         };
 
-        private readonly HttpListener _listener = new HttpListener();
-
-        public string DataFolder { get; }
-        public int Port { get; }
-        /// <summary>Значение для настройки MimelioUrl (без завершающего слеша)</summary>
-        public string BaseUrl => "http://127.0.0.1:" + Port;
-
         /// <param name="port">0 - свободный порт</param>
-        public Server(string dataFolder, int port = 0)
+        public Server(string dataFolder, int port = 0) : base(dataFolder, port)
         {
-            DataFolder = Path.GetFullPath(dataFolder);
-            Directory.CreateDirectory(DataFolder);
-            Port = port > 0 ? port : FreePort();
-            _listener.Prefixes.Add(BaseUrl + "/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
         }
 
-        public static int FreePort()
+        protected override void Handle(HttpListenerRequest req, HttpListenerResponse res)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
-        private void Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _listener.GetContext(); }
-                catch (Exception) { return; }
-                string body = null;
-                int status = 200;
-                try { body = Answer(ctx.Request); }
-                catch (Exception e) { status = 500; body = e.Message; }
-                if (body == null) { status = 404; body = "not found"; }
-                var bytes = Encoding.UTF8.GetBytes(body);
-                try
-                {
-                    ctx.Response.StatusCode = status;
-                    ctx.Response.ContentType = "application/json; charset=utf-8";
-                    ctx.Response.ContentLength64 = bytes.Length;
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                }
-                catch (Exception) { }
-                finally { ctx.Response.Close(); }
-            }
+            string body = Answer(req);
+            if (body == null)
+                Reply(res, 404, "text/plain", "not found");
+            else
+                Reply(res, 200, "application/json; charset=utf-8", body);
         }
 
         /// <summary>Ответ на запрос; null - неизвестный путь</summary>
@@ -129,13 +84,7 @@ namespace DataServiceServer
         {
             string data = args.Length > 0 ? args[0] : "dataservice-data";
             int port = args.Length > 1 ? int.Parse(args[1]) : 0;
-            using (var server = new Server(data, port))
-            {
-                Console.WriteLine("Data service stand-in on {0}, data in {1}. Ctrl+C stops it.", server.BaseUrl, server.DataFolder);
-                var stop = new ManualResetEvent(false);
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                stop.WaitOne();
-            }
+            LoopbackServer.Server.RunUntilCancelled(new Server(data, port), "Data service");
         }
     }
 }

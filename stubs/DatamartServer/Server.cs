@@ -9,46 +9,23 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Web.Script.Serialization;
 using System.Xml;
 
 namespace DatamartServer
 {
-    public class Server : IDisposable
+    public class Server : LoopbackServer.Server
     {
         /// <summary>Корневой элемент XML сделок (Оперативно_рабочая_информация_о_сделках в 005)</summary>
         public const string DealsRoot = "Оперативно_рабочая_информация_о_сделках";
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly JavaScriptSerializer _json = new JavaScriptSerializer();
 
-        public string DataFolder { get; }
-        public int Port { get; }
-        /// <summary>Значение для настройки DataMartUrl (без завершающего слеша)</summary>
-        public string BaseUrl => "http://127.0.0.1:" + Port;
-
         /// <param name="port">0 - свободный порт</param>
-        public Server(string dataFolder, int port = 0)
+        public Server(string dataFolder, int port = 0) : base(dataFolder, port)
         {
-            DataFolder = Path.GetFullPath(dataFolder);
-            Directory.CreateDirectory(DataFolder);
-            Port = port > 0 ? port : FreePort();
-            _listener.Prefixes.Add(BaseUrl + "/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
-        }
-
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         /// <summary>Папка должника в хранилище; null, если ИНН не из цифр</summary>
@@ -57,28 +34,7 @@ namespace DatamartServer
             return !string.IsNullOrEmpty(inn) && Regex.IsMatch(inn, @"^\d+$") ? Path.Combine(DataFolder, inn) : null;
         }
 
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
-        private void Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(ctx.Request, ctx.Response); }
-                catch (Exception e)
-                {
-                    try { Reply(ctx.Response, 500, "text/plain", e.Message); }
-                    catch (Exception) { } // the caller has gone
-                }
-            }
-        }
-
-        private void Handle(HttpListenerRequest req, HttpListenerResponse res)
+        protected override void Handle(HttpListenerRequest req, HttpListenerResponse res)
         {
             // the client appends "/ui-backend.php" to the base URL, so a base URL ending in "/" gives "//"
             string path = "/" + req.Url.AbsolutePath.TrimStart('/');
@@ -151,26 +107,6 @@ namespace DatamartServer
             File.WriteAllText(Path.Combine(folder, "deals-" + managerInn + ".xml"), xml, new UTF8Encoding(false));
             return null;
         }
-
-        private static void Reply(HttpListenerResponse res, int status, string contentType, string text)
-        {
-            Reply(res, status, contentType, Encoding.UTF8.GetBytes(text));
-        }
-
-        private static void Reply(HttpListenerResponse res, int status, string contentType, byte[] body)
-        {
-            try
-            {
-                res.StatusCode = status;
-                res.ContentType = contentType;
-                res.ContentLength64 = body.Length;
-                res.OutputStream.Write(body, 0, body.Length);
-            }
-            finally
-            {
-                res.Close();
-            }
-        }
     }
 
     public static class Program
@@ -180,13 +116,7 @@ namespace DatamartServer
         {
             string data = args.Length > 0 ? args[0] : "datamart-data";
             int port = args.Length > 1 ? int.Parse(args[1]) : 0;
-            using (var server = new Server(data, port))
-            {
-                Console.WriteLine("Datamart stand-in on {0}, data in {1}. Ctrl+C stops it.", server.BaseUrl, server.DataFolder);
-                var stop = new ManualResetEvent(false);
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                stop.WaitOne();
-            }
+            LoopbackServer.Server.RunUntilCancelled(new Server(data, port), "Datamart");
         }
     }
 }
