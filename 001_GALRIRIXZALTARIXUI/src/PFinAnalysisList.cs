@@ -256,6 +256,10 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			InitializeComponent();
 
+			// The grid runs the page's commands on its own state (its buttons, Insert, Enter, Delete).
+			_grid.AddCommand = CmdAddFin;
+			_grid.DelCommand = CmdDelFin;
+			_grid.PropsCommand = CmdViewFin;
 			this.Init(_grid);
 
 			this.CommandBindings.Add(CmdAddFin.Binding);
@@ -438,6 +442,10 @@ namespace GALRIRIX.ZALTARIX.UI
 			_actions.Add(new UIAction("Удалить финанализ", CmdDelFin, "ImgDel", "Удалить выбранный финансовый анализ"));
 			_actions.Add(new UIAction("Импортировать финанализ из ПАУ", CmdImportFA, "ImgImport", "Должна быть установлена " +
 																									"программа «Помощник арбитражного управляющего» не ниже версии 3.8"));
+			foreach (var action in _actions)
+			{
+				action.CommandTarget = _grid;
+			}
 		}
 	}
 }

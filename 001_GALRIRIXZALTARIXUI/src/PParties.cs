@@ -95,6 +95,10 @@ namespace GALRIRIX.ZALTARIX.UI
 
         protected override void Init(VGridBase grid)
         {
+            // Handed to the grid before base.Init captures its actions.
+            grid.AddCommand = CmdAddDeptor;
+            grid.DelCommand = CmdDelParty;
+            grid.PropsCommand = CmdViewParty;
             base.Init(grid);
 
             CommandBindings.Add(CmdCloneParty.Binding);
