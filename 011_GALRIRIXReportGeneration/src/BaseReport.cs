@@ -152,8 +152,9 @@ namespace GALRIRIX.ReportGeneration
 			{
 				if (wordApplication != null && doc != null)
 				{
-					Marshal.ReleaseComObject(doc);
-					Marshal.ReleaseComObject(wordApplication);
+					// Only a COM object is released: the Word stand-in's objects are plain ones.
+					if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
+					if (Marshal.IsComObject(wordApplication)) Marshal.ReleaseComObject(wordApplication);
 				}
 
 				// The watermark image is removed whether or not the conversion succeeded.

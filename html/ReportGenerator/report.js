@@ -319,8 +319,8 @@ function buildReport(data) {
             periodTables('Показатель', ratio.labels, [ratio], maxIndicators, deflection, 2) +
             chart(name, ratio.labels, [{ name: name, values: ratio.values }]);
         if (params[key].Conclusion) {
-            ratioHtml += '<p>' + esc(params[key].Conclusion) + '</p>';
-            ratioSummary += '<p><b>' + esc(name) + '.</b> ' + esc(params[key].Conclusion) + '</p>';
+            ratioHtml += '<p>' + params[key].Conclusion + '</p>';
+            ratioSummary += '<p><b>' + esc(name) + '.</b> ' + params[key].Conclusion + '</p>';
         }
     }
     if (ratioHtml) h += '<h1>Коэффициенты, характеризующие платежеспособность и деятельность должника</h1>' + ratioHtml;
@@ -334,7 +334,7 @@ function buildReport(data) {
         h += '<h1>' + title + '</h1><p>' + img(recovery.IsFactorRecovery ? 'formula-kvp' : 'formula-kup') + '</p>' +
             periodTables('Показатель', rLabels, [{ name: title, values: rValues }], maxIndicators, false, 2) +
             chart(title, rLabels, [{ name: title, values: rValues }]) +
-            '<p>Значение за последний период: ' + fmt(recovery.ValueForLastPeriod, 2) + '</p><p>' + esc(recovery.Conclusion) + '</p>';
+            '<p>Значение за последний период: ' + fmt(recovery.ValueForLastPeriod, 2) + '</p><p>' + (recovery.Conclusion || '') + '</p>';
     } else if (data.BreakEvenComposes) {
         var be = data.BreakEvenComposes;
         h += '<h1>Анализ безубыточности</h1>' + infoTable([

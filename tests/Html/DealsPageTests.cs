@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using GALRIRIX.Tests.ReportGeneration;
+using Interop.Services.Deals.ReportGenerator;
 using Xunit;
 
 namespace GALRIRIX.Tests.Html
@@ -76,6 +79,24 @@ SaveJsonToDataBase();";
             var counterparties = calls.Single(c => c.Name == "GenerateAnalysisCounterpartysReport").Args[0];
             Assert.Contains("<td>ООО Василек</td><td>7701000001</td><td>47.11 </td><td class=\"num\">1</td><td class=\"num\">0</td><td>да</td>", counterparties);
             Assert.Contains("<p>" + Negative + "</p>", counterparties);
+
+            // The trial build's writer of each report, as the controller's worker runs it (its reminder and progress
+            // windows are WPF): through Word's stand-in to the protected PDF in the user's folder.
+            ReportGenerationTests.InUserFolder(folder =>
+            {
+                new TrialDocumentWriter(report, "ООО Ромашка", ReportType.куб).GenerateReport();
+                new TrialDocumentWriter(counterparties, "ООО Ромашка", ReportType.аффилированность).GenerateReport();
+
+                foreach (var prefix in new[] { "Заключение_о_сделках_ОООРомашка-", "Анализ_контрагентов_ОООРомашка-" })
+                {
+                    var pdf = Directory.GetFiles(folder, prefix + "*.pdf").Single();
+                    ReportGenerationTests.AssertWatermarkedAndEncrypted(pdf);
+                    var html = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(pdf));
+                    Assert.False(File.Exists(html));
+                    Assert.False(File.Exists(html + ".pdf"));
+                }
+                Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "wm.png")));
+            });
         }
     }
 }

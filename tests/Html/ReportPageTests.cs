@@ -1,5 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
+using GALRIRIX.FA.Interop.Services.ReportGenerator;
+using GALRIRIX.FA.Interop.Services.ReportGenerator.Models;
+using GALRIRIX.Tests.ReportGeneration;
+using Interop.Services.ReportScriptingContext;
 using Xunit;
 
 namespace GALRIRIX.Tests.Html
@@ -21,7 +29,7 @@ namespace GALRIRIX.Tests.Html
    {""Date"": ""31.12.2018"", ""Accounts"": [{""Code"": 1150, ""Value"": 1234}, {""Code"": 1600, ""Value"": 2000}, {""Code"": 2110, ""Value"": 900}]},
    {""Date"": ""31.12.2019"", ""Accounts"": [{""Code"": 1150, ""Value"": 1000}, {""Code"": 1600, ""Value"": 1500}, {""Code"": 2110, ""Value"": 700}]}],
  ""PureParameters"": {
-   ""КАбЛ"": {""Values"": [{""Date"": ""31.12.2018"", ""Value"": 0.3}, {""Date"": ""31.12.2019"", ""Value"": 0.1}], ""Options"": {}, ""Conclusion"": ""Абсолютная ликвидность снизилась."", ""TimeEditConclusion"": """"},
+   ""КАбЛ"": {""Values"": [{""Date"": ""31.12.2018"", ""Value"": 0.3}, {""Date"": ""31.12.2019"", ""Value"": 0.1}], ""Options"": {}, ""Conclusion"": ""<b>Коэффициент абсолютной ликвидности</b> снизился."", ""TimeEditConclusion"": """"},
    ""СА"": {""Values"": [{""Date"": ""31.12.2018"", ""Value"": 2000}, {""Date"": ""31.12.2019"", ""Value"": 1500}], ""Options"": {}, ""Conclusion"": """", ""TimeEditConclusion"": """"}},
  ""BreakEvenComposes"": {""Revenue"": ""700,00"", ""VariableCosts"": ""400,00"", ""FixedCosts"": ""200,00"", ""Costs"": ""600,00"", ""BreakEven"": ""466,67"", ""FactorOfSafety"": ""0,33"",
    ""RevenuePrediction"": [{""Key"": ""/Date(1546214400000)/"", ""Value"": 900}, {""Key"": ""/Date(1577750400000)/"", ""Value"": 700}],
@@ -65,7 +73,7 @@ namespace GALRIRIX.Tests.Html
             Assert.Contains("Основные средства (1150)", main[0]);
             Assert.Contains("1 234,00", main[0]);
             Assert.Contains("-234,00", main[0]); // the deflection column
-            Assert.Contains("Абсолютная ликвидность снизилась.", main[0]);
+            Assert.Contains("<p><b>Коэффициент абсолютной ликвидности</b> снизился.</p>", main[0]); // the conclusion's own markup
             Assert.Contains("466,67", main[0]);
             Assert.Contains("ООО Лютик", main[0]);
             Assert.Contains("Склад на Лесной", main[0]);
@@ -73,8 +81,25 @@ namespace GALRIRIX.Tests.Html
 
             var annotation = saves[1].Args;
             Assert.Equal(new[] { "Аннотация ООО Ромашка", "true" }, annotation.Skip(1));
-            Assert.Contains("Абсолютная ликвидность снизилась.", annotation[0]);
+            Assert.Contains("<b>Коэффициент абсолютной ликвидности</b> снизился.", annotation[0]);
             Assert.DoesNotContain("TOC", annotation[0]);
+
+            // The trial build's save of the report, as GenerateMainReport's worker runs it (its progress window is
+            // WPF): TrialSaver, through Word's stand-in, to the protected PDF in the user's folder.
+            ReportGenerationTests.InUserFolder(folder =>
+            {
+                var name = "Финансовый анализ ООО Ромашка_" + Guid.NewGuid().ToString("N");
+                var images = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<List<DiagrammImage>>(pushed);
+                var trialSaver = typeof(ProSaver).Assembly.GetType(typeof(ProSaver).Namespace + ".TrialSaver");
+                var saver = Activator.CreateInstance(trialSaver, true);
+                trialSaver.GetMethod("Precounstruct").Invoke(saver, new object[] { null, null, name, null, ReportJson, images, main[0] });
+                trialSaver.GetMethod("SaveReport").Invoke(saver, new object[] { ReportTypes.REPORT });
+
+                ReportGenerationTests.AssertWatermarkedAndEncrypted(Path.Combine(folder, name + ".pdf"));
+                foreach (var intermediate in new[] { name + ".html", name + ".doc", name + ".pdf", "wm.png" })
+                    Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), intermediate)), intermediate);
+                Directory.Delete(Path.Combine(Path.GetTempPath(), name + "_files"), true);
+            });
         }
     }
 }

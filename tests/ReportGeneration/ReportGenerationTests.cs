@@ -153,31 +153,58 @@ namespace GALRIRIX.Tests.ReportGeneration
 
                 Assert.Equal(Path.Combine(dir, "Public", "Documents", "Ixralio Финанализ", "Отчет.pdf"), result);
                 Assert.False(File.Exists(pdf));
-                var reader = new PdfReader(result);
-                try
-                {
-                    Assert.True(reader.IsEncrypted());
-                    Assert.False(PdfEncryptor.IsPrintingAllowed(reader.Permissions));
-                    Assert.False(PdfEncryptor.IsCopyAllowed(reader.Permissions));
-                    Assert.True(PdfEncryptor.IsScreenReadersAllowed(reader.Permissions));
-                    Assert.Equal(2, reader.NumberOfPages);
-                    for (int page = 1; page <= reader.NumberOfPages; page++)
-                    {
-                        var xObjects = reader.GetPageN(page).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject);
-                        Assert.Contains(xObjects.Keys.Cast<PdfName>(),
-                            key => PdfName.Image.Equals(((PdfDictionary)PdfReader.GetPdfObject(xObjects.Get(key))).Get(PdfName.Subtype)));
-                    }
-                }
-                finally
-                {
-                    reader.Close();
-                }
+                Assert.Equal(2, AssertWatermarkedAndEncrypted(result));
             }
             finally
             {
                 ImageUtils.DeleteWatermarkImageAfterGeneration(watermark);
                 Environment.SetEnvironmentVariable("Public", oldPublic);
                 Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// Runs a trial save with %Public% in a temporary folder, handing it the user's folder of the
+        /// reports there (Public\Documents\Ixralio Финанализ).
+        /// </summary>
+        internal static void InUserFolder(Action<string> save)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var oldPublic = Environment.GetEnvironmentVariable("Public");
+            Environment.SetEnvironmentVariable("Public", Path.Combine(dir, "Public"));
+            try
+            {
+                save(Path.Combine(dir, "Public", "Documents", "Ixralio Финанализ"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("Public", oldPublic);
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>The trial PDF: encrypted, for screen readers only, a watermark picture under each page. Gives the page count.</summary>
+        internal static int AssertWatermarkedAndEncrypted(string pdf)
+        {
+            var reader = new PdfReader(pdf);
+            try
+            {
+                Assert.True(reader.IsEncrypted());
+                Assert.False(PdfEncryptor.IsPrintingAllowed(reader.Permissions));
+                Assert.False(PdfEncryptor.IsCopyAllowed(reader.Permissions));
+                Assert.True(PdfEncryptor.IsScreenReadersAllowed(reader.Permissions));
+                for (int page = 1; page <= reader.NumberOfPages; page++)
+                {
+                    var xObjects = reader.GetPageN(page).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject);
+                    Assert.Contains(xObjects.Keys.Cast<PdfName>(),
+                        key => PdfName.Image.Equals(((PdfDictionary)PdfReader.GetPdfObject(xObjects.Get(key))).Get(PdfName.Subtype)));
+                }
+                return reader.NumberOfPages;
+            }
+            finally
+            {
+                reader.Close();
             }
         }
     }

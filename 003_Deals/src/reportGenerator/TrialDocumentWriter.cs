@@ -75,8 +75,9 @@ namespace Deals.reportGenerator
 				{
 					// Word is quit here because the result is shown as a PDF, not in Word.
 					application.Quit();
-					Marshal.ReleaseComObject(document);
-					Marshal.ReleaseComObject(application);
+					// Only a COM object is released: the Word stand-in's objects are plain ones.
+					if (Marshal.IsComObject(document)) Marshal.ReleaseComObject(document);
+					if (Marshal.IsComObject(application)) Marshal.ReleaseComObject(application);
 				}
 				application = null;
 			}

@@ -119,8 +119,9 @@ namespace Interop.Services.Deals.ReportGenerator
                 if (winWord != null && document != null)
                 {
                     winWord.Quit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(document);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(winWord);
+                    // Only a COM object is released: the Word stand-in's objects are plain ones.
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(document)) System.Runtime.InteropServices.Marshal.ReleaseComObject(document);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(winWord)) System.Runtime.InteropServices.Marshal.ReleaseComObject(winWord);
                 }
                 winWord = null;
             }

@@ -110,8 +110,9 @@ namespace GALRIRIX.FA.Interop.Services.ReportGenerator {
 				wApp.Quit();
 				// Releases the COM objects only after Close and Quit, since both calls still need
 				// them.
-				Marshal.ReleaseComObject(doc);
-				Marshal.ReleaseComObject(wApp);
+				// Only a COM object is released: the Word stand-in's objects are plain ones.
+				if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
+				if (Marshal.IsComObject(wApp)) Marshal.ReleaseComObject(wApp);
 				// удаляем html
 				if (File.Exists(htmlFilePath)) {
 					// The HTML is deleted only after the document is closed, because Word keeps

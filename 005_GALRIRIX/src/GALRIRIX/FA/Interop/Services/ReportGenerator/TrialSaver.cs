@@ -100,8 +100,9 @@ namespace GALRIRIX.FA.Interop.Services.ReportGenerator {
 			} finally {
 				if (wApp != null && wDoc != null) {
 					wApp.Quit();
-					Marshal.ReleaseComObject(wDoc);
-					Marshal.ReleaseComObject(wApp);
+					// Only a COM object is released: the Word stand-in's objects are plain ones.
+					if (Marshal.IsComObject(wDoc)) Marshal.ReleaseComObject(wDoc);
+					if (Marshal.IsComObject(wApp)) Marshal.ReleaseComObject(wApp);
 				}
 				wApp = null;
 			}
@@ -156,8 +157,9 @@ namespace GALRIRIX.FA.Interop.Services.ReportGenerator {
 
 				doc.Close();
 				wApp.Quit();
-				Marshal.ReleaseComObject(doc);
-				Marshal.ReleaseComObject(wApp);
+				// Only a COM object is released: the Word stand-in's objects are plain ones.
+				if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
+				if (Marshal.IsComObject(wApp)) Marshal.ReleaseComObject(wApp);
 
 				// The HTML is deleted only after Close, since Word holds the source file open
 				// until then.
