@@ -172,6 +172,7 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			if (CurrentPageEqual(typeof(VGeneralForWizard)))
 			{
+				UpdateDebtorByClientSide(_state.Deptor);
 				_state.UpdateSName();
 			}
 		}

@@ -72,12 +72,14 @@ function find() {
         (balances ? '. Найдена бухгалтерская отчетность.' : '.'));
 }
 
-// Called by ExtGeneral.IsValid; the answer goes back through setApplicationState.
+// Called by ExtGeneral.IsValid; the answer goes back through setApplicationState. The employee count
+// must be a whole number: the new-analysis wizard reads it with int.Parse.
 function validateApplication() {
-    var cp = counterparty(), innValid = isValidInn(cp.Inn);
+    var cp = counterparty(), innValid = isValidInn(cp.Inn), countValid = /^\d{1,9}$/.test(cp.EmployeesCount);
     byId('Inn').className = innValid ? '' : 'invalid';
     byId('Name').className = cp.Name ? '' : 'invalid';
-    ext.setApplicationState(innValid && cp.Name !== '');
+    byId('EmployeesCount').className = countValid ? '' : 'invalid';
+    ext.setApplicationState(innValid && cp.Name !== '' && countValid);
 }
 
 // Called by ExtGeneral.SaveAfterClose before it copies the counterparty into the new company.

@@ -126,6 +126,43 @@ namespace GALRIRIX.Tests.BLL
         }
 
         [Fact]
+        public void ValidityMarkShowsOnAWrongTotalAndClearsAfterTheRecheck()
+        {
+            Home home = Start();
+            CPeriod last = home.PeriodFacade.GetByFinAnalysis(CreateAnalysis(home, "Полный")).Last();
+            CFactorValue total = last.FactorValues[FCode.b1200];
+            var changed = new System.Collections.Generic.List<string>();
+            total.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            // Total 1200 stays 0 as entered against 5250 computed: the grid's validity cell (ValidStatus false) shows "!".
+            CFactorValue cash = Enter(home, last, FCode.b1250, 5250m);
+            Assert.Contains("ValidStatus", changed);
+            Assert.False(total.ValidStatus);
+            Assert.True(cash.ValidStatus);
+            // The recheck dialog's answer, as PFactorValues.OnRecheckButtonClick stores it.
+            home.FinAnalizFacade.ChangeFactorValue(total, total.CorrectedValue, true);
+
+            Assert.True(total.ValidStatus);
+            Assert.Equal(5250m, total.Value);
+        }
+
+        [Fact]
+        public void PeriodsOfAnAnalysisComeInDateOrderAfterItsStartMovesBack()
+        {
+            Home home = Start();
+            Guid id = CreateAnalysis(home, "Полный").Id;
+            home.ReloadMainSession();
+            CFinAnalysis fa = home.FinAnalizFacade.GetById<CFinAnalysis>(id);
+
+            fa.StartDate = new DateTime(2016, 12, 31);
+            home.FinAnalizFacade.Save(fa);
+
+            home.ReloadMainSession();
+            Assert.Equal(Enumerable.Range(2016, 6).Select(year => new DateTime(year, 12, 31)),
+                home.FinAnalizFacade.GetById<CFinAnalysis>(id).Periods.Select(p => p.Date));
+        }
+
+        [Fact]
         public void RevenueRollsUpToGrossProfitInTheFullFormAndToNetProfitInTheSimplifiedOne()
         {
             Home home = Start();

@@ -11,6 +11,7 @@ using GALRIRIX.FA.Interop;
 using GALRIRIX.FA.Interop.Services.Rosstat;
 using GALRIRIX.Interop.Loaders;
 using Interop.Services.Deals.Models;
+using Interopt.Services.Master;
 using Xunit;
 
 namespace GALRIRIX.Tests.Interop
@@ -120,6 +121,49 @@ namespace GALRIRIX.Tests.Interop
             Assert.Empty(balances);
             Assert.Empty(loader.Messages);
             Assert.Empty(loader.RosstatBalances);
+        }
+
+        // The new-analysis wizard's company page (html/Master), filled by hand with the simplified balance; the wizard
+        // hands what the page gives over to MasterScriptingContext, copies it into the new company as
+        // SCreateFAWizard.UpdateDebtorByClientSide does on leaving the page (the wizard's state holds WPF pages and
+        // can't load under Mono, so its copy is repeated here), saves the company, then the analysis.
+        [Fact]
+        public void CompanyPageWithTheSimplifiedBalanceGivesTheNewAnalysisTheSimplifiedForm()
+        {
+            const string fake = "{ getModelForApplication: '{}', setApplicationState: undefined, " +
+                "UpdateCurrentCounterparyPackage: undefined, saveFieldAsPackageByPropExternal: undefined }";
+            const string driver = @"
+function set(id, value) { document.getElementById(id).value = value; }
+set('Inn', '7707083893'); set('Name', 'ООО «Ромашка»'); set('BalanceType', 'Упрощенный');
+set('EmployeesCount', '25 человек'); validateApplication();
+set('EmployeesCount', '25'); validateApplication();
+getApplicationContent();";
+            var calls = Html.PageHarness.Run("Master/index.html", fake, driver).Calls;
+            Assert.Equal(new[] { "false", "true" }, calls.Where(c => c.Name == "setApplicationState").Select(c => c.Args[0]));
+            Home home = Start();
+
+            new MasterScriptingContext().UpdateCurrentCounterparyPackage(calls.Last().Args[0]);
+            var page = MasterScriptingContext.Counterparty;
+            var party = new CParty
+            {
+                Name = page.Name, INN = page.Inn, OGRN = page.Ogrn, Okved = page.Okved, ZKPO = page.Okpo,
+                NumberOfEmployees = int.Parse(page.EmployeesCount), BalanceOption = home.BalanceOptionsFacade.GetByName(page.BalanceType)
+            };
+            home.PartyFacade.Save(party);
+            var fa = new CFinAnalysis
+            {
+                Deptor = party, Name = "Финанализ ООО «Ромашка»", FactorUnit = FactorUnits.RUR, Step = FinAnalysisSteps.Year,
+                StartDate = new DateTime(2021, 12, 31), EndDate = new DateTime(2023, 12, 31)
+            };
+            home.FinAnalizFacade.Save(fa);
+
+            home.ReloadMainSession();
+            CParty stored = home.PartyFacade.GetById<CParty>(party.Id);
+            Assert.Equal(25, stored.NumberOfEmployees);
+            Assert.Equal("Упрощенный баланс", stored.BalanceOption.Name);
+            int lines = CFactorInfo.UBalanceValues.Count + CFactorInfo.UResultValues.Count + CFactorInfo.UAdditionalValues.Count;
+            Assert.All(home.PeriodFacade.GetByFinAnalysis(home.FinAnalizFacade.GetById<CFinAnalysis>(fa.Id)),
+                p => Assert.Equal(lines, p.FactorValues.Count));
         }
 
         static Сделки Deal(string party, string sum)

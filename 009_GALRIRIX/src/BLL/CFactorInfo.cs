@@ -34,11 +34,6 @@ namespace GALRIRIX.BLL
         public string SecondLevelName { get { return Formatters.FormatEnum(SecondLevel); } }
         public string ThirdLevelName { get { return Formatters.FormatEnum(ThirdLevel); } }
 
-        /// <summary>
-        /// Ограничение на используемое значение
-        /// </summary>
-        public bool ValidStatus { get; set; }
-
         public static Dictionary<FCode, CFactorInfo> BalanceValues { get; private set; }
         public static Dictionary<FCode, CFactorInfo> ResultValues { get; private set; }
         public static Dictionary<FCode, CFactorInfo> AdditionalValues { get; private set; }
@@ -91,7 +86,7 @@ namespace GALRIRIX.BLL
 
         private static CFactorInfo Create(int code, string name, bool simplified)
         {
-            var info = new CFactorInfo { Code = (FCode)code, Name = name, ShortCode = code.ToString(), ValidStatus = true };
+            var info = new CFactorInfo { Code = (FCode)code, Name = name, ShortCode = code.ToString() };
             int group = code / 100;
             if (code < 2000)
             {

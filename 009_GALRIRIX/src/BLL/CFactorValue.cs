@@ -52,6 +52,7 @@ namespace GALRIRIX.BLL
             {
                 _isWrongResulticValue = value;
                 OnPropertyChanged("IsWrongResulticValue");
+                OnPropertyChanged("ValidStatus");
             }
         }
 
@@ -289,7 +290,7 @@ namespace GALRIRIX.BLL
         /// <summary>
         /// Ограничение на используемоем значение
         /// </summary>
-        public virtual bool ValidStatus { get { return FactorInfo.ValidStatus; } set { FactorInfo.ValidStatus = value; } }
+        public virtual bool ValidStatus { get { return !IsWrongResulticValue; } set { IsWrongResulticValue = !value; } }
 
         public virtual string InfoName { get { return FactorInfo.Name; } }
 
