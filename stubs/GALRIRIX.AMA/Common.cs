@@ -1,7 +1,11 @@
-// Stand-in for GALRIRIX.AMA.Common, part of the data layer of the companion program
-// (its own encrypted Jet database). That program is a host that is not rebuilt here: the stand-in
-// reports it as not installed, so the import screens say so and nothing reads its database.
+// Stand-in for GALRIRIX.AMA.Common, part of the data layer of the companion program «Помощник арбитражного
+// управляющего» (its own encrypted Jet database, a host program not rebuilt here). Its database is stood in for by
+// an SQLite file made from ama.sql beside this file (see Data.cs). The installed program's database is the file named
+// by the appSetting AMA.DBPATH of the exe's configuration (GALRIRIX.FA.App.exe.config; empty in the shipped one):
+// while that file exists the program counts as installed.
 using System;
+using System.Configuration;
+using System.IO;
 
 namespace GALRIRIX.AMA.Common
 {
@@ -22,9 +26,18 @@ namespace GALRIRIX.AMA.Common
 		private static readonly Settings _instance = new Settings();
 		public static Settings Instance { get { return _instance; } }
 
-		/// <summary>Программа на этом компьютере не установлена (stand-in)</summary>
-		public bool IsInstall { get { return false; } }
+		private Settings()
+		{
+			DBPATH = ConfigurationManager.AppSettings["AMA.DBPATH"];
+		}
 
+		/// <summary>Файл базы установленной программы (настройка AMA.DBPATH)</summary>
+		public string DBPATH { get; private set; }
+
+		/// <summary>Программа установлена: файл её базы есть</summary>
+		public bool IsInstall { get { return !string.IsNullOrEmpty(DBPATH) && File.Exists(DBPATH); } }
+
+		/// <summary>Строка подключения (Jet): база - её Data Source</summary>
 		public string AConnectionString { get; set; }
 
 		public bool AShowDBAlert { get; set; }

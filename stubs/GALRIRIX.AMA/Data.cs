@@ -1,31 +1,107 @@
-// Stand-in for GALRIRIX.AMA.Data and GALRIRIX.AMA.Data.BO, the data layer over the database of the companion
-// program (encrypted Jet database of another program, not rebuilt here).
-// The program is reported as not installed (GALRIRIX.AMA.Common.Settings.IsInstall), so there is no database:
-// the business objects answer with empty sets, and what needs an open database throws BOException.
-// Only the members the FA import calls are declared; rows carry the columns it reads.
+// Stand-in for GALRIRIX.AMA.Data and GALRIRIX.AMA.Data.BO, the data layer of the companion program «Помощник
+// арбитражного управляющего» over its database. That database is an encrypted Jet file of another program (Jet exists
+// only on Windows); an SQLite file stands in for it, read through Microsoft.Data.Sqlite and the system libsqlite3, as
+// the Jet driver stand-in reads fa.data. The file is the Data Source of Settings.AConnectionString (005's Connection
+// sets it from its DBPATH); its schema is ama.sql beside this file: one table a typed data set, a column a row field
+// (ids are Guids as text, dates yyyy-MM-dd, flags 0/1), plus the keys the business objects filter by.
+// A try: `sqlite3 ama.db < ama.sql`, add rows, and name the file in AMA.DBPATH of GALRIRIX.FA.App.exe.config.
+// Only the members the FA import calls are declared. The filter arguments of the BOs are empty from every caller and
+// are not applied; a missing or unreadable file gives BOException.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.OleDb;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Reflection;
+using GALRIRIX.AMA.Common;
+using Microsoft.Data.Sqlite;
 
 namespace GALRIRIX.AMA.Data
 {
 	public static class DBCommon
 	{
-		/// <summary>Открытое соединение с базой помощника (нет базы - null)</summary>
-		public static OleDbConnection g_Connection;
+		/// <summary>Соединение с базой помощника (открывается при первом запросе)</summary>
+		public static SqliteConnection g_Connection;
+
+		static DBCommon()
+		{
+			SQLitePCL.raw.SetProvider(new SQLitePCL.SQLite3Provider_sqlite3());
+		}
+
+		/// <summary>
+		/// Runs a query on the database of Settings.AConnectionString (opened read-only), values bound as @p0, @p1...
+		/// </summary>
+		internal static T Query<T>(string sql, Func<SqliteDataReader, T> read, params object[] values)
+		{
+			try
+			{
+				if (g_Connection == null)
+				{
+					var jet = new DbConnectionStringBuilder { ConnectionString = Settings.Instance.AConnectionString ?? string.Empty };
+					object path;
+					jet.TryGetValue("Data Source", out path);
+					g_Connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = (string)path ?? string.Empty, Mode = SqliteOpenMode.ReadOnly }.ToString());
+				}
+				if (g_Connection.State != ConnectionState.Open)
+					g_Connection.Open();
+				using (var command = g_Connection.CreateCommand())
+				{
+					command.CommandText = sql;
+					for (int i = 0; i < values.Length; i++)
+						command.Parameters.AddWithValue("@p" + i, values[i] is Guid ? values[i].ToString() : values[i]);
+					using (var reader = command.ExecuteReader())
+						return read(reader);
+				}
+			}
+			catch (SqliteException e)
+			{
+				throw new BOException("Ошибка чтения базы данных программы «Помощник арбитражного управляющего»: " + e.Message, e);
+			}
+		}
+
+		/// <summary>Adds a row for each record: each column into the row field of its name</summary>
+		internal static void Fill<TRow>(List<TRow> rows, string sql, params object[] values) where TRow : Row, new()
+		{
+			Query(sql, reader =>
+			{
+				while (reader.Read())
+				{
+					var row = new TRow();
+					for (int i = 0; i < reader.FieldCount; i++)
+					{
+						FieldInfo field = typeof(TRow).GetField(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+						if (field == null)
+							continue;
+						if (reader.IsDBNull(i))
+							row.Nulls.Add(field.Name);
+						else if (field.FieldType == typeof(Guid))
+							field.SetValue(row, Guid.Parse(reader.GetString(i)));
+						else if (field.FieldType == typeof(DateTime))
+							field.SetValue(row, reader.GetDateTime(i));
+						else
+							field.SetValue(row, Convert.ChangeType(reader.GetValue(i), field.FieldType, CultureInfo.InvariantCulture));
+					}
+					rows.Add(row);
+				}
+				return rows;
+			}, values);
+		}
 	}
 
 	public class BOException : Exception
 	{
-		public BOException(string message) : base(message)
+		public BOException(string message, Exception innerException) : base(message, innerException)
 		{
 		}
+	}
 
-		internal static BOException NoDatabase()
-		{
-			return new BOException("Нет подключения к базе данных программы «Помощник арбитражного управляющего»: программа не установлена.");
-		}
+	/// <summary>Строка таблицы: поля по столбцам, пустые (NULL) столбцы</summary>
+	public abstract class Row
+	{
+		internal readonly HashSet<string> Nulls = new HashSet<string>();
+
+		protected bool IsNull(string column) { return Nulls.Contains(column); }
 	}
 
 	/// <summary>Таблица типизированного набора: строки и поиск по ключу</summary>
@@ -48,10 +124,10 @@ namespace GALRIRIX.AMA.Data
 			public DeptorRow FindBydeptor_id(Guid id) { return FindBy(r => r.deptor_id == id); }
 		}
 
-		public class DeptorRow
+		public class DeptorRow : Row
 		{
 			public Guid deptor_id;
-			public string name;
+			public string name, inn;
 		}
 	}
 
@@ -59,7 +135,7 @@ namespace GALRIRIX.AMA.Data
 	{
 		public Table<ManagerProcedureRow> ManagerProcedure { get; } = new Table<ManagerProcedureRow>();
 
-		public class ManagerProcedureRow
+		public class ManagerProcedureRow : Row
 		{
 			public Guid manproc_id, deptor_id, procedure_id, manager_id, contact_id;
 			public string d_name;
@@ -71,7 +147,7 @@ namespace GALRIRIX.AMA.Data
 	{
 		public Table<ProcedureRow> Procedure { get; } = new Table<ProcedureRow>();
 
-		public class ProcedureRow
+		public class ProcedureRow : Row
 		{
 			public string shortname;
 		}
@@ -86,7 +162,7 @@ namespace GALRIRIX.AMA.Data
 			public ManagerRow FindBymanager_id(Guid id) { return FindBy(r => r.manager_id == id); }
 		}
 
-		public class ManagerRow
+		public class ManagerRow : Row
 		{
 			public Guid manager_id;
 		}
@@ -101,7 +177,7 @@ namespace GALRIRIX.AMA.Data
 			public ContactRow FindBycontact_id(Guid id) { return FindBy(r => r.contact_id == id); }
 		}
 
-		public class ContactRow
+		public class ContactRow : Row
 		{
 			public Guid contact_id;
 		}
@@ -116,10 +192,13 @@ namespace GALRIRIX.AMA.Data
 			public FinanalizRow FindByfinanaliz_id(Guid id) { return FindBy(r => r.finanaliz_id == id); }
 		}
 
-		public class FinanalizRow
+		/// <summary>Финанализ: период (date_begin - date_end) и шаг в месяцах (12 - год, 3 - квартал, 1 - УСН)</summary>
+		public class FinanalizRow : Row
 		{
 			public Guid finanaliz_id, manproc_id;
 			public string name;
+			public DateTime date_begin, date_end;
+			public int step;
 		}
 	}
 
@@ -128,7 +207,7 @@ namespace GALRIRIX.AMA.Data
 	{
 		public Table<FinanalizDataRow> FinanalizData { get; } = new Table<FinanalizDataRow>();
 
-		public class FinanalizDataRow
+		public class FinanalizDataRow : Row
 		{
 			public DateTime date_pick;
 			public double b110, b120, b130, b135, b140, b145, b150, b190, b210, b220, b230, b231, b240, b250, b260, b270,
@@ -143,7 +222,7 @@ namespace GALRIRIX.AMA.Data
 	{
 		public Table<FinanalizDataNbRow> FinanalizDataNb { get; } = new Table<FinanalizDataNbRow>();
 
-		public class FinanalizDataNbRow
+		public class FinanalizDataNbRow : Row
 		{
 			public DateTime date_pick;
 			public double b1100, b1110, b1150, b1160, b1170, b1180, b1190, b1200, b1210, b1220, b1230, b1240, b1250,
@@ -158,22 +237,22 @@ namespace GALRIRIX.AMA.Data
 	{
 		public Table<ItemListRow> ItemList { get; } = new Table<ItemListRow>();
 
-		public class ItemListRow
+		public class ItemListRow : Row
 		{
 			public Guid group_id;
 			public string name, g_name, valuta;
 			public bool item_deposit;
 			public double price_permanent, price_estimation, price_balance, quantity, item_sum;
 
-			public bool IsnameNull() { return name == null; }
-			public bool Isg_nameNull() { return g_name == null; }
-			public bool IsvalutaNull() { return valuta == null; }
-			public bool Isitem_depositNull() { return false; }
-			public bool Isprice_permanentNull() { return false; }
-			public bool Isprice_estimationNull() { return false; }
-			public bool Isprice_balanceNull() { return false; }
-			public bool IsquantityNull() { return false; }
-			public bool Isitem_sumNull() { return false; }
+			public bool IsnameNull() { return IsNull("name"); }
+			public bool Isg_nameNull() { return IsNull("g_name"); }
+			public bool IsvalutaNull() { return IsNull("valuta"); }
+			public bool Isitem_depositNull() { return IsNull("item_deposit"); }
+			public bool Isprice_permanentNull() { return IsNull("price_permanent"); }
+			public bool Isprice_estimationNull() { return IsNull("price_estimation"); }
+			public bool Isprice_balanceNull() { return IsNull("price_balance"); }
+			public bool IsquantityNull() { return IsNull("quantity"); }
+			public bool Isitem_sumNull() { return IsNull("item_sum"); }
 		}
 	}
 
@@ -182,16 +261,16 @@ namespace GALRIRIX.AMA.Data
 	{
 		public Table<DeptorsPropertyRow> DeptorsProperty { get; } = new Table<DeptorsPropertyRow>();
 
-		public class DeptorsPropertyRow
+		public class DeptorsPropertyRow : Row
 		{
 			public Guid ID;
 			public string PropName;
 			public double PropPricePermanent, PropPriceEstimation, PropPriceBalance;
 
-			public bool IsPropNameNull() { return PropName == null; }
-			public bool IsPropPricePermanentNull() { return false; }
-			public bool IsPropPriceEstimationNull() { return false; }
-			public bool IsPropPriceBalanceNull() { return false; }
+			public bool IsPropNameNull() { return IsNull("PropName"); }
+			public bool IsPropPricePermanentNull() { return IsNull("PropPricePermanent"); }
+			public bool IsPropPriceEstimationNull() { return IsNull("PropPriceEstimation"); }
+			public bool IsPropPriceBalanceNull() { return IsNull("PropPriceBalance"); }
 		}
 	}
 }
@@ -203,61 +282,132 @@ namespace GALRIRIX.AMA.Data.BO
 	{
 		public static string GetSystemTableValue(string name)
 		{
-			throw BOException.NoDatabase();
+			return DBCommon.Query("SELECT value FROM System WHERE name = @p0", r => r.Read() && !r.IsDBNull(0) ? r.GetString(0) : null, name);
 		}
 	}
 
-	// Базы нет: списки пусты, поиск ничего не находит.
 	public static class DeptorBO
 	{
-		public static DeptorDS GetAll(bool deep) { return new DeptorDS(); }
-		public static DeptorDS GetDebtorByInn(string inn) { return null; }
+		public static DeptorDS GetAll(bool deep)
+		{
+			var ds = new DeptorDS();
+			DBCommon.Fill(ds.Deptor, "SELECT * FROM Deptor");
+			return ds;
+		}
+
+		/// <summary>Должники с этим ИНН; нет таких - null</summary>
+		public static DeptorDS GetDebtorByInn(string inn)
+		{
+			var ds = new DeptorDS();
+			DBCommon.Fill(ds.Deptor, "SELECT * FROM Deptor WHERE inn = @p0", inn);
+			return ds.Deptor.Count > 0 ? ds : null;
+		}
 	}
 
 	public static class ManagerProcedureBO
 	{
-		public static ManagerProcedureDS GetAll(bool deep) { return new ManagerProcedureDS(); }
-		public static ManagerProcedureDS GetByDeptorId(Guid deptorId, object filter) { return new ManagerProcedureDS(); }
+		public static ManagerProcedureDS GetAll(bool deep)
+		{
+			var ds = new ManagerProcedureDS();
+			DBCommon.Fill(ds.ManagerProcedure, "SELECT * FROM ManagerProcedure");
+			return ds;
+		}
+
+		public static ManagerProcedureDS GetByDeptorId(Guid deptorId, object filter)
+		{
+			var ds = new ManagerProcedureDS();
+			DBCommon.Fill(ds.ManagerProcedure, "SELECT * FROM ManagerProcedure WHERE deptor_id = @p0", deptorId);
+			return ds;
+		}
 	}
 
 	public static class ProcedureBO
 	{
-		public static ProcedureDS GetById(Guid id) { return new ProcedureDS(); }
+		public static ProcedureDS GetById(Guid id)
+		{
+			var ds = new ProcedureDS();
+			DBCommon.Fill(ds.Procedure, "SELECT * FROM Procedure WHERE procedure_id = @p0", id);
+			return ds;
+		}
 	}
 
 	public static class ManagerBO
 	{
-		public static ManagerDS GetAll() { return new ManagerDS(); }
+		public static ManagerDS GetAll()
+		{
+			var ds = new ManagerDS();
+			DBCommon.Fill(ds.Manager, "SELECT * FROM Manager");
+			return ds;
+		}
 	}
 
 	public static class ContactBO
 	{
-		public static ContactDS GetAll(string filter) { return new ContactDS(); }
+		public static ContactDS GetAll(string filter)
+		{
+			var ds = new ContactDS();
+			DBCommon.Fill(ds.Contact, "SELECT * FROM Contact");
+			return ds;
+		}
 	}
 
 	public static class FinanalizBO
 	{
-		public static FinanalizDS GetAll() { return new FinanalizDS(); }
+		public static FinanalizDS GetAll()
+		{
+			var ds = new FinanalizDS();
+			DBCommon.Fill(ds.Finanaliz, "SELECT * FROM Finanaliz");
+			return ds;
+		}
 	}
 
+	/// <summary>Балансы финанализа по старым кодам, по дате</summary>
 	public static class FinanalizDataBOold
 	{
-		public static FinanalizDataDS GetList(Guid finanalizId) { return new FinanalizDataDS(); }
+		public static FinanalizDataDS GetList(Guid finanalizId)
+		{
+			var ds = new FinanalizDataDS();
+			DBCommon.Fill(ds.FinanalizData, "SELECT * FROM FinanalizData WHERE finanaliz_id = @p0 ORDER BY date_pick", finanalizId);
+			return ds;
+		}
 	}
 
+	/// <summary>Балансы финанализа по новым кодам, по дате</summary>
 	public static class FinanalizDataBO
 	{
-		public static FInanalizDataNbDS GetList(Guid finanalizId) { return new FInanalizDataNbDS(); }
+		public static FInanalizDataNbDS GetList(Guid finanalizId)
+		{
+			var ds = new FInanalizDataNbDS();
+			DBCommon.Fill(ds.FinanalizDataNb, "SELECT * FROM FinanalizDataNb WHERE finanaliz_id = @p0 ORDER BY date_pick", finanalizId);
+			return ds;
+		}
 	}
 
+	/// <summary>Объекты процедуры: финансовые активы (GetList) и дебиторская задолженность (is_debt)</summary>
 	public static class ItemListBO
 	{
-		public static ItemListDS GetList(Guid manprocId) { return new ItemListDS(); }
-		public static ItemListDS GetDeptorDebtsByFilter(Guid manprocId, string filter, ArrayList parameters) { return new ItemListDS(); }
+		public static ItemListDS GetList(Guid manprocId)
+		{
+			var ds = new ItemListDS();
+			DBCommon.Fill(ds.ItemList, "SELECT * FROM ItemList WHERE manproc_id = @p0 AND is_debt = 0", manprocId);
+			return ds;
+		}
+
+		public static ItemListDS GetDeptorDebtsByFilter(Guid manprocId, string filter, ArrayList parameters)
+		{
+			var ds = new ItemListDS();
+			DBCommon.Fill(ds.ItemList, "SELECT * FROM ItemList WHERE manproc_id = @p0 AND is_debt = 1", manprocId);
+			return ds;
+		}
 	}
 
 	public static class DeptorsPropertyBO
 	{
-		public static DeptorsPropertyDS GetByFilter(Guid manprocId, string filter, ArrayList parameters) { return new DeptorsPropertyDS(); }
+		public static DeptorsPropertyDS GetByFilter(Guid manprocId, string filter, ArrayList parameters)
+		{
+			var ds = new DeptorsPropertyDS();
+			DBCommon.Fill(ds.DeptorsProperty, "SELECT * FROM DeptorsProperty WHERE manproc_id = @p0", manprocId);
+			return ds;
+		}
 	}
 }

@@ -4,7 +4,8 @@ namespace GALRIRIX.FA.Interop
 {
 	/// <summary>
 	/// Параметры импорта из программы-компаньона: установлена ли программа
-	/// (сообщает её слой данных GALRIRIX.AMA), путь к её базе (выбирает пользователь) и наименьшая версия,
+	/// (сообщает её слой данных GALRIRIX.AMA), путь к её базе (сначала база установленной программы, затем выбор
+	/// пользователя) и наименьшая версия,
 	/// с которой возможен импорт.
 	/// </summary>
 	public class Settings
@@ -27,7 +28,7 @@ namespace GALRIRIX.FA.Interop
 
 		public bool IsInstall { get { return AMA.Common.Settings.Instance.IsInstall; } }
 
-		public string DBPATH { get; private set; }
+		public string DBPATH { get; private set; } = AMA.Common.Settings.Instance.DBPATH;
 
 		public void Init(string dbPath)
 		{

@@ -1,0 +1,51 @@
+-- Schema of the companion program's database («Помощник арбитражного управляющего») as the stand-in of its data
+-- layer (stubs/GALRIRIX.AMA, Data.cs) reads it: an SQLite file in place of that program's encrypted Jet database.
+-- A table a typed data set, a column a row field, plus the keys the business objects filter by.
+-- Ids are Guids as text, dates are text yyyy-MM-dd, flags 0/1. A try: sqlite3 ama.db < ama.sql, add rows, and name
+-- ama.db in the appSetting AMA.DBPATH of GALRIRIX.FA.App.exe.config.
+
+-- name/value: VERSION (import needs 3.8 or later), ISENTERPRISE (TRUE: a managing company's database)
+CREATE TABLE System (name TEXT PRIMARY KEY, value TEXT);
+
+CREATE TABLE Deptor (deptor_id TEXT PRIMARY KEY COLLATE NOCASE, name TEXT, inn TEXT);
+CREATE TABLE Procedure (procedure_id TEXT PRIMARY KEY COLLATE NOCASE, shortname TEXT);
+CREATE TABLE Manager (manager_id TEXT PRIMARY KEY COLLATE NOCASE);
+CREATE TABLE Contact (contact_id TEXT PRIMARY KEY COLLATE NOCASE);
+-- a bankruptcy procedure of a debtor; d_name: the debtor's name in it
+CREATE TABLE ManagerProcedure (manproc_id TEXT PRIMARY KEY COLLATE NOCASE, deptor_id TEXT COLLATE NOCASE,
+  procedure_id TEXT COLLATE NOCASE, manager_id TEXT COLLATE NOCASE, contact_id TEXT COLLATE NOCASE, d_name TEXT,
+  closed INTEGER NOT NULL DEFAULT 0);
+
+-- an analysis of a procedure: its period and step in months (12 year, 3 quarter, 1 USN)
+CREATE TABLE Finanaliz (finanaliz_id TEXT PRIMARY KEY COLLATE NOCASE, manproc_id TEXT COLLATE NOCASE, name TEXT,
+  date_begin TEXT, date_end TEXT, step INTEGER NOT NULL DEFAULT 12);
+-- the balances of an analysis, one row a date: old line codes (forms before 2011)
+CREATE TABLE FinanalizData (finanaliz_id TEXT COLLATE NOCASE, date_pick TEXT,
+  b110 REAL DEFAULT 0, b120 REAL DEFAULT 0, b130 REAL DEFAULT 0, b135 REAL DEFAULT 0, b140 REAL DEFAULT 0, b145 REAL DEFAULT 0,
+  b150 REAL DEFAULT 0, b190 REAL DEFAULT 0, b210 REAL DEFAULT 0, b220 REAL DEFAULT 0, b230 REAL DEFAULT 0, b231 REAL DEFAULT 0,
+  b240 REAL DEFAULT 0, b250 REAL DEFAULT 0, b260 REAL DEFAULT 0, b270 REAL DEFAULT 0, b290 REAL DEFAULT 0, b300 REAL DEFAULT 0,
+  b410 REAL DEFAULT 0, b411 REAL DEFAULT 0, b420 REAL DEFAULT 0, b430 REAL DEFAULT 0, b470 REAL DEFAULT 0, b490 REAL DEFAULT 0,
+  b510 REAL DEFAULT 0, b515 REAL DEFAULT 0, b520 REAL DEFAULT 0, b590 REAL DEFAULT 0, b610 REAL DEFAULT 0, b620 REAL DEFAULT 0,
+  b640 REAL DEFAULT 0, b650 REAL DEFAULT 0, b660 REAL DEFAULT 0, b690 REAL DEFAULT 0, b700 REAL DEFAULT 0, r010 REAL DEFAULT 0,
+  r020 REAL DEFAULT 0, r029 REAL DEFAULT 0, r030 REAL DEFAULT 0, r040 REAL DEFAULT 0, r050 REAL DEFAULT 0, r060 REAL DEFAULT 0,
+  r070 REAL DEFAULT 0, r080 REAL DEFAULT 0, r090 REAL DEFAULT 0, r100 REAL DEFAULT 0, r140 REAL DEFAULT 0, r141 REAL DEFAULT 0,
+  r142 REAL DEFAULT 0, r150 REAL DEFAULT 0, r190 REAL DEFAULT 0, r200 REAL DEFAULT 0);
+-- the same by the current line codes
+CREATE TABLE FinanalizDataNb (finanaliz_id TEXT COLLATE NOCASE, date_pick TEXT,
+  b1100 REAL DEFAULT 0, b1110 REAL DEFAULT 0, b1150 REAL DEFAULT 0, b1160 REAL DEFAULT 0, b1170 REAL DEFAULT 0, b1180 REAL DEFAULT 0,
+  b1190 REAL DEFAULT 0, b1200 REAL DEFAULT 0, b1210 REAL DEFAULT 0, b1220 REAL DEFAULT 0, b1230 REAL DEFAULT 0, b1240 REAL DEFAULT 0,
+  b1250 REAL DEFAULT 0, b1260 REAL DEFAULT 0, b1300 REAL DEFAULT 0, b1310 REAL DEFAULT 0, b1320 REAL DEFAULT 0, b1340 REAL DEFAULT 0,
+  b1360 REAL DEFAULT 0, b1370 REAL DEFAULT 0, b1400 REAL DEFAULT 0, b1410 REAL DEFAULT 0, b1420 REAL DEFAULT 0, b1450 REAL DEFAULT 0,
+  b1500 REAL DEFAULT 0, b1510 REAL DEFAULT 0, b1520 REAL DEFAULT 0, b1530 REAL DEFAULT 0, b1540 REAL DEFAULT 0, b1550 REAL DEFAULT 0,
+  b1600 REAL DEFAULT 0, b1700 REAL DEFAULT 0, b2100 REAL DEFAULT 0, b2110 REAL DEFAULT 0, b2120 REAL DEFAULT 0, b2200 REAL DEFAULT 0,
+  b2210 REAL DEFAULT 0, b2220 REAL DEFAULT 0, b2300 REAL DEFAULT 0, b2310 REAL DEFAULT 0, b2320 REAL DEFAULT 0, b2330 REAL DEFAULT 0,
+  b2340 REAL DEFAULT 0, b2350 REAL DEFAULT 0, b2400 REAL DEFAULT 0, b2410 REAL DEFAULT 0, b2421 REAL DEFAULT 0, b2430 REAL DEFAULT 0,
+  b2450 REAL DEFAULT 0);
+
+-- the estate of a procedure: financial assets, and receivables (is_debt 1)
+CREATE TABLE ItemList (manproc_id TEXT COLLATE NOCASE, is_debt INTEGER NOT NULL DEFAULT 0, group_id TEXT, g_name TEXT,
+  name TEXT, valuta TEXT, item_deposit INTEGER, price_permanent REAL, price_estimation REAL, price_balance REAL,
+  quantity REAL, item_sum REAL);
+-- the debtor's property in a procedure
+CREATE TABLE DeptorsProperty (ID TEXT PRIMARY KEY COLLATE NOCASE, manproc_id TEXT COLLATE NOCASE, PropName TEXT,
+  PropPricePermanent REAL, PropPriceEstimation REAL, PropPriceBalance REAL);
