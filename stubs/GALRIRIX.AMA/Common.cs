@@ -1,8 +1,8 @@
-// Stand-in for GALRIRIX.AMA.Common, part of the data layer of the companion program «Помощник арбитражного
-// управляющего» (its own encrypted Jet database, a host program not rebuilt here). Its database is stood in for by
-// an SQLite file made from ama.sql beside this file (see Data.cs). The installed program's database is the file named
-// by the appSetting AMA.DBPATH of the exe's configuration (GALRIRIX.FA.App.exe.config; empty in the shipped one):
-// while that file exists the program counts as installed.
+// Stand-in for GALRIRIX.AMA.Common, part of the data layer of the companion program (its own encrypted Jet
+// database, a host program not rebuilt here). Its database is stood in for by an SQLite file made from ama.sql
+// beside this file (see Data.cs). The installed program's database is the file named by the appSetting AMA.DBPATH
+// of the exe's configuration (GALRIRIX.FA.App.exe.config; empty in the shipped one): while that file exists the
+// program counts as installed.
 using System;
 using System.Configuration;
 using System.IO;

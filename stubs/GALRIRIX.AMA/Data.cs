@@ -1,5 +1,5 @@
-// Stand-in for GALRIRIX.AMA.Data and GALRIRIX.AMA.Data.BO, the data layer of the companion program «Помощник
-// арбитражного управляющего» over its database. That database is an encrypted Jet file of another program (Jet exists
+// Stand-in for GALRIRIX.AMA.Data and GALRIRIX.AMA.Data.BO, the data layer of the companion program
+// over its database. That database is an encrypted Jet file of another program (Jet exists
 // only on Windows); an SQLite file stands in for it, read through Microsoft.Data.Sqlite and the system libsqlite3, as
 // the Jet driver stand-in reads fa.data. The file is the Data Source of Settings.AConnectionString (005's Connection
 // sets it from its DBPATH); its schema is ama.sql beside this file: one table a typed data set, a column a row field
@@ -56,7 +56,7 @@ namespace GALRIRIX.AMA.Data
 			}
 			catch (SqliteException e)
 			{
-				throw new BOException("Ошибка чтения базы данных программы «Помощник арбитражного управляющего»: " + e.Message, e);
+				throw new BOException("Ошибка чтения базы данных программы-компаньона: " + e.Message, e);
 			}
 		}
 

@@ -1,4 +1,4 @@
--- Schema of the companion program's database («Помощник арбитражного управляющего») as the stand-in of its data
+-- Schema of the companion program's database as the stand-in of its data
 -- layer (stubs/GALRIRIX.AMA, Data.cs) reads it: an SQLite file in place of that program's encrypted Jet database.
 -- A table a typed data set, a column a row field, plus the keys the business objects filter by.
 -- Ids are Guids as text, dates are text yyyy-MM-dd, flags 0/1. A try: sqlite3 ama.db < ama.sql, add rows, and name

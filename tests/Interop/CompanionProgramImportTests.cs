@@ -15,7 +15,7 @@ using Xunit;
 
 namespace GALRIRIX.Tests.Interop
 {
-    // The imports from the companion program «Помощник арбитражного управляющего»: the analysis list's import
+    // The imports from the companion program: the analysis list's import
     // (SFinAnalysisLoad and its FinAnalysisLoader, as CmdImportFinAnalysis and its wizard run them) and the card's estate
     // import (SProceduresLoad and its AmaLoader, as CmdImportAmaObjects2 runs them). That program's data layer is a
     // stand-in (stubs/GALRIRIX.AMA) over an SQLite file: each test builds one from its schema (ama.sql) with its own rows
