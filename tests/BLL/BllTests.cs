@@ -13,19 +13,6 @@ namespace GALRIRIX.Tests.BLL
     // they are (no key, no support: the licence key folder %CommonProgramFiles% points at the empty temporary folder).
     public class BllTests : ShippedDatabase
     {
-        private static CFinAnalysis CreateAnalysis(Home home, string balance)
-        {
-            var party = new CParty("ООО «Ромашка»") { INN = "7707083893", BalanceOption = home.BalanceOptionsFacade.GetByName(balance) };
-            home.PartyFacade.Save(party);
-            var fa = new CFinAnalysis
-            {
-                Deptor = party, Name = "Анализ 2019-2021", FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year,
-                StartDate = new DateTime(2019, 1, 1), EndDate = new DateTime(2021, 12, 31)
-            };
-            home.FinAnalizFacade.Save(fa);
-            return fa;
-        }
-
         // As the balance grid edits a cell: the value comes from the period's sorted lines.
         private static CFactorValue Enter(Home home, CPeriod period, FCode code, decimal value)
         {

@@ -36,5 +36,19 @@ namespace GALRIRIX.Tests
             home.Init();
             return home;
         }
+
+        // A yearly analysis 2019-2021 of a new company with that balance form ("Полный", "Упрощенный").
+        protected static CFinAnalysis CreateAnalysis(Home home, string balance, string company = "ООО «Ромашка»", string inn = "7707083893")
+        {
+            var party = new CParty(company) { INN = inn, BalanceOption = home.BalanceOptionsFacade.GetByName(balance) };
+            home.PartyFacade.Save(party);
+            var fa = new CFinAnalysis
+            {
+                Deptor = party, Name = "Анализ 2019-2021", FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year,
+                StartDate = new DateTime(2019, 1, 1), EndDate = new DateTime(2021, 12, 31)
+            };
+            home.FinAnalizFacade.Save(fa);
+            return fa;
+        }
     }
 }

@@ -45,19 +45,6 @@ namespace GALRIRIX.Tests.Interop
             return home;
         }
 
-        static CFinAnalysis CreateAnalysis(Home home)
-        {
-            var party = new CParty("ООО «Ромашка»") { INN = Inn, BalanceOption = home.BalanceOptionsFacade.GetByName("Полный") };
-            home.PartyFacade.Save(party);
-            var fa = new CFinAnalysis
-            {
-                Deptor = party, Name = "Анализ 2019-2021", FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year,
-                StartDate = new DateTime(2019, 1, 1), EndDate = new DateTime(2021, 12, 31)
-            };
-            home.FinAnalizFacade.Save(fa);
-            return fa;
-        }
-
         static CPeriod Period(Home home, Guid finAnalysisId, int year)
         {
             home.ReloadMainSession();
@@ -68,7 +55,7 @@ namespace GALRIRIX.Tests.Interop
         public void OfficialBalancesFillThePeriodOfTheirDateInTheUnitsOfTheAnalysis()
         {
             Home home = Start();
-            CFinAnalysis fa = CreateAnalysis(home);
+            CFinAnalysis fa = CreateAnalysis(home, "Полный", inn: Inn);
             // 259 values in RNames order, in thousands (edizm 384); lines 1250 and 1520, revenue 2110, for 31.12.2020
             List<string> codes = new RNames().GetCodes();
             var values = codes.Select(c => "0").ToArray();
@@ -111,7 +98,7 @@ namespace GALRIRIX.Tests.Interop
         public void NoBalancesForTheInnLeaveTheAnalysisAsItWas()
         {
             Home home = Start();
-            CFinAnalysis fa = CreateAnalysis(home);
+            CFinAnalysis fa = CreateAnalysis(home, "Полный", inn: Inn);
             var loader = new RosstatLoader();
 
             List<BalancesByDateModel> balances = loader.getLoadedItems("7736050003");
@@ -180,7 +167,7 @@ getApplicationContent();";
         public void DealsModelIsBuiltFromTheAnalysisAndImportedDealsAreAppendedToIt()
         {
             Home home = Start();
-            CFinAnalysis fa = CreateAnalysis(home);
+            CFinAnalysis fa = CreateAnalysis(home, "Полный", inn: Inn);
             IList<CPeriod> periods = home.PeriodFacade.GetByFinAnalysis(fa);
             CFactorValue debt = periods.Last().SortedValues.First(v => v.Code == FCode.b1700);
             home.FinAnalizFacade.ChangeFactorValue(debt, 1500m);
@@ -231,7 +218,7 @@ getApplicationContent();";
         public void BalanceXmlFromOneCFillsTheYearsOfTheReportAndAMalformedFileIsRefused()
         {
             Home home = Start();
-            CFinAnalysis fa = CreateAnalysis(home);
+            CFinAnalysis fa = CreateAnalysis(home, "Полный", inn: Inn);
             string good = Write("balance.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
                 "<Файл ИдФайл=\"NO_BUHOTCH_7707_7707_7707083893770701001_20220325_1\" ВерсФорм=\"5.03\">" +
                 "<Документ КНД=\"0710099\" ДатаДок=\"25.03.2022\" ОтчетГод=\"2021\" ОКЕИ=\"384\">" +

@@ -13,14 +13,7 @@ namespace GALRIRIX.Tests.UI
     {
         private static CPeriod[] YearlyPeriodsWithRevenueAndCosts(Home home, decimal[] revenue, decimal costs)
         {
-            var party = new CParty("ООО «Ромашка»") { INN = "7707083893", BalanceOption = home.BalanceOptionsFacade.GetByName("Полный") };
-            home.PartyFacade.Save(party);
-            var fa = new CFinAnalysis
-            {
-                Deptor = party, Name = "Анализ 2019-2021", FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year,
-                StartDate = new DateTime(2019, 1, 1), EndDate = new DateTime(2021, 12, 31)
-            };
-            home.FinAnalizFacade.Save(fa);
+            CFinAnalysis fa = CreateAnalysis(home, "Полный");
             CPeriod[] periods = home.PeriodFacade.GetByFinAnalysis(fa).ToArray();
             for (int i = 0; i < periods.Length; i++)
             {

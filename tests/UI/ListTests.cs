@@ -14,25 +14,12 @@ namespace GALRIRIX.Tests.UI
     // StandardFunctions.DeleteObjects).
     public class ListTests : ShippedDatabase
     {
-        private static CFinAnalysis CreateAnalysis(Home home, string name, string inn)
-        {
-            var party = new CParty(name) { INN = inn, BalanceOption = home.BalanceOptionsFacade.GetByName("Полный") };
-            home.PartyFacade.Save(party);
-            var fa = new CFinAnalysis
-            {
-                Deptor = party, Name = "Анализ " + name, FactorUnit = FactorUnits.RUR_1K, Step = FinAnalysisSteps.Year,
-                StartDate = new DateTime(2019, 1, 1), EndDate = new DateTime(2021, 12, 31)
-            };
-            home.FinAnalizFacade.Save(fa);
-            return fa;
-        }
-
         [Fact]
         public void AnalysisListOpensAndDeletesTheSelectedAnalysisByItsId()
         {
             Home home = Start();
-            CFinAnalysis kept = CreateAnalysis(home, "ООО «Ромашка»", "7707083893");
-            CFinAnalysis deleted = CreateAnalysis(home, "ООО «Лютик»", "7702070139");
+            CFinAnalysis kept = CreateAnalysis(home, "Полный");
+            CFinAnalysis deleted = CreateAnalysis(home, "Полный", "ООО «Лютик»", "7702070139");
             home.ReloadMainSession();
 
             var state = new SFinAnalysisList();
@@ -44,7 +31,7 @@ namespace GALRIRIX.Tests.UI
 
             // Open: the card is opened with the row's id.
             CFinAnalysis card = home.FinAnalizFacade.GetById<CFinAnalysis>(row.Id);
-            Assert.Equal("Анализ ООО «Лютик»", card.Name);
+            Assert.Equal("ООО «Лютик»", card.Deptor.Name);
             int periods = home.PeriodFacade.GetByFinAnalysis(card).Count();
 
             // Delete: each selected row is reloaded by its id and deleted with its periods.
@@ -61,7 +48,7 @@ namespace GALRIRIX.Tests.UI
         public void CompaniesListDeletesTheSelectedCompaniesButOneUsedByAnAnalysis()
         {
             Home home = Start();
-            CFinAnalysis fa = CreateAnalysis(home, "ООО «Ромашка»", "7707083893");
+            CFinAnalysis fa = CreateAnalysis(home, "Полный");
             var free = new CParty("ООО «Лютик»") { INN = "7702070139", BalanceOption = home.BalanceOptionsFacade.GetByName("Полный") };
             home.PartyFacade.Save(free);
             home.ReloadMainSession();
