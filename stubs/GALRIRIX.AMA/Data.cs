@@ -65,12 +65,15 @@ namespace GALRIRIX.AMA.Data
 		{
 			Query(sql, reader =>
 			{
+				var fields = new FieldInfo[reader.FieldCount];
+				for (int i = 0; i < fields.Length; i++)
+					fields[i] = typeof(TRow).GetField(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
 				while (reader.Read())
 				{
 					var row = new TRow();
-					for (int i = 0; i < reader.FieldCount; i++)
+					for (int i = 0; i < fields.Length; i++)
 					{
-						FieldInfo field = typeof(TRow).GetField(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+						FieldInfo field = fields[i];
 						if (field == null)
 							continue;
 						if (reader.IsDBNull(i))
