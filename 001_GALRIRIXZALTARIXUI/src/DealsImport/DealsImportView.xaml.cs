@@ -237,7 +237,11 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport
 
         private void OpenTemplate_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            System.Diagnostics.Process.Start(CreateFileAndGetPath());
+            var pathToTemplate = CreateFileAndGetPath();
+            if (pathToTemplate != null && File.Exists(pathToTemplate))
+            {
+                System.Diagnostics.Process.Start(pathToTemplate);
+            }
         }
 
         /// <summary>
