@@ -252,6 +252,9 @@ namespace GALRIRIX.Tests.UIImport
             Assert.Equal(new[] { "ООО Поставщик", "ООО Покупатель" }, rows.Select(r => r.Name));
             Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.Index));
             Assert.Contains("\"Сумма\":\"1234.57\"", json);
+            // The read runs on a worker thread, which has the machine's culture rather than the program's.
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.Equal("1234.57", Read(new ImportExcelModel(), path, out json, rows, errors)[0].Договор.Сумма);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Web.Script.Serialization;
@@ -43,11 +44,17 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport.Excel.model
         public string GetJsonDealsFromFile(string pathToExcelFile)
         {
             // The order matters: the workbook is opened, then read and serialized, then the COM
-            // objects are released. If reading throws, the release step never runs.
+            // objects are released. The release step runs even if reading throws.
             _pathToFile = pathToExcelFile;
-            PrepareExcelFile();
-            ParseDealsObjectsToJson(ReadExcelFile());
-            ReleaseExcelObjects();
+            try
+            {
+                PrepareExcelFile();
+                ParseDealsObjectsToJson(ReadExcelFile());
+            }
+            finally
+            {
+                ReleaseExcelObjects();
+            }
             return _jsonContent;
         }
         private void PrepareExcelFile()
@@ -212,10 +219,10 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport.Excel.model
             try
             {
                 double amount;
-                // Dots are turned into commas before parsing, so the parse uses the current
-                // culture's number format; text that cannot be parsed becomes 0.
-                double.TryParse(stramount.Replace('.', ','), out amount);
-                // Example: "1234.567" becomes 1234,567, is rounded to 1234,57 and is returned as
+                // Commas are turned into dots before parsing, so the parse uses the invariant
+                // number format; text that cannot be parsed becomes 0.
+                double.TryParse(stramount.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out amount);
+                // Example: "1234,567" becomes 1234.567, is rounded to 1234.57 and is returned as
                 // "1234.57".
                 value = Math.Round(amount, 2).ToString("G").Replace(',', '.');
             }
