@@ -167,6 +167,8 @@ namespace GALRIRIX.ZALTARIX.UI.ExcelImport
                     // file are not mixed with the new ones.
                     listViewImport.Items.Clear();
                     TextBoxStatus.Text = string.Empty;
+                    ImportToDbButton.IsEnabled = false;
+                    ImportResult = null;
 
                     PathToXlsxFile = fileDialog.FileName;
 
@@ -187,7 +189,11 @@ namespace GALRIRIX.ZALTARIX.UI.ExcelImport
 
         private void OpenTemplate_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            System.Diagnostics.Process.Start(CreateFileAndGetPath());
+            var pathToTemplate = CreateFileAndGetPath();
+            if (pathToTemplate != null && File.Exists(pathToTemplate))
+            {
+                System.Diagnostics.Process.Start(pathToTemplate);
+            }
         }
 
         /// <summary>
