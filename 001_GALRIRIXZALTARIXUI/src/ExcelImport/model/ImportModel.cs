@@ -6,6 +6,7 @@ using log4net;
 using Excel = Microsoft.Office.Interop.Excel;
 using Interop.Services.Deals.Models;
 using System.IO;
+using System.Globalization;
 
 namespace GALRIRIX.ZALTARIX.UI.ExcelImport.model
 {
@@ -76,16 +77,22 @@ namespace GALRIRIX.ZALTARIX.UI.ExcelImport.model
 
 
         /// <summary>
-        /// Steps run in a fixed order: open, read, serialise, release. If any step throws, Excel is
-        /// not released and its process stays open.
+        /// Steps run in a fixed order: open, read, serialise, release. The release step runs even
+        /// if reading throws.
         /// </summary>
         public string GetDealsJsonGetDealsFromExcelFile(string pathToExcelFile)
         {
             _pathToFile = pathToExcelFile;
 
-            PrepareExcelFile();
-            ParseDealsObjectsToJson(ReadExcelFile());
-            ReleaseExcelObjects();
+            try
+            {
+                PrepareExcelFile();
+                ParseDealsObjectsToJson(ReadExcelFile());
+            }
+            finally
+            {
+                ReleaseExcelObjects();
+            }
 
             return _jsonContent;
         }
@@ -239,9 +246,9 @@ namespace GALRIRIX.ZALTARIX.UI.ExcelImport.model
         }
 
         /// <summary>
-        /// The point is swapped for a comma before parsing, so the parse relies on a culture that
-        /// uses a comma decimal separator; output uses a point again. Example: "1500.5" gives
-        /// 1500,5 and then "1500.5". A value that cannot be parsed gives "0".
+        /// A comma is swapped for a point before parsing, and the value is parsed with the
+        /// invariant culture; output uses a point. Example: "1500,5" gives
+        /// 1500.5 and then "1500.5". A value that cannot be parsed gives "0".
         /// </summary>
         private string FormatAmount(string stramount)
         {
@@ -250,8 +257,8 @@ namespace GALRIRIX.ZALTARIX.UI.ExcelImport.model
             try
             {
                 double amountD;
-                double.TryParse(stramount.Replace('.', ','), out amountD);
-                result = amountD.ToString("G").Replace(',', '.');
+                double.TryParse(stramount.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out amountD);
+                result = amountD.ToString("G", CultureInfo.InvariantCulture);
             }
             catch (Exception err)
             {
