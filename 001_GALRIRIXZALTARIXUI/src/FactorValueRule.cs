@@ -59,12 +59,12 @@ namespace GALRIRIX.ZALTARIX.UI
       bool isSuccess = decimal.TryParse(val ?? string.Empty, NumberStyles.Currency, format, out result);
       if (isSuccess)
       {
-        // Digits after the last currency separator must not exceed the culture's
-        // CurrencyDecimalDigits, independent of _precision.
+        // Digits after the last currency separator must not exceed the configured
+        // _precision.
         var index = val.LastIndexOf(format.CurrencyDecimalSeparator);
         if (index != -1)
         {
-          isSuccess = val.Length - index - format.CurrencyDecimalSeparator.Length <= format.CurrencyDecimalDigits;
+          isSuccess = val.Length - index - format.CurrencyDecimalSeparator.Length <= _precision;
         }
         isSuccess &= index < val.Length;
       }
