@@ -82,12 +82,12 @@ namespace GALRIRIX.ZALTARIX.UI
         /// <returns>Узел</returns>
         public static Node GetByName(string name)
         {
-            // The name argument is ignored; the lookup uses the configured active node name,
+            // The lookup uses the given field name,
             // trying this class before UIKernel.Navigation.
-            FieldInfo fi = typeof(Navigation).GetField(AppConfig.Instance.HostConfig.ActiveNode);
+            FieldInfo fi = typeof(Navigation).GetField(name);
             if (fi == null)
             {
-                fi = typeof(GALRIRIX.UIKernel.Navigation).GetField(AppConfig.Instance.HostConfig.ActiveNode);
+                fi = typeof(GALRIRIX.UIKernel.Navigation).GetField(name);
             }
             return (fi == null) ? null : fi.GetValue(null) as Node;
         }
