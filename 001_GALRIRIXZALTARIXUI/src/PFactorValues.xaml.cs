@@ -289,6 +289,8 @@ namespace GALRIRIX.ZALTARIX.UI
         /// </summary>
         private void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            if (ScrollViewer == null)
+                return;
             ScrollToVerticalOffset(ScrollViewer.VerticalOffset - e.Delta);
         }
 
@@ -391,7 +393,7 @@ namespace GALRIRIX.ZALTARIX.UI
         {
             var currentRowPoint = GetPointFromScreen(row);
             var scrollViewerPoint = GetPointFromScreen(ScrollViewer);
-            var currentRowPointOrigin = currentRowPoint.Y + row.Height;
+            var currentRowPointOrigin = currentRowPoint.Y + row.ActualHeight;
             var scrollViewierPointMax = scrollViewerPoint.Y + ScrollViewer.ViewportHeight;
             if (currentRowPointOrigin > scrollViewierPointMax)
             {
@@ -606,8 +608,8 @@ namespace GALRIRIX.ZALTARIX.UI
 
         private void LoadPrevNextCard()
         {
-            GoPrevPeriod.ID = MyState.NextID;
-            GoNextPeriod.ID = MyState.PrevID;
+            GoPrevPeriod.ID = MyState.PrevID;
+            GoNextPeriod.ID = MyState.NextID;
         }
 
         private void InitActions()
