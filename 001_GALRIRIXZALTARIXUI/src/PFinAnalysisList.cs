@@ -88,6 +88,7 @@ namespace GALRIRIX.ZALTARIX.UI
 					{
 						_log.Info("Сохраняю объекты км в базу");
 						dialog.ObjectForEdit.MassObjectsJson = events;
+						Home.Instance.FinAnalizFacade.Save(dialog.ObjectForEdit);
 					}
 
 					if (!String.IsNullOrEmpty(result.Region))
@@ -332,6 +333,8 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			// Subtracting Delta makes a wheel turn away from the user (positive Delta) scroll the
 			// content up, one pixel per Delta unit.
+			if (ScrollViewer == null)
+				return;
 			ScrollToVerticalOffset(ScrollViewer.VerticalOffset - e.Delta);
 		}
 		#endregion
@@ -341,8 +344,12 @@ namespace GALRIRIX.ZALTARIX.UI
             try
             {
                 SFinAnalysisList state = DataContext as SFinAnalysisList;
-                // This loop blocks the UI thread until DataSource is assigned.
-                while (state.DataSource == null) { }
+                // Until DataSource is assigned, the check is posted again to the dispatcher.
+                if (state.DataSource == null)
+                {
+                    Dispatcher.BeginInvoke(new Action(() => MainWindow_ContentRendered(sender, e)), DispatcherPriority.ApplicationIdle);
+                    return;
+                }
                 // With an empty list the create wizard opens at once, so a first-time user starts
                 // by creating an analysis.
                 if (state.DataSource.Count == 0)

@@ -124,6 +124,8 @@ namespace GALRIRIX.ZALTARIX.UI
         {
             // The wheel delta is subtracted, so rolling the wheel forward (positive delta) moves
             // the view up.
+            if (ScrollViewer == null)
+                return;
             ScrollToVerticalOffset(ScrollViewer.VerticalOffset - e.Delta);
         }
 
