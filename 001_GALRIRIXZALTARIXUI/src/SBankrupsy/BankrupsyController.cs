@@ -28,12 +28,13 @@ namespace GALRIRIX.ZALTARIX.UI.SBankrupsy {
         /// Метод сохранения отчета в базу данных.
         /// </summary>
         public void SaveReportToDb(string content) {
-            // Save failures are only logged at debug level, never rethrown, so the page is not
+            // Save failures are logged as errors and rethrown, so the page is
             // told the save failed.
             try {
                 BankrupsyFabric.SetReportToDb(content);
             } catch (Exception e) {
-                _log.DebugFormat("Ошибка при сохранении JSON в базу {0}", e.Message);
+                _log.ErrorFormat("Ошибка при сохранении JSON в базу {0}", e.Message);
+                throw;
             }
         }
 
