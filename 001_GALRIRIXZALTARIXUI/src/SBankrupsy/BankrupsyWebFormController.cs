@@ -53,7 +53,8 @@ namespace GALRIRIX.ZALTARIX.UI.SBankrupsy
             }
             catch (Exception e)
             {
-                _log.DebugFormat("Ошибка при сохранении JSON в базу {0}", e.Message);
+                _log.ErrorFormat("Ошибка при сохранении JSON в базу {0}", e.Message);
+                throw;
             }
         }
 
