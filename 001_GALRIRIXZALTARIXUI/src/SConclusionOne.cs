@@ -8,9 +8,8 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			get
 			{
-				// Throws if AvailablePayment was never stored, since the nullable is read without
-				// a check.
-				return Outputs.AvailablePayment.Value;
+				// Reads as no answer if AvailablePayment was never stored.
+				return Outputs.AvailablePayment.GetValueOrDefault();
 			}
 			set
 			{

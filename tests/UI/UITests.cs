@@ -101,6 +101,8 @@ namespace GALRIRIX.Tests.UI
             CFinAnalysis fa = AnalysisWithNoAnswers();
             var state = new SConclusionOne { ObjectForEdit = fa };
 
+            // Unanswered, the step opens with no conclusion.
+            Assert.Equal(string.Empty, state.FOutput1);
             state.AvailablePayment = FYesNo.No;
             Assert.Equal("Cделать вывод о невозможности восстановления платежеспособности Должника", state.FOutput1);
             Assert.Equal(FYesNo.No, FinAnalysisOutputs_Serializer.DeSerialize(fa.Outputs).AvailablePayment);
