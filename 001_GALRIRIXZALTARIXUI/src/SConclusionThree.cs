@@ -8,8 +8,8 @@ namespace GALRIRIX.ZALTARIX.UI
 		{
 			get
 			{
-				// Throws if PayExpenses was never stored.
-				return Outputs.PayExpenses.Value;
+				// Reads as no answer if PayExpenses was never stored.
+				return Outputs.PayExpenses.GetValueOrDefault();
 			}
 			set
 			{
