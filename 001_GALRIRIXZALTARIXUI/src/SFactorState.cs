@@ -233,7 +233,7 @@ namespace GALRIRIX.ZALTARIX.UI
         public ComplexFactorInfo Factor
         {
             get { return _factor; }
-            set { _factor = value; FactorChanged(); }
+            set { _factor = value; _SelectedOutputVariant = null; FactorChanged(); }
         }
 
         /// <summary>
@@ -405,15 +405,22 @@ namespace GALRIRIX.ZALTARIX.UI
         /// </summary>
         private KeyValuePair<ФормаГрафика, ТекстВывода>? GetSelectedOutputVariant()
         {
+            if (FAOutputs == null)
+            {
+                return YourOutput;
+            }
             ВыводПоКоэффициенту etalon = FAOutputs[Factor.Property];
             // The selection is cached on first read by matching the saved template against the
-            // known variants; FAOutputs and the dictionary entry must exist, or this throws.
+            // known variants; without a dictionary entry nothing is matched.
             KeyValuePair<ФормаГрафика, ТекстВывода>? current = _SelectedOutputVariant ??
-                                                               (_SelectedOutputVariant =
+                                                               (ИнтерпретацияКоэффициентов.ИнтерпретацияПоКоду.ContainsKey(Factor.Property)
+                                                                ? (_SelectedOutputVariant =
                                                                 ИнтерпретацияКоэффициентов.ИнтерпретацияПоКоду[Factor.Property].Outputs.FirstOrDefault(
                                                                     output =>
+                                                                    etalon != null &&
                                                                     output.Value.Full ==
-                                                                    etalon.OutputReportTemplate));
+                                                                    etalon.OutputReportTemplate))
+                                                                : null);
             // A variant without full text counts as the user's own variant.
             if (current != null
                 && current.Value.Value != null
@@ -491,7 +498,7 @@ namespace GALRIRIX.ZALTARIX.UI
             ВыводПоКоэффициенту faOutput = FAOutputs[Factor.Property];
             // With a template chosen, the text is rebuilt from the stored template with the last
             // period's date and its value in "F" format, so it follows the data.
-            if (SelectedOutputVariant != null && SelectedOutputVariant.Value.Key != (ФормаГрафика)(-1))
+            if (faOutput != null && SelectedOutputVariant != null && SelectedOutputVariant.Value.Key != (ФормаГрафика)(-1))
             {
                 return
                     faOutput.OutputReportTemplate.Replace(ИнтерпретацияКоэффициентов.DateTemplate,
@@ -512,7 +519,7 @@ namespace GALRIRIX.ZALTARIX.UI
             set
             {
                 // The conclusion for the factor must exist before anything is changed or saved.
-                if (FAOutputs[Factor.Property] == null)
+                if (FAOutputs == null || FAOutputs[Factor.Property] == null)
                 {
                     return;
                 }
