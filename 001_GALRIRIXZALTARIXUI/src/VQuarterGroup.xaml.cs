@@ -52,6 +52,8 @@ namespace GALRIRIX.ZALTARIX.UI
         public void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             IGrouping<int, CPeriod> context = DataContext as IGrouping<int, CPeriod>;
+            if (context == null)
+                return;
             // A group that already has all four quarters is left bound as it is.
             if (context.Count() == 4)
                 return;
