@@ -40,8 +40,6 @@ namespace GALRIRIX.ZALTARIX.UI
 			{
 				_amaDbPath = value;
 				OnPropertyChanged("AmaDbPath");
-				OnPropertyChanged("IsFileExists");
-				OnPropertyChanged("IsAmaExists");
 
 				// Settings are initialised only for an existing file, before IsAmaExists checks
 				// the database.
@@ -50,11 +48,16 @@ namespace GALRIRIX.ZALTARIX.UI
 					Settings.Instance.Init(AmaDbPath);
 				}
 
+				OnPropertyChanged("IsFileExists");
+				OnPropertyChanged("IsAmaExists");
+
 				//как только указали путь к базе, выполняем ее инициализацию и подтягиваем список финанализов и должников
 				if (IsAmaExists)
 				{
 					// These notifications make the bound lists re-read their values. The lazy
 					// getters load them on first read.
+					_deptors = null;
+					_finAnalysis = null;
 					OnPropertyChanged("Deptors");
 					OnPropertyChanged("FinAnalysis");
 				}
@@ -72,8 +75,8 @@ namespace GALRIRIX.ZALTARIX.UI
 		/// </summary>
 		public List<DeptorSyncObject> Deptors
 		{
-			// Loaded on first access and cached. A later path change does not reload, since the
-			// field is not cleared.
+			// Loaded on first access and cached. Setting a valid database path clears the field,
+			// so the next read reloads.
 			get { return _deptors ?? (_deptors = FinAnalysisLoader.GetDeptors()); }
 			set { _deptors = value; }
 		}
