@@ -47,8 +47,6 @@ namespace GALRIRIX.ZALTARIX.UI
 			{
 				_amaDbPath = value;
 				OnPropertyChanged("AmaDbPath");
-				OnPropertyChanged("IsFileExists");
-				OnPropertyChanged("IsAmaExists");
 
 				// Settings are initialised only for an existing file, before IsAmaExists checks
 				// the database.
@@ -57,11 +55,18 @@ namespace GALRIRIX.ZALTARIX.UI
 					Settings.Instance.Init(AmaDbPath);
 				}
 
+				OnPropertyChanged("IsFileExists");
+				OnPropertyChanged("IsAmaExists");
+
 				//как только указали путь к базе, выполняем ее инициализацию и подтягиваем список финанализов и должников
 				if (IsAmaExists)
 				{
-					OnPropertyChanged("Deptors");
-					OnPropertyChanged("FinAnalysis");
+					_allProcedures = null;
+					_procedures = null;
+					OnPropertyChanged("AllProcedures");
+					OnPropertyChanged("Procedures");
+					OnPropertyChanged("IsNotFinanalysisForImport");
+					OnPropertyChanged("IsNotDeptorsForImport");
 				}
 			}
 		}
