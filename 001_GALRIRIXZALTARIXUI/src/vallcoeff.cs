@@ -53,6 +53,8 @@ namespace GALRIRIX.ZALTARIX.UI
         private void ListView_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             //Решили пробелему так: Вычитали от scrolloffset (фактического смещения скролинга) прилетевшее от движения мыши число
+            if (ScrollViewer == null)
+                return;
             ScrollToVerticalOffset(ScrollViewer.VerticalOffset - e.Delta);
         }
         /// <summary>
