@@ -169,7 +169,7 @@ namespace fa.datamart
 
         private static string ReadResponse(HttpWebRequest request, out HttpStatusCode status, out CookieCollection cookies)
         {
-            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var response = GetResponseOrError(request))
             using (var body_stream = response.GetResponseStream())
             using (var readStream = new StreamReader(body_stream, Encoding.UTF8))
             {
@@ -178,6 +178,18 @@ namespace fa.datamart
 
                 cookies = response.Cookies;
                 return responseText;
+            }
+        }
+
+        private static HttpWebResponse GetResponseOrError(HttpWebRequest request)
+        {
+            try
+            {
+                return (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response is HttpWebResponse)
+            {
+                return (HttpWebResponse)ex.Response;
             }
         }
 
