@@ -173,9 +173,10 @@ namespace Deals
 
         public static void SetReportToDb(string reportContent)
         {
-            // The JSON is assigned to the shared CFinAnalysis instance before saving, so it stays
-            // in memory even if Save throws.
+            // The JSON is assigned to the shared CFinAnalysis instance before saving; the previous
+            // value is put back if Save throws.
             CFinAnalysis finAnalysis = CFinAnalysis;
+            var previousJson = finAnalysis.BankrupsyJson;
             finAnalysis.BankrupsyJson = reportContent;
 
             try
@@ -184,9 +185,11 @@ namespace Deals
             }
             catch (Exception e)
             {
-                // Save failures are swallowed and logged only at Debug level, together with the
-                // full JSON; callers get no signal that the save failed.
+                // Save failures are logged at Debug level, together with the
+                // full JSON, and then passed on to the caller.
                 BankrupsyFabric._log.DebugFormat("{0} JSON:{1}", e.Message, reportContent);
+                finAnalysis.BankrupsyJson = previousJson;
+                throw;
             }
         }
 
