@@ -47,6 +47,8 @@ namespace Deals {
     public class BankrupsyJsonFabric {
         private string _reportContent;
 
+        private bool _lastSaveFailed;
+
         public string ReportContent {
             get; set;
         }
@@ -92,10 +94,10 @@ namespace Deals {
             parseModel.Сделки = deals;
             var serializeModel = jq.Serialize(parseModel);
             // The message counts the deals sent to the save call; SetReportToDb does not rethrow a
-            // failed save, so the event still fires then.
+            // failed save, but the event is not raised then.
             SetReportToDb(serializeModel);
             // Вызываем событие DealsHasSuccessfullImportedToDataBase
-            if(DealsHasSuccessfullImportedToDataBase == null)
+            if(_lastSaveFailed || DealsHasSuccessfullImportedToDataBase == null)
                 return;
             var message = string.Format("Количество импортированных в базу сделок: {0}", deals.Count);
             // The sender is the type object, not this instance, so handlers cannot reach the
@@ -224,10 +226,12 @@ namespace Deals {
         public void SetReportToDb(string reportContent) {
             var cFinAnalysis = ReportArgs.CFinAnalysis;
             cFinAnalysis.BankrupsyJson = reportContent;
+            _lastSaveFailed = false;
             try {
                 Home.Instance.FinAnalizFacade.Save(cFinAnalysis);
             }
             catch(Exception ex) {
+                _lastSaveFailed = true;
                 // A failed save is only logged at debug level, together with the full JSON, and is
                 // not rethrown.
                 _log.DebugFormat("{0} JSON:{1}", ex.Message, reportContent);
