@@ -387,16 +387,23 @@ namespace GALRIRIX.FA.Interop
 			FinanalizDataDS oldPeriods = null;
 			FInanalizDataNbDS newPeriods = null;
 			
-				// Both lists are read in one try, so a failure on the old list leaves newPeriods
-				// null as well. Either failure is only logged and the import continues.
+				// Each list is read in its own try, so a failure on one does not prevent reading
+				// the other. Either failure is only logged and the import continues.
 				try
 				{
 					oldPeriods = FinanalizDataBOold.GetList(frow.finanaliz_id);
+				}
+				catch (Exception ex)
+				{
+					_log.Error("Ошибка при чтении старых балансов", ex);
+				}
+				try
+				{
 					newPeriods = FinanalizDataBO.GetList(frow.finanaliz_id);
 				}
 				catch (Exception ex)
 				{
-					_log.Info("Новых балансов не обнаружено");
+					_log.Info("Новых балансов не обнаружено", ex);
 				}
 
 			// New-code balances take priority. The old codes are used only when no new-code row
