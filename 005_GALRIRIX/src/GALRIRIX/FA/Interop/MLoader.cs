@@ -170,9 +170,7 @@ namespace GALRIRIX.FA.Interop
 			try
 			{
 				List<Guid> managerProceduresIds = _args.Procedures.Where(i => i.IsImport).Select(i => i.Id).ToList();
-				// When no procedure is marked IsImport, this is the empty Guid and the loaders run
-				// with it.
-				Guid manProcID = managerProceduresIds.FirstOrDefault();
+				// When no procedure is marked IsImport, no loader runs.
 				
 
 					// Edit mode and the transaction must start before reading the analysis, so
@@ -186,7 +184,7 @@ namespace GALRIRIX.FA.Interop
 					CFinAnalysis finAnalysis = Home.Instance.FinAnalizFacade.GetById<CFinAnalysis>(CFin.Id);
 
 					// формируем объекты конкурсной массы на основе данных АМА Помощник АУ
-					List<ItemsListModel> itemList = getMassObjectsByManProcId(manProcID);
+					List<ItemsListModel> itemList = managerProceduresIds.SelectMany(getMassObjectsByManProcId).ToList();
 
 					string message = "Процесс завершен. Объектов конкурсной массы по выбранной процедуре не найдено";
 					if (itemList.Count > 0)
@@ -200,7 +198,7 @@ namespace GALRIRIX.FA.Interop
 					Home.Instance.CommitTransaction();
 
 					// The progress step is 100 divided by the number of procedures marked for
-					// import, but only the first one is processed. With 4 marked procedures the
+					// import, and it is added once. With 4 marked procedures the
 					// report ends at 25. With none marked, the step is infinity and the rounded
 					// progress is not a valid percentage.
 					_step = 100d / managerProceduresIds.Count;
@@ -211,9 +209,10 @@ namespace GALRIRIX.FA.Interop
 			catch (Exception ex)
 			{
 				// Any failure, including one before BeginTransaction, reaches this rollback. The
-				// error is only logged and no progress is reported to the UI.
+				// error is logged and rethrown so that it reaches RunWorkerCompleted.
 				Home.Instance.RollbackTransaction();
 				_log.Error(@"Ошибка при импорте данных из Помощника АУ", ex);
+				throw;
 			}
 		}
 
@@ -241,6 +240,7 @@ namespace GALRIRIX.FA.Interop
 
 				List<GALRIRIX.AMA.Data.ManagerProcedureDS.ManagerProcedureRow> closedProcedureRows = new List<GALRIRIX.AMA.Data.ManagerProcedureDS.ManagerProcedureRow>();
 				/* Получаем список всех открытых процедур процедур */
+				if (dsMp != null)
 				foreach (GALRIRIX.AMA.Data.ManagerProcedureDS.ManagerProcedureRow procedureRow in dsMp.ManagerProcedure.Rows)
 					if (!procedureRow.closed)
 						closedProcedureRows.Add(procedureRow);
