@@ -190,6 +190,7 @@ namespace GALRIRIX.FA.Interop.Services.Loaders
                 manProcCount = manProcs != null ? manProcs.ManagerProcedure.Count : manProcCount;
 
                 var tmp = new List<ManagerProcedureDS.ManagerProcedureRow>();
+                if (manProcs != null)
                 foreach (var proc in manProcs.ManagerProcedure)
                 {
                     if (!proc.closed)
