@@ -163,10 +163,11 @@ namespace GALRIRIX.FA.Interop.Services.Loaders
 			}
 			catch (Exception ex)
 			{
-				// Any failure rolls the whole transaction back and is only logged, so the caller
-				// gets no progress report.
+				// Any failure rolls the whole transaction back, is logged and passed on to the
+				// caller, which gets no progress report.
 				Home.Instance.RollbackTransaction();
 				_log.Error("Ошибка при импорте данных из Помощника АУ", ex);
+				throw;
 			}
 		}
 
@@ -191,6 +192,7 @@ namespace GALRIRIX.FA.Interop.Services.Loaders
                  List<ManagerProcedureDS.ManagerProcedureRow> closedProcNotClosed = new List<ManagerProcedureDS.ManagerProcedureRow>();
                  // Only procedures not marked closed are kept; the import needs exactly one of
                  // them.
+                 if (managProc != null)
                  foreach (ManagerProcedureDS.ManagerProcedureRow mgr in managProc.ManagerProcedure)
                  {
                      if (!mgr.closed)
