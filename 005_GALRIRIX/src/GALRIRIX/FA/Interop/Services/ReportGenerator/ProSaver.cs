@@ -45,6 +45,10 @@ namespace GALRIRIX.FA.Interop.Services.ReportGenerator {
 				wApp.Documents.Open(outputhDocFile);
 			} catch (Exception e) {
 				_log.Error(e.Message);
+				if (wApp != null && !wApp.Visible) {
+					wApp.Quit();
+					if (Marshal.IsComObject(wApp)) Marshal.ReleaseComObject(wApp);
+				}
 			} finally {
 				if (wApp != null && wDoc != null) {
 					Marshal.ReleaseComObject(wDoc);
