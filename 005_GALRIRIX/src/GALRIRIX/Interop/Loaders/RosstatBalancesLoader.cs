@@ -103,8 +103,8 @@ namespace GALRIRIX.Interop.Loaders
         }
 
         /// <summary>
-        /// Saves only when some balance matched a period, then raises BalancesHasImported, which
-        /// throws if no handler is subscribed.
+        /// Saves only when some balance matched a period, then raises BalancesHasImported when
+        /// a handler is subscribed.
         /// </summary>
         public void Save(CFinAnalysis cfin)
         {
@@ -112,7 +112,11 @@ namespace GALRIRIX.Interop.Loaders
             {
                 _log.Info("Сохраняю состояние финанализа");
                 Home.Instance.FinAnalizFacade.Save(cfin);
-                BalancesHasImported(new RosstatBalancesLoader(), new BalancesImportArgs(RosstatBalances));
+                var handler = BalancesHasImported;
+                if (handler != null)
+                {
+                    handler(new RosstatBalancesLoader(), new BalancesImportArgs(RosstatBalances));
+                }
             }
         }
     }
