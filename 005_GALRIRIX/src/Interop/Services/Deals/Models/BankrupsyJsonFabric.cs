@@ -212,8 +212,8 @@ namespace Interop.Services.Deals.Models
 
 
       /// <summary>
-      /// Saves after filtering out empty deals; a failed merge is only logged, so the caller cannot
-      /// tell that saving failed.
+      /// Saves after filtering out empty deals; a failed merge is logged and the exception is
+      /// passed on to the caller.
       /// </summary>
       public  void SetReportToDb(string reportContent)
       {
@@ -226,8 +226,8 @@ namespace Interop.Services.Deals.Models
           }
           catch (Exception e)
           {
-              _log.DebugFormat("{0} JSON:{1}", e.Message, reportContent);
-             
+              _log.ErrorFormat("{0} JSON:{1}", e.Message, reportContent);
+              throw;
           }
         }
 
