@@ -139,7 +139,7 @@ namespace Interop.Services.ReportScriptingContext
         {
             try
             {
-                _images = _ser.Deserialize<List<GALRIRIX.FA.Interop.Services.ReportGenerator.Models.DiagrammImage>>(data);
+                _images = _ser.Deserialize<List<DiagrammImage>>(data);
             }
             catch (Exception ex)
             {
