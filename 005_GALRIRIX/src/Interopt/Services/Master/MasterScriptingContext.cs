@@ -144,8 +144,12 @@ namespace Interopt.Services.Master
                     FillMessagesDict("Объекты км", mess);
                 });
             }
-            // The started event is raised a second time at the end; handlers see it twice per run.
-            OnDataFeedProcessStartedEvent(typeof(GALRIRIX.Interop.Loaders.RosstatLoader), new ProcessEventArgs());
+            // The completed event is raised at the end of the run.
+            var completedHandler = OnDataFeedHasCompleeted;
+            if (completedHandler != null)
+            {
+                completedHandler(typeof(GALRIRIX.Interop.Loaders.RosstatLoader), new ProcessEventArgs());
+            }
             _log.Info("Завершен процесс анализа данных");
 
             if (balancesDates.Count > 0)
