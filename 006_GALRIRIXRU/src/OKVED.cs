@@ -28,36 +28,40 @@ namespace GALRIRIX.RU {
         }
 
         public KeyValuePair<string, string>? GetOKVEDByCode(string code) {
-            OleDbCommand command = _connection.CreateCommand();
-            command.CommandText = "SELECT * FROM okved WHERE code = ?";
-            // OleDb binds ? placeholders by position, so the parameter name is ignored. The code
-            // is trimmed, so surrounding spaces in the input do not affect the match.
-            command.Parameters.Add(string.Empty, OleDbType.VarWChar, 255).Value = code.Trim();
-            IDataReader reader = command.ExecuteReader();
+            using (OleDbCommand command = _connection.CreateCommand()) {
+                command.CommandText = "SELECT * FROM okved WHERE code = ?";
+                // OleDb binds ? placeholders by position, so the parameter name is ignored. The code
+                // is trimmed, so surrounding spaces in the input do not affect the match.
+                command.Parameters.Add(string.Empty, OleDbType.VarWChar, 255).Value = code.Trim();
+                using (IDataReader reader = command.ExecuteReader()) {
 
-            if (reader != null && reader.Read()) {
-                // Columns are read by position: the first is taken as the code and the second as
-                // the description.
-                return new KeyValuePair<string, string>(reader[0].ToString(), reader[1].ToString());
+                    if (reader != null && reader.Read()) {
+                        // Columns are read by position: the first is taken as the code and the second as
+                        // the description.
+                        return new KeyValuePair<string, string>(reader[0].ToString(), reader[1].ToString());
+                    }
+                }
             }
 
             return null;
         }
 
         public Dictionary<string, string> GetAllOkveds() {
-            OleDbCommand command = _connection.CreateCommand();
-            command.CommandText = "SELECT * FROM okved";
-            command.Parameters.Add(string.Empty, OleDbType.VarWChar, 255);
-            IDataReader reader = command.ExecuteReader();
+            using (OleDbCommand command = _connection.CreateCommand()) {
+                command.CommandText = "SELECT * FROM okved";
+                command.Parameters.Add(string.Empty, OleDbType.VarWChar, 255);
+                using (IDataReader reader = command.ExecuteReader()) {
 
-            // An empty table gives null rather than an empty dictionary.
-            if (reader != null && reader.Read()) {
-                Dictionary<string, string> dict = new Dictionary<string, string>();
-                do {
-                    // A duplicate code in the table makes Add throw.
-                    dict.Add(reader[0].ToString(), reader[1].ToString());
-                } while (reader.Read());
-                return dict;
+                    // An empty table gives null rather than an empty dictionary.
+                    if (reader != null && reader.Read()) {
+                        Dictionary<string, string> dict = new Dictionary<string, string>();
+                        do {
+                            // A duplicate code in the table makes Add throw.
+                            dict.Add(reader[0].ToString(), reader[1].ToString());
+                        } while (reader.Read());
+                        return dict;
+                    }
+                }
             }
             return null;
         }
