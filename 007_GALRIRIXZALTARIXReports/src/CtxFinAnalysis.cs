@@ -442,7 +442,7 @@ namespace GALRIRIX.ZALTARIX.Reports
                     {
                         if (faEtalon.OutputReportTemplate != newEtalon.OutputReportTemplate)
                         {
-                            outputReportTemplates.Add(key,faEtalon.OutputReportTemplate);
+                            outputReportTemplates.Add(key,newEtalon.OutputReportTemplate);
                         }
                         else
                         {
