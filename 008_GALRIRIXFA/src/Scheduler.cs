@@ -68,7 +68,18 @@ namespace GALRIRIX.FA
                         job.OnStart();
                         // Join below blocks the timer callback until Run returns, so jobs run one
                         // at a time and a hanging Run stalls every later job.
-                        Thread thread = new Thread(job.Run) { IsBackground = true };
+                        Exception runError = null;
+                        Thread thread = new Thread(() =>
+                        {
+                            try
+                            {
+                                job.Run();
+                            }
+                            catch (Exception runEx)
+                            {
+                                runError = runEx;
+                            }
+                        }) { IsBackground = true };
                         // Matched on ToString, so this job gets a single-threaded apartment thread
                         // only while its ToString returns exactly this name.
                         if (job.ToString() == TRIAL_REMINDER_JOB_NAME)
@@ -77,6 +88,10 @@ namespace GALRIRIX.FA
                         }
                         thread.Start();
                         thread.Join();
+                        if (runError != null)
+                        {
+                            throw new Exception(runError.Message, runError);
+                        }
 
                         // Stamped after Join, so the interval counts from completion, not from
                         // start.

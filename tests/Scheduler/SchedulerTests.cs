@@ -28,6 +28,12 @@ namespace GALRIRIX.Tests.Scheduler
             public override string ToString() => _name ?? base.ToString();
         }
 
+        class FailingJob : RecordingJob
+        {
+            public FailingJob() : base(null) { }
+            public override void Run() { throw new InvalidOperationException("job failed"); }
+        }
+
         static void WaitFor(Func<bool> condition, int seconds)
         {
             var until = DateTime.Now.AddSeconds(seconds);
@@ -37,13 +43,18 @@ namespace GALRIRIX.Tests.Scheduler
         [Fact]
         public void RunOnceJobRunsAndIsRemoved()
         {
+            // A job that throws is logged and kept, and the jobs after it still run.
+            var failing = new FailingJob();
+            GALRIRIX.FA.Scheduler.AddJob(failing);
             var job = new RecordingJob(null);
             GALRIRIX.FA.Scheduler.AddJob(job);
             WaitFor(() => !GALRIRIX.FA.Scheduler.ExistJob(job), 10);
+            GALRIRIX.FA.Scheduler.RemoveJob(failing);
 
             Assert.Single(job.Runs);
             Assert.False(GALRIRIX.FA.Scheduler.ExistJob(job));
             Assert.NotEqual(DateTime.MinValue, job.CompleteDate);
+            Assert.Equal(DateTime.MinValue, failing.CompleteDate);
         }
 
         [Fact]
