@@ -36,9 +36,12 @@ namespace GALRIRIX.BLL
                 // Takes the first run of four digits in each item, so " 1234" gives 1234 and
                 // "A12345" gives 1234.
                 Match match = regex.Match( input );
-                int account = Convert.ToInt32( match.Value );
+                if( match.Success )
+                {
+                    int account = Convert.ToInt32( match.Value );
 
-                yield return account;
+                    yield return account;
+                }
                 index++;
             }
         }
