@@ -251,7 +251,7 @@ namespace GALRIRIX.BLL
         {
             // Returns null when the parent code has no value in this period. The key check runs
             // again on every call, even after the parent has been cached.
-            if (!Period.FactorValues.ContainsKey(FactorInfo.ParentCode))
+            if (FactorInfo == null || !Period.FactorValues.ContainsKey(FactorInfo.ParentCode))
                 return null;
 
             return _parentFactorValue ?? (_parentFactorValue = Period.FactorValues[FactorInfo.ParentCode]);
