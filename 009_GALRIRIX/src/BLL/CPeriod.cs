@@ -172,8 +172,10 @@ namespace GALRIRIX.BLL
             {
                 // Two date spacings are recognised: a gap over 300 days counts as a year (360
                 // days), anything else as a quarter (120 days). The last period measures back to
-                // Prev, every other one forward to Next. A period with neither neighbour throws
-                // here, because DaysFrom dereferences Prev.
+                // Prev, every other one forward to Next. A period with neither neighbour takes
+                // its length from the analysis step.
+                if (IsFirst && IsLast)
+                    return StepIsQuarter ? 120 : 360;
                 return (IsLast ? DaysFrom : DaysTo) > 300 ? 360 : 120;
             }
         }
@@ -304,6 +306,8 @@ namespace GALRIRIX.BLL
         /// <param name="codes"></param>
         /// <param name="factorsInfo"></param>
         /// <returns></returns>
+        private readonly Dictionary<CFactorInfo, CFactorValue> _createdValues = new Dictionary<CFactorInfo, CFactorValue>();
+
         private IEnumerable<CFactorValue> FactorsInfoToFactorValues(IEnumerable<int> codes, List<CFactorInfo> factorsInfo)
         {
             foreach (var info in factorsInfo)
@@ -317,17 +321,21 @@ namespace GALRIRIX.BLL
 
                 // The bNone, rNone and aNone codes always get a new value, and so does any code
                 // absent from FactorValues. Each new value is saved through the facade while the
-                // sequence is enumerated, so every enumeration of SortedValues can persist new
-                // rows.
+                // sequence is enumerated, once per period, and reused on later enumerations.
                 if (info.Code != FCode.bNone && info.Code != FCode.rNone && info.Code != FCode.aNone && FactorValues.ContainsKey(info.Code))
                 {
                     yield return FactorValues[info.Code];   
                 }
                 else
                 {
-                    CFactorValue value = new CFactorValue();
-                    value.SetFactorInfo(this, info);
-                    Home.Instance.FinAnalizFacade.Save(value);
+                    CFactorValue value;
+                    if (!_createdValues.TryGetValue(info, out value))
+                    {
+                        value = new CFactorValue();
+                        value.SetFactorInfo(this, info);
+                        Home.Instance.FinAnalizFacade.Save(value);
+                        _createdValues[info] = value;
+                    }
                     yield return value;
                 }
             }
