@@ -39,7 +39,7 @@ namespace GALRIRIX.BLL
             if( (object)info2 != null )
                 return info2.Equals( info1 );
 
-            return false;
+            return true;
         }
 
         public static bool operator !=( CSystemInfo info1, CSystemInfo info2 )
