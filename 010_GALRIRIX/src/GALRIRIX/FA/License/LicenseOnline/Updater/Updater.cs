@@ -180,7 +180,7 @@ namespace GALRIRIX.FA.License.LicenseOnline.Updater
                 var path = Path.Combine(Application.StartupPath, @"KvintNext.Updater.exe");
                 Process updater = new Process();
                 updater.StartInfo.FileName = path;
-                updater.StartInfo.Arguments = PathToInstaller;
+                updater.StartInfo.Arguments = "\"" + PathToInstaller + "\"";
                 updater.Start();
 
                 Environment.Exit(0);
