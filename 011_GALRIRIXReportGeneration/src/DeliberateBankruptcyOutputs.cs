@@ -150,11 +150,12 @@ namespace GALRIRIX.ReportGeneration
             return new DBComplexFactorOutput
             {
                 Conclusion = string.Format(
-                    "Если для погашения текущих обязательств по состоянию на {0} должнику требовались денежные средства в размере {1}-тимесячной выручки, то по состоянию на {2} этот показатель возрос до величины выручки за {3} месяца.",
+                    "Если для погашения текущих обязательств по состоянию на {0} должнику требовались денежные средства в размере {1}-тимесячной выручки, то по состоянию на {2} этот показатель {4} до величины выручки за {3} месяца.",
                     first.Key.ToShortDateString(),
                     first.Value.ToString("F2"),
                     last.Key.ToShortDateString(),
-                    last.Value.ToString("F2")),
+                    last.Value.ToString("F2"),
+                    PrintChangeDesc((double)(last.Value - first.Value))),
                 AverageRate = string.Format("Средний темп {0} значений данного показателя за исследуемый период составил {1}% за квартал.", PrintMeanChangeRateDesc(meanChangeRate), meanChangeRate)
             };
         }

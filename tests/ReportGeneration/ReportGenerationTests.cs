@@ -115,6 +115,7 @@ namespace GALRIRIX.Tests.ReportGeneration
         [InlineData("КТЛ", 0.75, "о нехватке у Должника", "снижения")]
         [InlineData("ПООДеА", 1.0, "о достаточной степени", "роста")]
         [InlineData("ПООДеА", 0.5, "о недостаточной степени", "снижения")]
+        [InlineData("СПпТО", 0.5, "этот показатель снизился", "снижения")]
         public void DeliberateBankruptcyConclusionFollowsTheLastValueAgainstItsThreshold(string factor, double last, string conclusion, string trend)
         {
             var values = new[] { Point(2020, 3, 31, 0.9m), Point(2020, 6, 30, 0.95m), Point(2020, 9, 30, (decimal)last) };
