@@ -215,7 +215,7 @@ namespace GALRIRIX.ReportGeneration.Domain
             var capitalCredited = TableHelpers.SumPeriods(new[] { creditedBalances.ElementAt(0).Value, creditedBalances.ElementAt(1).Value });
 
             var total = TableHelpers.GetBalancesByCodes<decimal>(
-                new[] { new KeyValuePair<int, string>(1500, String.Empty) },
+                new[] { new KeyValuePair<int, string>(1700, String.Empty) },
                 primaryBalances)
                 .First().Value;
 
