@@ -41,24 +41,24 @@ namespace GALRIRIX.ReportGeneration
 			data.Assets = TryGetJsonTable(AssetsTable.Instance, data);
 			data.OF = TryGetJsonTable(FixedAssetsTable.Instance, data);
 			data.Pass = TryGetJsonTable(PassTable.Instance, data);
-			((ICollection<KeyValuePair<string, object>>)data.Assets.Options).Add( un );
-			((ICollection<KeyValuePair<string, object>>)data.OF.Options).Add( un );
-			((ICollection<KeyValuePair<string, object>>)data.Pass.Options).Add( un );
+			if ( data.Assets != null ) ((ICollection<KeyValuePair<string, object>>)data.Assets.Options).Add( un );
+			if ( data.OF != null ) ((ICollection<KeyValuePair<string, object>>)data.OF.Options).Add( un );
+			if ( data.Pass != null ) ((ICollection<KeyValuePair<string, object>>)data.Pass.Options).Add( un );
 
 			if ( !data.Options.IsSimplified)
 			{
 				data.IK = TryGetJsonTable(SourcesCapitalTable.Instance, data);
 
 				data.APT = TryGetJsonTable(AccountPayableTable.Instance, data);
-				((ICollection<KeyValuePair<string, object>>)data.IK.Options).Add( un );
-				((ICollection<KeyValuePair<string, object>>)data.APT.Options).Add( un );
+				if ( data.IK != null ) ((ICollection<KeyValuePair<string, object>>)data.IK.Options).Add( un );
+				if ( data.APT != null ) ((ICollection<KeyValuePair<string, object>>)data.APT.Options).Add( un );
 			}
 		}
 
 	    private string ReorganizeOKVEDDescription( string description)
 	    {
 	        // Line breaks in the description become RTF line breaks.
-	        return description.Replace("\n", "\\line");
+	        return description.Replace("\n", "\\line ");
 	    }
 
 		/// <summary>
