@@ -125,7 +125,7 @@ namespace GALRIRIX.ReportGeneration.Functions
 
       string imageType = GetImageType(path);
       _log.InfoFormat("Выводим изображение {0} {1}x{2} {3}", Path.GetFileName(path), imageWidth, imageHeiht, imageType);
-      return new DirectText(@"{\pict\" + imageType + @"\picwgoal" + imageWidth + @"\pichgoal" + imageHeiht + " " + GetAllBytesInString(path) + "}");
+      return new DirectText(@"{\pict" + (imageType.Length > 0 ? @"\" + imageType : string.Empty) + @"\picwgoal" + imageWidth + @"\pichgoal" + imageHeiht + " " + GetAllBytesInString(path) + "}");
     }
   }
 }
