@@ -139,18 +139,24 @@ namespace GALRIRIX.Tests.ReportGeneration
             try
             {
                 var pdf = Path.Combine(dir, "Отчет_t.pdf");
-                using (var stream = new FileStream(pdf, FileMode.Create))
+                Func<string> report = () =>
                 {
-                    var document = new Document();
-                    PdfWriter.GetInstance(document, stream);
-                    document.Open();
-                    document.Add(new Paragraph("Page 1"));
-                    document.NewPage();
-                    document.Add(new Paragraph("Page 2"));
-                    document.Close();
-                }
+                    using (var stream = new FileStream(pdf, FileMode.Create))
+                    {
+                        var document = new Document();
+                        PdfWriter.GetInstance(document, stream);
+                        document.Open();
+                        document.Add(new Paragraph("Page 1"));
+                        document.NewPage();
+                        document.Add(new Paragraph("Page 2"));
+                        document.Close();
+                    }
+                    return PdfUtils.EncryptPdfAndGetPath(PdfUtils.GetWattermarkedPdfPath(pdf, watermark));
+                };
 
-                var result = PdfUtils.EncryptPdfAndGetPath(PdfUtils.GetWattermarkedPdfPath(pdf, watermark));
+                // The same report made twice: the second replaces the first.
+                report();
+                var result = report();
 
                 Assert.Equal(Path.Combine(dir, "Public", "Documents", "Ixralio Финанализ", "Отчет.pdf"), result);
                 Assert.False(File.Exists(pdf));

@@ -68,6 +68,8 @@ namespace GALRIRIX.ReportGeneration.Utils
 
 			// This drops a "_t" suffix, so "rep_t.pdf" becomes "rep.pdf".
 			var res = path.Replace("_t.pdf", ".pdf");// заменяем самое уродливое "_t" на то без чего мы жили всю жизнь
+			if (!string.Equals(res, path, StringComparison.OrdinalIgnoreCase))
+				File.Delete(res);
 			File.Delete(pdfWithWaterMarksPath);
 			File.Move(path, res);
 			return res;
