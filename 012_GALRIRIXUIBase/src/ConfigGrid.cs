@@ -257,10 +257,10 @@ namespace GALRIRIX.UIBase
         {
             _log.DebugFormat("Load grid '{0}' settings...", config_grid.FullName);
 
-            // The cache is checked before the file, so once a grid name is cached (by an earlier
+            // The cache is checked before the file, so once a grid's full name is cached (by an earlier
             // load or a save), its file is not read again during this run.
-            if (_config_hash.ContainsKey(config_grid.Name))
-                return _config_hash[config_grid.Name] as ConfigGridHost;
+            if (_config_hash.ContainsKey(config_grid.FullName))
+                return _config_hash[config_grid.FullName] as ConfigGridHost;
 
             if (new DirectoryInfo(config_grid.GridDirectory).Exists
                 && System.IO.File.Exists(config_grid.HostFileName))
@@ -309,7 +309,7 @@ namespace GALRIRIX.UIBase
 
                 // The cache is updated only after the file is written. If writing fails, the cache
                 // keeps its previous entry.
-                AddHash(config_grid.Name, config);
+                AddHash(config_grid.FullName, config);
             }
             catch (Exception e)
             {
