@@ -14,6 +14,7 @@ namespace GALRIRIX.UIBase
     {
         private static GlobalKeyBinder _Instance = null;
         private const int WM_KEYUP = 0x0101;
+        private const int WM_SYSKEYUP = 0x0105;
         private object oLock = new object();
         private List<GlobalKeyGesture> _KeyBindings = new List<GlobalKeyGesture>();
         private GlobalKeyBinder()
@@ -30,7 +31,7 @@ namespace GALRIRIX.UIBase
         {
             //Визуальные окна используют WM_KEYDOWN для хотката и, в зависимости от хотката может использоваться много раз
             //поэтому для Gobal Key Action используем WM_KEYUP. Даже если окно будет несколько раз создано с WindowHandle добавленным недавно
-            if (msg.message != WM_KEYUP)
+            if (msg.message != WM_KEYUP && msg.message != WM_SYSKEYUP)
                 return;
 
             // Iterates over a copy, so an action may add or remove bindings while the loop runs.
