@@ -31,8 +31,8 @@ namespace GALRIRIX.UIBase
 		public DictionaryEntry this[int index]
 		{
 			// Index is a position in Hashtable enumeration order, not a key. One enumerator is
-			// kept and moved forward, so reading 0, 1, 2… costs one step each, and a lower index
-			// restarts from the beginning. The table must not change between reads.
+			// kept and moved forward, so reading 0, 1, 2… costs one step each, and a lower or
+			// repeated index restarts from the beginning. The table must not change between reads.
 			get
 			{
 				if (_enumerator == null)
@@ -40,9 +40,9 @@ namespace GALRIRIX.UIBase
 					_enumerator = _hashTable.GetEnumerator();
 				}
 
-				if (index < _position)
+				if (index <= _position)
 				{
-					_enumerator.Reset();
+					_enumerator = _hashTable.GetEnumerator();
 					_position = -1;
 				}
 

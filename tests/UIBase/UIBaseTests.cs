@@ -120,8 +120,11 @@ namespace GALRIRIX.Tests.UIBase
                 // Arguments of a list page keep the project they filter by.
                 Guid project = Guid.NewGuid();
                 host.ActiveArgs = new DependProcListArgs(project);
+                // A dialog opened since the last save is saved with the others.
+                host.PopLayoutCfg("VParty");
                 loaded = SaveAndLoad(host, Path.Combine(dir, "ConfigHost.xml"), knownTypes);
                 Assert.Equal(project, Assert.IsType<DependProcListArgs>(loaded.ActiveArgs).ProjectId);
+                Assert.Equal(2, loaded.WDialogs.Count);
             }
             finally
             {
