@@ -34,7 +34,10 @@ namespace GALRIRIX.UIBase {
         /// </summary>
         public void RemoveSubscriptions() {
 
-            var list = _NextPage.GetInvocationList();
+            var handler = _NextPage;
+            if (handler == null)
+                return;
+            var list = handler.GetInvocationList();
             foreach (var delegated in list) {
                 this.NextPage -= ((Delegate)delegated) as RoutedEventHandler;
             }           
