@@ -31,7 +31,10 @@ namespace GALRIRIX.UIBase {
         /// </summary>
         public void RemoveSubscriptions() {
 
-            var list = _PrevPage.GetInvocationList();
+            var handler = _PrevPage;
+            if (handler == null)
+                return;
+            var list = handler.GetInvocationList();
             foreach (var delegated in list) {
                 this.PrevPage -= ((Delegate)delegated) as RoutedEventHandler;
             }           
