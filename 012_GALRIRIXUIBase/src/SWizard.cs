@@ -119,7 +119,7 @@ namespace GALRIRIX.UIBase {
                 return;
             }
 
-            for (int i = index; i < Pages.Count; i++) {
+            for (int i = Math.Max(index, 1); i < Pages.Count; i++) {
                 Pages[i].Return -= Pages[i - 1].WizardPage_Return;
             }
 
@@ -164,11 +164,12 @@ namespace GALRIRIX.UIBase {
 
         /// <summary>
         /// Links each page to its successor and subscribes the previous page to the next page's
-        /// Return. Nothing is detached here first, so callers unlink old pages beforehand.
+        /// Return. Each link is detached before it is added, so no pair is subscribed twice.
         /// </summary>
         protected void SetOrder() {
             for (var i = 1; i < Pages.Count; i++) {
                 Pages[i - 1].NextPage = Pages[i];
+                Pages[i].Return -= Pages[i - 1].WizardPage_Return;
                 Pages[i].Return += Pages[i - 1].WizardPage_Return;
             }
         }
