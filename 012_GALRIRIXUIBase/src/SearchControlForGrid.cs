@@ -86,7 +86,7 @@ namespace GALRIRIX.UIBase
             int index = _state.GridInfo.DefaultSearch == null ? 0 : _state.GridInfo.Columns.IndexOf(_state.GridInfo.DefaultSearch);
             if (_state.GridInfo.Columns.Count(c => !c.IsVisible) > 0)
             {
-                for (int i = index; i > 0; i--)
+                for (int i = index - 1; i >= 0; i--)
                 {
                     if (!_state.GridInfo.Columns[i].IsVisible)
                     {
