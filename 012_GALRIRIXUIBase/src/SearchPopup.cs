@@ -24,7 +24,7 @@ namespace GALRIRIX.UIBase
                 MaxHeight = FindParent.ActualHeight - delta - 35;
                 // Example: ActualHeight 800 and Tag "100" give MaxHeight 665. With Top 300 and a
                 // work area of 1040, the overflow is 25, so MaxHeight becomes 640.
-                if (FindParent.Top + this.Height + delta > SystemParameters.WorkArea.Height)
+                if (FindParent.Top + MaxHeight + delta > SystemParameters.WorkArea.Height)
                     MaxHeight = MaxHeight - (FindParent.Top + MaxHeight + delta - SystemParameters.WorkArea.Height);
                 // 40% of the window width, e.g. 1000 gives 400.
                 this.Width = FindParent.ActualWidth * 0.4;
