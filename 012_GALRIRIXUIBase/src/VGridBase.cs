@@ -427,6 +427,7 @@ namespace GALRIRIX.UIBase
             DelCommand.ExecuteChanged -= CmdDel_ExecuteChanged;
             CommandBindings.Clear();
             _actions = null;
+            _isContextActionChanged = false;
             DataGrid.View.FixedFooters.Clear();
             _gridState.Filter.ChangeFilter -= Filter_ChangeFilter;
             _gridState.Filter.PreviewChangeFilter -= Filter_PreviewChangeFilter;
