@@ -123,7 +123,8 @@ namespace GALRIRIX.UIBase
 		{
 			UpdateBinding(parent, delegate(BindingExpression expression)
 			{
-				expression.UpdateTarget();
+				if (expression != null)
+					expression.UpdateTarget();
 			}, delegate(DependencyObject o)
 			{
 				UpdateBindingTargets(o);
