@@ -99,6 +99,8 @@ namespace GALRIRIX.UIBase
             // LookupParams.ScreenCoordinates is a point in the caller's own space, converted here
             // to screen coordinates.
             var caller_pos = _caller.PointToScreen(State.LookupParams.ScreenCoordinates);
+            var caller_source = PresentationSource.FromVisual(_caller);
+            caller_pos = caller_source.CompositionTarget.TransformFromDevice.Transform(caller_pos);
             Size caller_size = _caller.RenderSize;
 
             Point pos_lookup = new Point();
