@@ -205,7 +205,8 @@ namespace GALRIRIX.UIBase {
     private void _Tree_SelectedItemChanged( object sender, RoutedPropertyChangedEventArgs<object> e ) {
       // Every selection change, including a null NewValue, replaces CurrentItem, which is what the
       // dialog returns.
-      State.CurrentItem = e.NewValue;
+      var t = e.NewValue as FooViewModel;
+      State.CurrentItem = t != null ? t.Object : e.NewValue;
     }
 
   }
