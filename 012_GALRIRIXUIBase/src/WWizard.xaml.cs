@@ -10,8 +10,8 @@ namespace GALRIRIX.UIBase {
 
     public partial class WWizard : NavigationWindow {
         /// <summary>
-        /// The metadata default is a single command object, shared by every WWizard that does not
-        /// set its own. That is why handlers are removed on close.
+        /// The metadata default is a single command object, so each WWizard that does not set its
+        /// own gets a new instance in its constructor. Handlers are still removed on close.
         /// </summary>
         public readonly static DependencyProperty NextPageCommandProperty = DependencyProperty.Register("NextPageCommand", typeof(NextPageCommand), typeof(WWizard),
             new FrameworkPropertyMetadata(new NextPageCommand()));
@@ -72,6 +72,12 @@ namespace GALRIRIX.UIBase {
             if (size != null) {
                 Width = size.Value.Width;
                 Height = size.Value.Height;
+            }
+            if (ReadLocalValue(NextPageCommandProperty) == DependencyProperty.UnsetValue) {
+                NextPageCommand = new NextPageCommand();
+            }
+            if (ReadLocalValue(PrevPageCommandProperty) == DependencyProperty.UnsetValue) {
+                PrevPageCommand = new PrevPageCommand();
             }
             InitializePaging();
         }
