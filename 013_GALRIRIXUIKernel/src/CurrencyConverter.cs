@@ -76,9 +76,9 @@ namespace GALRIRIX.UIKernel
          if (!CanConvertBack)
              return null;
 
-         // Only spaces are removed as grouping, and a comma or dot is then taken as the decimal
-         // separator.
-         var strValue = (value as string ?? string.Empty).Replace(" ", "").Trim();
+         // Only spaces, including non-breaking ones, are removed as grouping, and a comma or dot is
+         // then taken as the decimal separator.
+         var strValue = (value as string ?? string.Empty).Replace(" ", "").Replace("\u00A0", "").Replace("\u202F", "").Trim();
 
          // Keeps an optional minus, digits, one separator and at most two decimals, and drops the
          // rest. "(1234,567)" becomes "1234,56", which is cut rather than rounded. Text not
