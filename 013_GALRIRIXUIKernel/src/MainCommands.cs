@@ -167,7 +167,10 @@ namespace GALRIRIX.UIKernel
 
         public override void Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            Guid ObjectId = (MainState(sender).Args as CardArgs).ObjectId;
+            CardArgs cardArgs = MainState(sender).Args as CardArgs;
+            if (cardArgs == null)
+                return;
+            Guid ObjectId = cardArgs.ObjectId;
             // The card's object id goes to the section's default page, so that list can come back
             // positioned on the object just viewed.
             MainCommands.GoPage.Context = new CmdGoPageContext(MainState(sender).Section.DefaultNode, new DependProcListArgs(Guid.Empty, ObjectId));
