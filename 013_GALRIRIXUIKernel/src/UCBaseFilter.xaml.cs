@@ -122,7 +122,7 @@ namespace GALRIRIX.UIKernel
         
         public RoutedCommand ButtonClickCommand
         {
-            get { return (RoutedCommand)GetValue(ButtonClickCommandProperty); }
+            get { return GetValue(ButtonClickCommandProperty) as RoutedCommand; }
             set { SetValue(ButtonClickCommandProperty, value); }
         }
 
@@ -221,10 +221,14 @@ namespace GALRIRIX.UIKernel
 
         private void LookupCommand()
         {
-            // Does nothing when no command is set. The control goes as parameter and the search
-            // button as the target the command is routed from.
-            if (ButtonClickCommand != null)
-                ButtonClickCommand.Execute(this, PART_Search);
+            // Does nothing when no command is set. The control goes as parameter, and a routed
+            // command takes the search button as the target it is routed from.
+            ICommand command = GetValue(ButtonClickCommandProperty) as ICommand;
+            RoutedCommand routedCommand = command as RoutedCommand;
+            if (routedCommand != null)
+                routedCommand.Execute(this, PART_Search);
+            else if (command != null)
+                command.Execute(this);
         }
         #endregion
 
