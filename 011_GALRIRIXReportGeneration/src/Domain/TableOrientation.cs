@@ -4,6 +4,7 @@ namespace GALRIRIX.ReportGeneration.Domain
 {
     /// <summary>
     /// Оринтация таблиц
+    /// Values start at 1, so the default value 0 matches no named member.
     /// </summary>
     public enum TableOrientation
     {

@@ -4,6 +4,7 @@ namespace GALRIRIX.ReportGeneration.Domain
 {
     /// <summary>
     /// Варианты текста
+    /// Values start at 1, so the default value 0 matches no named member.
     /// </summary>
     public enum TableTextOrientation
     {
