@@ -1,4 +1,4 @@
-// Report of the financial analysis. window.external is ReportScriptingContext (005): the report JSON
+// Report of the financial analysis. window.external is ReportScriptingContext (GALRIRIX.FA.Interop): the report JSON
 // (FAReport.GetJsonForTemplate) comes from GetContentForMainReport; the page lays it out as an HTML
 // document that Word opens, draws the charts on canvases and hands them over with pushDiagrammArray
 // (Preconstuctor swaps each <img data-src="NAME.png" src="..." /> for the saved picture), then asks

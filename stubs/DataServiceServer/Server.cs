@@ -1,4 +1,4 @@
-// Stand-in for the web data service that 009's GALRIRIX.BLL.FReuqests calls (base URL = Settings.MimelioUrl).
+// Stand-in for the web data service that GALRIRIX.BLL.FReuqests calls (base URL = Settings.MimelioUrl).
 // Not the real service: a small local server on 127.0.0.1 that answers GET requests from a data folder, per INN,
 // and with an empty answer when it holds nothing for that INN (the callers read "[]" as "no data").
 //   <data>/<INN>/balances.json            /balancesFns/index.php?action=fa_balance&inn=..   [{name, balances, date, okpo, okfs, okved, inn, edizm, type}]

@@ -1,4 +1,4 @@
-// Stand-in for the datamart web service (ui-backend.php, ui.php) that 002's fa.datamart.DMClient calls.
+// Stand-in for the datamart web service (ui-backend.php, ui.php) that DatamartClient's fa.datamart.DMClient calls.
 // Not the real datamart: a small local server on 127.0.0.1 that answers from its data folder and keeps what it is sent.
 //   <data>/<debtor INN>/km.xml                     action=procedure.info&inn=..&section=km.xml (404 when absent)
 //   <data>/<debtor INN>/managers.json              action=fa.debtor-managers&debtor-inn=.. (JSON array of АУ; [] when absent)
@@ -18,7 +18,7 @@ namespace DatamartServer
 {
     public class Server : LoopbackServer.Server
     {
-        /// <summary>Корневой элемент XML сделок (Оперативно_рабочая_информация_о_сделках в 005)</summary>
+        /// <summary>Корневой элемент XML сделок (Оперативно_рабочая_информация_о_сделках в GALRIRIX.FA.Interop)</summary>
         public const string DealsRoot = "Оперативно_рабочая_информация_о_сделках";
 
         private readonly JavaScriptSerializer _json = new JavaScriptSerializer();

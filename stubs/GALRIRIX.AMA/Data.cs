@@ -1,7 +1,7 @@
 // Stand-in for GALRIRIX.AMA.Data and GALRIRIX.AMA.Data.BO, the data layer of the companion program
 // over its database. That database is an encrypted Jet file of another program (Jet exists
 // only on Windows); an SQLite file stands in for it, read through Microsoft.Data.Sqlite and the system libsqlite3, as
-// the Jet driver stand-in reads fa.data. The file is the Data Source of Settings.AConnectionString (005's Connection
+// the Jet driver stand-in reads fa.data. The file is the Data Source of Settings.AConnectionString (GALRIRIX.FA.Interop's Connection
 // sets it from its DBPATH); its schema is ama.sql beside this file: one table a typed data set, a column a row field
 // (ids are Guids as text, dates yyyy-MM-dd, flags 0/1), plus the keys the business objects filter by.
 // A try: `sqlite3 ama.db < ama.sql`, add rows, and name the file in AMA.DBPATH of GALRIRIX.FA.App.exe.config.

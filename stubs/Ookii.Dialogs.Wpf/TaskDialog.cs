@@ -1,4 +1,4 @@
-// Stand-in for Ookii.Dialogs.Wpf (task dialogs), which is not served. It holds the members 012's Alert
+// Stand-in for Ookii.Dialogs.Wpf (task dialogs), which is not served. It holds the members GALRIRIX.UIBase's Alert
 // calls and reports that task dialogs are not supported, so Alert always takes its MessageBox path.
 using System;
 using System.Collections.ObjectModel;

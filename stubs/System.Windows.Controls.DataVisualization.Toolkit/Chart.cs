@@ -1,5 +1,5 @@
 // Stand-in for the WPF Toolkit DataVisualization chart (not served): a chart of line series over a
-// date or number axis, drawn with WPF (axes, labels, lines, legend), for the charts of 001.
+// date or number axis, drawn with WPF (axes, labels, lines, legend), for the charts of GALRIRIX.ZALTARIX.UI.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GALRIRIX.Tests.Datamart
 {
-    // 002's client against the datamart stand-in (stubs/DatamartServer) on 127.0.0.1. The sign-in needs the online
+    // The DatamartClient client against the datamart stand-in (stubs/DatamartServer) on 127.0.0.1. The sign-in needs the online
     // licence, which this build never has, so these tests call the data requests as the program does after it.
     public class ClientAgainstStandInTests : IDisposable
     {

@@ -28,7 +28,7 @@ namespace GALRIRIX.Tests.Html
 
         const string Negative = "Между контрагентом и предприятием выявлены признаки аффилированности.";
 
-        // Every public member of BankrupsyWebFormController (001); a call to anything else fails the page.
+        // Every public member of BankrupsyWebFormController (GALRIRIX.ZALTARIX.UI); a call to anything else fails the page.
         // The batch analysis answers like the controller: the deals back, each counterparty with its analysis.
         static readonly string Fake = @"{
   GetContent: " + ReportPageTests.Json(ModelJson) + @",

@@ -11,7 +11,7 @@ namespace GALRIRIX.Tests.Html
         const string CompanyJson = @"{""status"":true,""date"":"""",""data"":{""items"":[{""inn"":""7707083893"",""ogrn"":""1027700132195"",
 ""title"":""ПАО Сбербанк"",""okved"":""64.19"",""region"":""Москва"",""liquidated"":0}]}}";
 
-        // Every public member of MasterScriptingContext (005); the three it does not support throw there too.
+        // Every public member of MasterScriptingContext (GALRIRIX.FA.Interop); the three it does not support throw there too.
         static readonly string Fake = @"{
   getModelForApplication: " + ReportPageTests.Json(CounterpartyJson) + @",
   makeRequestExternal: function (type, inn) { return type === 'company' && inn === '7707083893' ? " + ReportPageTests.Json(CompanyJson) + @" : ''; },

@@ -40,7 +40,7 @@ namespace GALRIRIX.Tests.Html
  ""UseRecoveryOrLossFactorSolvency"": false
 }";
 
-        // Every public member of ReportScriptingContext (005); a call to anything else fails the page.
+        // Every public member of ReportScriptingContext (GALRIRIX.FA.Interop); a call to anything else fails the page.
         static readonly string Fake = @"{
   GetContentForMainReport: " + Json(ReportJson) + @",
   GenerateMainReport: undefined, makeRequestExternal: '', IsHasTechSupport: false, pushDiagrammArray: undefined,

@@ -15,7 +15,7 @@ using Xunit;
 namespace GALRIRIX.Tests.Interop
 {
     // The counterparty checks of the deals page (BankrupsyWebFormController -> AnalysisСounterpartysFacade) against
-    // the data service stand-in (stubs/DataServiceServer) on 127.0.0.1, reached through 009's FReuqests as the
+    // the data service stand-in (stubs/DataServiceServer) on 127.0.0.1, reached through GALRIRIX.BLL's FReuqests as the
     // program does; its base URL is FReuqests.MimelioUrl (appSetting MimelioUrl).
     public class CounterpartyAnalysisTests : IDisposable
     {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace GALRIRIX.Tests.Interop
 {
-    // The export of the analysis deals to the datamart (DatamartController.ExportDealsService, as 001's export views
+    // The export of the analysis deals to the datamart (DatamartController.ExportDealsService, as GALRIRIX.ZALTARIX.UI's export views
     // use it) against the datamart stand-in (stubs/DatamartServer) on 127.0.0.1. The analysis, debtor and online
     // licence come through IDatamartRepository, the seam the controller takes. The datamart sign-in needs the online
     // licence, which the stand-in never accepts: the export stops at "no access", and the deals document it makes is

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace GALRIRIX.Tests.Interop
 {
-    // The imports into an analysis: official balances from the data service (RosstatLoader, as 001's RosstatViewModel
+    // The imports into an analysis: official balances from the data service (RosstatLoader, as GALRIRIX.ZALTARIX.UI's RosstatViewModel
     // runs it), deals (BankrupsyJsonFabric, as the deals page and the import views run it) and the 1C balance XML
     // (XmlLoader, as CmdLoadBalanceFromXml runs it). Home is process-wide, so they share one class and each runs on its
     // own copy of the shipped database (fa.data) in a temporary folder, started as the program starts it; the data

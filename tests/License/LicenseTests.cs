@@ -33,7 +33,7 @@ namespace GALRIRIX.Tests.License
         [Fact]
         public void StartLicenceSourceWithoutKeyFileHasNoLicenceAndNoSupport()
         {
-            // The source the program's start takes (009 Home's static field).
+            // The source the program's start takes (GALRIRIX.BLL Home's static field).
             LicenseContextBase source = LicenseSource.GetLicenseSource();
 
             Assert.False(source.HasValidLicence());

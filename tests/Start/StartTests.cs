@@ -8,7 +8,7 @@ using UserSettings = GALRIRIX.ZALTARIX.UI.Properties.Settings;
 
 namespace GALRIRIX.Tests.Start
 {
-    // The database part of the program's start (004 App.InitDB) under the exe's own configuration: each start runs
+    // The database part of the program's start (GALRIRIX.FA.App App.InitDB) under the exe's own configuration: each start runs
     // in an application domain whose configuration file is the built GALRIRIX.FA.App.exe.config, as the exe's domain
     // has it, so ConfigurationManager.AppSettings, the user settings and Home are those of a fresh process. App itself
     // is a WPF Application and does not load under Mono: the domain runs InitDB's steps in InitDB's order (less the

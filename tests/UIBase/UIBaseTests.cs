@@ -14,7 +14,7 @@ namespace GALRIRIX.Tests.UIBase
     // objects with the same XmlSerializer set-up and file encoding those classes use.
     public class UIBaseTests
     {
-        // User settings as 001's Properties.Settings declares them: roaming, kept by UIBase's provider.
+        // User settings as GALRIRIX.ZALTARIX.UI's Properties.Settings declares them: roaming, kept by UIBase's provider.
         class UserSettings : ApplicationSettingsBase
         {
             [UserScopedSetting, DefaultSettingValue(""), SettingsProvider(typeof(GALRIRIX.UIBase.SettingsProvider))]
@@ -88,7 +88,7 @@ namespace GALRIRIX.Tests.UIBase
         [Fact]
         public void HostConfigKeepsWindowLayoutLastPageAndItsArguments()
         {
-            // The known types the program passes to AppConfig.ConfigureTypes (004 App.KNOWN_TYPES, less 001's).
+            // The known types the program passes to AppConfig.ConfigureTypes (GALRIRIX.FA.App App.KNOWN_TYPES, less GALRIRIX.ZALTARIX.UI's).
             var knownTypes = new[] { typeof(ConfigHost), typeof(CardArgs), typeof(DependProcListArgs), typeof(FinAnalysisArgs) };
             string dir = TempDir();
             try

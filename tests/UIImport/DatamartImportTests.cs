@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GALRIRIX.Tests.UIImport
 {
-    // The estate (КМ) import from the datamart as 001 starts it: CmdImportMassObjectFromDatamart and the
+    // The estate (КМ) import from the datamart as GALRIRIX.ZALTARIX.UI starts it: CmdImportMassObjectFromDatamart and the
     // MassObjectImport* windows each take `new DatamartController().ImportKMService`, wired to the DataMartUrl and
     // MimelioUrl settings and to the analysis open in the card (Home.ActiveFinAnalysisId): here the datamart stand-in
     // (stubs/DatamartServer) and the data service stand-in (stubs/DataServiceServer) on 127.0.0.1, over a copy of the

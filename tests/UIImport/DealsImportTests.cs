@@ -20,7 +20,7 @@ using Xunit;
 
 namespace GALRIRIX.Tests.UIImport
 {
-    // The deals imports of 001 (DealsImportView's models, as the deals page and the card action start them): the bank
+    // The deals imports of GALRIRIX.ZALTARIX.UI (DealsImportView's models, as the deals page and the card action start them): the bank
     // statement (the 1C exchange .txt in Windows-1251) through ImportBankStatementModel, its counterparties looked up in
     // the data service stand-in (stubs/DataServiceServer) on 127.0.0.1 through the MimelioUrl setting (read in a domain
     // configured for it), then imported into an analysis on a copy of the shipped database (fa.data) in a temporary
