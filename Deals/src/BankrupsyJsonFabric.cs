@@ -47,8 +47,6 @@ namespace Deals {
     public class BankrupsyJsonFabric {
         private string _reportContent;
 
-        private bool _lastSaveFailed;
-
         public string ReportContent {
             get; set;
         }
@@ -95,9 +93,9 @@ namespace Deals {
             var serializeModel = jq.Serialize(parseModel);
             // The message counts the deals sent to the save call; SetReportToDb does not rethrow a
             // failed save, but the event is not raised then.
-            SetReportToDb(serializeModel);
+            bool saved = SetReportToDb(serializeModel);
             // Вызываем событие DealsHasSuccessfullImportedToDataBase
-            if(_lastSaveFailed || DealsHasSuccessfullImportedToDataBase == null)
+            if(!saved || DealsHasSuccessfullImportedToDataBase == null)
                 return;
             var message = string.Format("Количество импортированных в базу сделок: {0}", deals.Count);
             // The sender is the type object, not this instance, so handlers cannot reach the
@@ -221,20 +219,20 @@ namespace Deals {
 
         /// <summary>
         /// Writes the JSON onto the analysis record before saving, so the in-memory record holds it
-        /// even if the save fails.
+        /// even if the save fails. Returns whether the save succeeded.
         /// </summary>
-        public void SetReportToDb(string reportContent) {
+        public bool SetReportToDb(string reportContent) {
             var cFinAnalysis = ReportArgs.CFinAnalysis;
             cFinAnalysis.BankrupsyJson = reportContent;
-            _lastSaveFailed = false;
             try {
                 Home.Instance.FinAnalizFacade.Save(cFinAnalysis);
+                return true;
             }
             catch(Exception ex) {
-                _lastSaveFailed = true;
                 // A failed save is only logged at debug level, together with the full JSON, and is
                 // not rethrown.
                 _log.DebugFormat("{0} JSON:{1}", ex.Message, reportContent);
+                return false;
             }
         }
 

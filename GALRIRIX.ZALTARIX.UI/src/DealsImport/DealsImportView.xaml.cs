@@ -238,7 +238,7 @@ namespace GALRIRIX.ZALTARIX.UI.DealsImport
         private void OpenTemplate_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             var pathToTemplate = CreateFileAndGetPath();
-            if (pathToTemplate != null && File.Exists(pathToTemplate))
+            if (File.Exists(pathToTemplate))
             {
                 System.Diagnostics.Process.Start(pathToTemplate);
             }
