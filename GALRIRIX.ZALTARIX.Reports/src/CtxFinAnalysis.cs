@@ -591,8 +591,8 @@ namespace GALRIRIX.ZALTARIX.Reports
             _log.Debug("} TableOfIndicators");
 
             // This needs a non-null Deptor. The constructor only sets it when the analysis has a
-            // debtor.
-            data.IsSimplified = !Deptor.BalanceOption.IsFullBalance;
+            // debtor. A debtor without a balance option reports the full balance.
+            data.IsSimplified = Deptor.BalanceOption != null && !Deptor.BalanceOption.IsFullBalance;
             data.ShowColumnWithDeflectionBetweenPeriods = ShowColumnWithDeflectionBetweenPeriods;
             data.ProcedureType = FinAnalysis.ProcedureType.ToString();
         }

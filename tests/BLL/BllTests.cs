@@ -90,6 +90,33 @@ namespace GALRIRIX.Tests.BLL
             Assert.Equal("ООО «Ромашка»", listed.CompanyName);
         }
 
+        // A company saved without a balance option (as the companion-program import saves it) keeps the full form:
+        // its lines are listed and entered, and the report data is not simplified.
+        [Fact]
+        public void CompanyWithoutABalanceOptionGetsTheFullForm()
+        {
+            Home home = Start();
+            CFinAnalysis fa = CreateAnalysis(home, balance: null);
+
+            Enter(home, home.PeriodFacade.GetByFinAnalysis(fa).Last(), FCode.b1250, 500m);
+
+            CPeriod end = Reload(home, fa.Id).Last();
+            Assert.Null(end.FinAnalysis.Deptor.BalanceOption);
+            Assert.Equal(500m, end.SortedValues.First(v => v.Code == FCode.b1250).Value);
+            Assert.Equal(FCode.b1200, end.FactorValues[FCode.b1250].GetParentFactorValue().Code);
+            fa = home.FinAnalizFacade.GetById<CFinAnalysis>(fa.Id);
+            fa.Outputs = FinAnalysisOutputs_Serializer.Serialize(home.FinAnalizFacade.GenerateOutputs(home.PeriodFacade.GetByFinAnalysis(fa)));
+            home.ActiveFinAnalysisId = fa.Id;
+            try
+            {
+                Assert.False(new GALRIRIX.ZALTARIX.Reports.CtxFinAnalysis(fa).PrepareDataToFAReport().Options.IsSimplified);
+            }
+            finally
+            {
+                home.ActiveFinAnalysisId = null;
+            }
+        }
+
         [Fact]
         public void ChangedBalanceValueIsKeptAndTotalsAndRatiosFollow()
         {

@@ -200,9 +200,9 @@ namespace GALRIRIX.BLL
         /// </summary>
         private decimal РассчитатьЧистуюПрибыль()
         {
-            // This follows the period's own IsFullBalance flag, while FindFactorInfo follows the
-            // debtor's BalanceOption. In the short form, net profit is built from revenue and
-            // expense lines directly, without 2300.
+            // This follows the period's own IsFullBalance flag, as FindFactorInfo does. In the
+            // short form, net profit is built from revenue and expense lines directly, without
+            // 2300.
             if (Period.IsFullBalance)
             {
                 CFactorCalcInfo = string.Format("стр.2300 - стр.2410 +(-) стр.2430 +(-) стр.2450 - стр.2460");
@@ -345,8 +345,9 @@ namespace GALRIRIX.BLL
         private void FindFactorInfo()
         {
             // Tables are searched in the order balance, result, additional, and the first match
-            // wins. The full or short set is chosen by the debtor's balance option.
-            if (Period.FinAnalysis.Deptor.BalanceOption.IsFullBalance)
+            // wins. The full or short set is chosen by the debtor's balance option (full when it
+            // has none).
+            if (Period.IsFullBalance)
             {
                 if (CFactorInfo.BalanceValues.Keys.Contains(Code))
                 {

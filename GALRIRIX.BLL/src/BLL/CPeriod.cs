@@ -343,10 +343,10 @@ namespace GALRIRIX.BLL
 
         private IEnumerable<CFactorValue> GetSortedValues()
         {
-            CBalanceOption options = FinAnalysis.Deptor.BalanceOption;
-            // This overwrites Accounts on the debtor's shared BalanceOption as a side effect. It
-            // dereferences the option without a null check, although IsFullBalance treats a null
-            // option as a full balance.
+            CBalanceOption options = FinAnalysis.Deptor.BalanceOption ?? new CBalanceOption();
+            // This overwrites Accounts on the debtor's shared BalanceOption as a side effect. A
+            // debtor without an option gets a transient one, as IsFullBalance treats that as a
+            // full balance.
             options.Accounts = IsFullBalance ? NamesOfBalances.FullAccounts : NamesOfBalances.SimplyAccounts;
             return FactorsInfoToFactorValues(options.AccountsCodes, IsFullBalance ? CFactorInfo.AllFactorsInfo : CFactorInfo.AllUFactorInfo);
         }
