@@ -225,7 +225,8 @@ namespace Deals
         {
             var court = new Суд()
             {
-                Адрес = FavVariables.SroPlace,
+                // The analysis holds no court address; the SRO's address belongs to the SRO only.
+                Адрес = string.Empty,
                 Наименование = FavVariables.ArbitrationCourtName
             };
 

@@ -266,7 +266,8 @@ namespace Deals {
 
         private Суд FillCourtData() {
             var result = new Суд {
-                                     Адрес = ReportArgs.FaFinAnalysisVariables.SroPlace,
+                                     // The analysis holds no court address; the SRO's address belongs to the SRO only.
+                                     Адрес = string.Empty,
                                      Наименование = ReportArgs.FaFinAnalysisVariables.ArbitrationCourtName
                                  };
             return result;

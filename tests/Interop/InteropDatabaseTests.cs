@@ -171,7 +171,8 @@ getApplicationContent();";
             IList<CPeriod> periods = home.PeriodFacade.GetByFinAnalysis(fa);
             CFactorValue debt = periods.Last().SortedValues.First(v => v.Code == FCode.b1700);
             home.FinAnalizFacade.ChangeFactorValue(debt, 1500m);
-            var variables = new FinAnalysisVariables { Manager = "Иванов Иван Иванович", Place = "Москва", Date = new DateTime(2022, 3, 1) };
+            var variables = new FinAnalysisVariables { Manager = "Иванов Иван Иванович", Place = "Москва", Date = new DateTime(2022, 3, 1),
+                Sro = "СРО «Союз»", SroPlace = "Казань", ArbitrationCourtName = "Арбитражный суд города Москвы" };
             var fabric = new BankrupsyJsonFabric(new BankrupsyReportArgs(fa, variables, periods));
             var messages = new List<string>();
             fabric.DealsHasSuccessfullImportedToDataBase += (sender, e) => messages.Add(e.Message);
@@ -182,6 +183,8 @@ getApplicationContent();";
             Assert.Equal(Inn, ((Dictionary<string, object>)model["Должник"])["ИНН"]);
             Assert.Equal("Иванов Иван Иванович", ((Dictionary<string, object>)model["АУ"])["Имя"]);
             Assert.Equal("01.03.2022", ((Dictionary<string, object>)model["CоставлениеЗаключения"])["Дата"]);
+            Assert.Equal("Казань", ((Dictionary<string, object>)model["СРО"])["Адрес"]);
+            Assert.Equal("", ((Dictionary<string, object>)model["Суд"])["Адрес"]);   // no court address is kept
             Assert.Equal(periods.Count, ((ArrayList)model["ЕдиничныйПериод"]).Count);
             Assert.Equal(1500m, Convert.ToDecimal(model["Задолженность"]));
             Assert.Equal("RUR_1K", model["Unit"]);

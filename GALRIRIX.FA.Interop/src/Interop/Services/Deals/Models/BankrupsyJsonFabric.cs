@@ -283,7 +283,8 @@ namespace Interop.Services.Deals.Models
 
             return new Суд()
             {
-                Адрес = ReportArgs.FaFinAnalysisVariables.SroPlace,
+                // The analysis holds no court address; the SRO's address belongs to the SRO only.
+                Адрес = string.Empty,
                 Наименование = ReportArgs.FaFinAnalysisVariables.ArbitrationCourtName
             };
         }
