@@ -94,6 +94,35 @@ namespace GALRIRIX.Tests.Interop
             Assert.Equal(0m, Period(home, fa.Id, 2019)[FCode.b1250]);
         }
 
+        // The new-company wizard's page looks the company up (MasterScriptingContext.StartCreationProcess): the balances
+        // the data service holds for it go to the wizard (ExtGeneral keeps them with the company) and the page hears of them.
+        [Fact]
+        public void CompanyLookupHandsTheOfficialBalancesToTheWizard()
+        {
+            Start();
+            Directory.CreateDirectory(Path.Combine(_server.DataFolder, Inn));
+            File.WriteAllText(Path.Combine(_server.DataFolder, Inn, "balances.json"),
+                "[{\"balances\":\"1,2\",\"date\":\"2019-12-31\",\"edizm\":\"384\"},{\"balances\":\"3,4\",\"date\":\"2020-12-31\",\"edizm\":\"384\"}]");
+            var found = new List<RosstatBalancesFindedEventArgs>();
+            MasterScriptingContext.DataFeedHasStarted started = (sender, args) => { };
+            MasterScriptingContext.RosstatBalancesFinded handler = (sender, args) => found.Add(args);
+            MasterScriptingContext.OnDataFeedProcessStartedEvent += started;
+            MasterScriptingContext.OnRosstatBalancesFindedEvent += handler;
+            try
+            {
+                string last = new MasterScriptingContext().StartCreationProcess(Inn);
+
+                Assert.Equal(new[] { "2019-12-31", "2020-12-31" }, found.Single().BalancesByDate.Select(b => b.date));
+                Assert.Equal("2020-12-31", Json(last)["date"]);
+            }
+            finally
+            {
+                MasterScriptingContext.OnDataFeedProcessStartedEvent -= started;
+                MasterScriptingContext.OnRosstatBalancesFindedEvent -= handler;
+                MasterScriptingContext.IsNeedShowFormImportBalances = false;
+            }
+        }
+
         [Fact]
         public void NoBalancesForTheInnLeaveTheAnalysisAsItWas()
         {

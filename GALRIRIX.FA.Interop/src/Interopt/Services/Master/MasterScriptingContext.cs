@@ -103,8 +103,8 @@ namespace Interopt.Services.Master
         #region StartCreationProcess()
 
         /// <summary>
-        /// Always returns an empty string as written, because balancesDates is created empty and
-        /// nothing fills it before the Count check.
+        /// Returns the last balance that the data service holds for the tax number, as JSON, or an
+        /// empty string when it holds none.
         /// </summary>
         public string StartCreationProcess(string inn)
         {
@@ -126,7 +126,12 @@ namespace Interopt.Services.Master
 
             var rosstatLoader = new GALRIRIX.Interop.Loaders.RosstatLoader();
             var amaLoader = new AmaLoader();
-            var balancesDates = new List<BalancesByDateModel>();
+            var balancesDates = rosstatLoader.getLoadedItems(inn);
+            var balancesHandler = OnRosstatBalancesFindedEvent;
+            if (balancesHandler != null)
+            {
+                balancesHandler(typeof(GALRIRIX.Interop.Loaders.RosstatLoader), new RosstatBalancesFindedEventArgs(balancesDates));
+            }
             // Static flag, so setting it here affects every instance and any later reader.
             IsNeedShowFormImportBalances = true;
 
