@@ -150,6 +150,9 @@ namespace GALRIRIX.ReportGeneration
 			}
 			finally
 			{
+				// A hidden Word whose Office check or opening failed is quit here; after a
+				// conversion it has quit already.
+				if (wordApplication != null && doc == null) wordApplication.Quit();
 				if (wordApplication != null && doc != null)
 				{
 					// Only a COM object is released: the Word stand-in's objects are plain ones.

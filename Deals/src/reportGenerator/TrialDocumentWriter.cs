@@ -71,12 +71,13 @@ namespace Deals.reportGenerator
 			finally
 			{
 				//закрываем Word
-				if (application != null && document != null)
+				if (application != null)
 				{
-					// Word is quit here because the result is shown as a PDF, not in Word.
+					// Word is quit here because the result is shown as a PDF, not in Word; also when
+					// the Office check or the opening failed.
 					application.Quit();
 					// Only a COM object is released: the Word stand-in's objects are plain ones.
-					if (Marshal.IsComObject(document)) Marshal.ReleaseComObject(document);
+					if (document != null && Marshal.IsComObject(document)) Marshal.ReleaseComObject(document);
 					if (Marshal.IsComObject(application)) Marshal.ReleaseComObject(application);
 				}
 				application = null;

@@ -66,12 +66,12 @@ namespace Interop.Services.Deals.ReportGenerator
 
             finally
             {
-                // Word is quit and released only when a document was opened; if Open failed, the
-                // Word process is left running.
-                if (winWord != null && document != null)
+                // Word is quit and released also when the Office check or the opening failed, so no
+                // hidden Word process is left running.
+                if (winWord != null)
                 {
                     winWord.Quit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(document);
+                    if (document != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(document);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(winWord);
                 }
                 winWord = null;
@@ -116,11 +116,11 @@ namespace Interop.Services.Deals.ReportGenerator
 
             finally
             {
-                if (winWord != null && document != null)
+                if (winWord != null)
                 {
                     winWord.Quit();
                     // Only a COM object is released: the Word stand-in's objects are plain ones.
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(document)) System.Runtime.InteropServices.Marshal.ReleaseComObject(document);
+                    if (document != null && System.Runtime.InteropServices.Marshal.IsComObject(document)) System.Runtime.InteropServices.Marshal.ReleaseComObject(document);
                     if (System.Runtime.InteropServices.Marshal.IsComObject(winWord)) System.Runtime.InteropServices.Marshal.ReleaseComObject(winWord);
                 }
                 winWord = null;

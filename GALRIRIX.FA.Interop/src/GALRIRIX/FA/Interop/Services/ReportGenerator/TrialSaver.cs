@@ -55,9 +55,10 @@ namespace GALRIRIX.FA.Interop.Services.ReportGenerator {
 			} catch (Exception e) {
 				_log.Error(e.Message);
 			} finally {
-				if (wApp != null && wDoc != null) {
+				if (wApp != null) {
+					// Quit also when the Office check or the opening failed.
 					wApp.Quit();
-					Marshal.ReleaseComObject(wDoc);
+					if (wDoc != null) Marshal.ReleaseComObject(wDoc);
 					Marshal.ReleaseComObject(wApp);
 				}
 				wApp = null;
@@ -98,10 +99,11 @@ namespace GALRIRIX.FA.Interop.Services.ReportGenerator {
 			} catch (Exception e) {
 				_log.Error(e.Message);
 			} finally {
-				if (wApp != null && wDoc != null) {
+				if (wApp != null) {
+					// Quit also when the Office check or the opening failed.
 					wApp.Quit();
 					// Only a COM object is released: the Word stand-in's objects are plain ones.
-					if (Marshal.IsComObject(wDoc)) Marshal.ReleaseComObject(wDoc);
+					if (wDoc != null && Marshal.IsComObject(wDoc)) Marshal.ReleaseComObject(wDoc);
 					if (Marshal.IsComObject(wApp)) Marshal.ReleaseComObject(wApp);
 				}
 				wApp = null;
