@@ -45,9 +45,11 @@ namespace GALRIRIX.UIBase
 
         public static BaseCommand CMD_DEFAULT_PRINT;
 
-        private CmdAdd _cmdAdd = CMD_DEFAULT_ADD;
-        private CmdProps _cmdProps = CMD_DEFAULT_PROPS;
-        private CmdDelete _cmdDel = CMD_DEFAULT_DEL;
+        // Each grid has its own default add, properties and delete commands: RemoveCmd clears the
+        // gestures of the command it removes, which must not reach the other grids.
+        private CmdAdd _cmdAdd = new CmdAdd();
+        private CmdProps _cmdProps = new CmdProps();
+        private CmdDelete _cmdDel = new CmdDelete();
         private BaseCommand _cmdPrint = CMD_DEFAULT_PRINT;
         private BaseCommand _cmdOnCurrentChange = CMD_DEFAULT_CURRENT_CHANGE;
 
@@ -62,9 +64,6 @@ namespace GALRIRIX.UIBase
         private bool _isRightButtonClick;
         private bool _deleteInGrid;
 
-        private static CmdAdd CMD_DEFAULT_ADD = new CmdAdd();
-        private static CmdDelete CMD_DEFAULT_DEL = new CmdDelete();
-        private static CmdProps CMD_DEFAULT_PROPS = new CmdProps();
         private static CmdCurrentChange CMD_DEFAULT_CURRENT_CHANGE = new CmdCurrentChange();
         private static CmdSearch _cmdSearch = new CmdSearch();
 
