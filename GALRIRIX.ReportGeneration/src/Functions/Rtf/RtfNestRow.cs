@@ -19,6 +19,10 @@ namespace GALRIRIX.ReportGeneration.Functions.Rtf {
 
         private const string trowd = @"\trowd";
 
+        // As in the outer table, the cell edges (\cellx1, \cellx2, ...) only order the cells and
+        // the widths come from the content.
+        private const string trautofit = @"\trautofit1";
+
         //Макрос, определяющий вертикальное выравнивание текста по центру
         private const string clvertalc = @"\clvertalc";
 
@@ -51,7 +55,7 @@ namespace GALRIRIX.ReportGeneration.Functions.Rtf {
 
             // After \nestrow, \itap1 returns to the outer cell's level so the following text stays
             // in the outer table.
-            stringBuilder.AppendFormat("{{{0} {1} {2} {3}}}\n{4}", nesttable, trowd, GetCellsProperty(i), nestrow, itap);
+            stringBuilder.AppendFormat("{{{0} {1} {2} {3} {4}}}\n{5}", nesttable, trowd, trautofit, GetCellsProperty(i), nestrow, itap);
             return stringBuilder.ToString();
         }
 
