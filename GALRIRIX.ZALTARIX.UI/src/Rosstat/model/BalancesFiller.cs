@@ -46,7 +46,7 @@ namespace GALRIRIX.ZALTARIX.UI.Rosstat.model
 
         /// <summary>
         /// A failure to normalize one date is logged and skipped, leaving its balancesByCode null,
-        /// and those factors are later written as zero. Import errors are rethrown.
+        /// and the periods of that date keep their values. Import errors are rethrown.
         /// </summary>
         public static void ImportToBalancesList(SCreateFA sCreateFa,List<BalancesByDate> balancesByDates)
         {
@@ -84,8 +84,9 @@ namespace GALRIRIX.ZALTARIX.UI.Rosstat.model
 
 
         /// <summary>
-        /// For each period whose date equals a received date, every factor is overwritten, so codes
-        /// missing from the data become zero. Periods with no matching date stay unchanged.
+        /// For each period whose date equals a normalized received date, every factor is
+        /// overwritten, so codes missing from the data become zero. Periods with no matching date
+        /// stay unchanged.
         /// </summary>
         private static void PrepareBalancesFromRosstat(SCreateFA sCreateFa, List<BalancesByDate> balancesByDate)
         {
@@ -101,7 +102,7 @@ namespace GALRIRIX.ZALTARIX.UI.Rosstat.model
                     // Parsing uses the current culture, and the comparison needs an exact DateTime
                     // match, time part included.
                     var parsedDate = DateTime.Parse(date.date);
-                    if (parsedDate == period.Date)
+                    if (parsedDate == period.Date && date.balancesByCode != null)
                     {
                         listForRemove.Add(date);
                         foreach (var factorValue in period.FactorValues)
@@ -132,13 +133,14 @@ namespace GALRIRIX.ZALTARIX.UI.Rosstat.model
 
             }
 
-            // The save and the event happen only when there is at least one subscriber and at
-            // least one date matched a period.
-            if (BalancesHasImported != null && listForRemove.Count > 0)
+            // The save happens when at least one date matched a period, and the event then goes to
+            // the subscribers, if any.
+            if (listForRemove.Count > 0)
             {
                 _log.Info("Сохраняю состояние финанализа");
                 Home.Instance.FinAnalizFacade.Save(sCreateFa.ObjectForEdit);
-                BalancesHasImported(typeof(BalancesFiller), new BalancesImportArgs(tempBalances));
+                if (BalancesHasImported != null)
+                    BalancesHasImported(typeof(BalancesFiller), new BalancesImportArgs(tempBalances));
             }
         }
     }     
