@@ -9,6 +9,9 @@ namespace GALRIRIX.ReportGeneration.Domain
     /// </summary>
     public interface IJsonTableSource
     {
+        /// <summary>
+        /// Converts the balances into a JsonTable using the given table properties.
+        /// </summary>
         JsonTable ToJsonTable(IList<PrimaryBalanse> balances, TableOfBalance props, bool IsSimplified);
     }
 }

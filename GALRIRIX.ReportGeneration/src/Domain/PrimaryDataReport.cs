@@ -3,7 +3,8 @@ namespace GALRIRIX.ReportGeneration.Domain
     using System.Collections.Generic;
 
     /// <summary>
-    /// Carries all the input data for one report.
+    /// Carries all the input data for one report; each member is created empty in the constructor,
+    /// so none of them is null.
     /// </summary>
     public class PrimaryDataReport
     {
